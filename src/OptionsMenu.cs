@@ -117,7 +117,7 @@ public class OptionsMenu : MonoBehaviour {
         // The battle-only button set appears only during a battle when it is not the player's
         // turn.
         if (!The.One.battleMgrExists || 
-            The.One.battleMgr.turnMgr.currentTeam == Team.Player) {
+            The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) {
             Util.MoveOffParent(ButtonWrapperBattle);
             Util.CenterOnParent(ButtonWrapperOther);
         } else {
@@ -221,7 +221,7 @@ public class OptionsMenu : MonoBehaviour {
 		Util.CenterOnParent(DevOptionsGO);
 		Util.MoveOffParent(NormalOptionsGO);
         if (!The.One.battleMgrExists || 
-            The.One.battleMgr.turnMgr.currentTeam == Team.Player) {
+            The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) {
             Util.MoveOffParent(ButtonWrapperBattleDev);
             Util.CenterOnParent(ButtonWrapperOtherDev);
         } else {

@@ -481,7 +481,7 @@ public class Tutorial : MonoBehaviour
 		xAdjust = -4;
 		// Relies on a troop occupying the Point zone of lane C. This arrow sits on the field unit
 		// and the next one on the expanded card.
-		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)LaneZone.Point].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
+		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)ZoneID.Blue7].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
 		ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 180f));
 		
 		yAdjust = -97.0f;
@@ -509,7 +509,7 @@ public class Tutorial : MonoBehaviour
 		// point at HP in expanded card
 		xAdjust = 6;
 		yAdjust = -34;
-		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)LaneZone.Point].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
+		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)ZoneID.Blue7].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
 		ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 180f));
 		
 		yAdjust = -97.0f;
@@ -547,7 +547,7 @@ public class Tutorial : MonoBehaviour
 		// point at the troop on point in lane C
 		yAdjust = 43;
 		xAdjust = 0;
-		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)LaneZone.Point].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
+		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)ZoneID.Blue7].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
 		ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 0f));
 		
 		// Lieut. says: POINT UNIT IS IMPORTANT

@@ -1,0 +1,90 @@
+using System;
+using System.IO;
+using System.Collections.Generic;
+using System.Reflection;
+using LumenWorks.Framework.IO.Csv;
+using UnityEngine;
+
+/// <summary>
+/// Reads the CSV files under persistentDataPath into rows. Each column fills the row field of the
+/// same name; blank cells come back as "", and columns with no such field are skipped.
+/// </summary>
+public class CsvReaderX {
+
+	public static List<ICsv> GetCsvCardsArray() {
+		return GetCsvArray<CsvCard>(Application.persistentDataPath + "/csv/cards.csv");
+	}
+
+	public static List<ICsv> GetCsvAbilitiesArray() {
+		return GetCsvArray<CsvAbility>(Application.persistentDataPath + "/csv/abilities.csv");
+	}
+
+	public static List<ICsv> GetCsvDialogArray() {
+		return GetCsvArray<CsvDialog>(Application.persistentDataPath + "/csv/dialog.csv");
+	}
+
+	public static List<ICsv> GetCsvDecksArray() {
+		return GetCsvArray<CsvDeck>(Application.persistentDataPath + "/csv/decks.csv");
+	}
+
+	public static List<ICsv> GetCsvTacticsArray() {
+		return GetCsvArray<CsvTactic>(Application.persistentDataPath + "/csv/tactics.csv");
+	}
+
+	public static List<ICsv> GetCsvCommandersArray() {
+		return GetCsvArray<CsvCommander>(Application.persistentDataPath + "/csv/commanders.csv");
+	}
+
+	public static List<ICsv> GetCsvLevelsArray() {
+		return GetCsvArray<CsvLevel>(Application.persistentDataPath + "/csv/levels.csv");
+	}
+
+	public static List<ICsv> GetCsvScoringArray() {
+		return GetCsvArray<CsvScoring>(Application.persistentDataPath + "/csv/scoring.csv");
+	}
+
+	public static List<ICsv> GetCsvNumberArray() {
+		return GetCsvArray<CsvNumber>(Application.persistentDataPath + "/csv/numbers.csv");
+	}
+
+	/// <summary>
+	/// The lines of the current match, as LogMgr writes them.
+	/// </summary>
+	public static List<ICsv> GetCsvCurrentGameLogArray() {
+		return GetCsvArray<CsvLog>(Application.persistentDataPath + "/log/match.log.csv");
+	}
+
+	/// <summary>
+	/// Rows come back in file order. A missing file gives an empty list.
+	/// </summary>
+	private static List<ICsv> GetCsvArray<T>(string path) where T : ICsv, new() {
+		List<ICsv> rows = new List<ICsv>();
+		if (!File.Exists(path)) {
+			Debug.LogWarning("csv file not found: " + path);
+			return rows;
+		}
+
+		// The log files stay open for writing while they are read.
+		using (StreamReader streamReader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) {
+			using (CsvReader csv = new CsvReader(streamReader, true)) {
+				string[] headers = csv.GetFieldHeaders();
+				FieldInfo[] fields = new FieldInfo[headers.Length];
+				for (int i = 0; i < headers.Length; i++) {
+					fields[i] = typeof(T).GetField(headers[i].Trim(), BindingFlags.Public | BindingFlags.Instance);
+				}
+
+				while (csv.ReadNextRecord()) {
+					T row = new T();
+					for (int i = 0; i < headers.Length && i < csv.FieldCount; i++) {
+						if (fields[i] != null) {
+							string value = csv[i];
+							fields[i].SetValue(row, value == null ? string.Empty : value);
+						}
+					}
+					rows.Add(row);
+				}
+			}
+		}
+		return rows;
+	}
+}

@@ -1,0 +1,62 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// Hands out live copies of the prefab at prefabPath and parks the ones given back, hidden under
+/// the pool, until they are popped again.
+/// </summary>
+public class GameObjectPool : MonoBehaviour {
+	public string prefabPath;
+	/// <summary>
+	/// When false, an empty pool makes no new instance and Pop returns null.
+	/// </summary>
+	public bool allowRegenerate = true;
+	
+	private GameObject _prefab;
+	private List<GameObject> _parked = new List<GameObject>();
+	
+	/// <summary>
+	/// The object comes back active (so Awake has run) and with no parent.
+	/// </summary>
+	public GameObject Pop() {
+		GameObject go = null;
+		// A parked object destroyed with some other hierarchy compares equal to null and is skipped.
+		while (go == null && _parked.Count > 0) {
+			go = _parked[_parked.Count - 1];
+			_parked.RemoveAt(_parked.Count - 1);
+		}
+		if (go == null) {
+			if (!allowRegenerate) {
+				return null;
+			}
+			if (_prefab == null) {
+				_prefab = (GameObject)Resources.Load(prefabPath);
+			}
+			go = (GameObject)Instantiate(_prefab);
+		}
+		go.transform.parent = null;
+		go.SetActive(true);
+		return go;
+	}
+	
+	public void Add(GameObject go) {
+		if (_parked.Contains(go)) {
+			return;
+		}
+		go.transform.parent = transform;
+		go.SetActive(false);
+		_parked.Add(go);
+	}
+	
+	/// <summary>
+	/// Destroys the parked instances; those handed out are left to their users.
+	/// </summary>
+	public void Clear() {
+		foreach (GameObject go in _parked) {
+			if (go != null) {
+				Destroy(go);
+			}
+		}
+		_parked.Clear();
+	}
+}

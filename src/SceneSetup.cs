@@ -1,0 +1,286 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+/// <summary>
+/// What the scenes hold beyond the single references the engine fills: the lists and arrays the
+/// code indexes, the teams, the button targets the code never sets itself, the pools' prefabs,
+/// and the objects two branches share. Each root is built inactive and activated last, so every
+/// Awake sees it whole.
+/// </summary>
+public static class SceneSetup {
+	/// <summary>
+	/// The medals in the order of BattleConfirm's icon slots.
+	/// </summary>
+	private static readonly string[] medalNames = new string[] {
+		"BARBARIAN", "HOPLITE", "TACTICIAN", "PERFECTIONIST", "EPIC STAR NERD", "TRUE CALCULORD",
+		"KRYPTO KING", "BORDER GUARD", "INDESTRUCTIBLE", "PURPLE HEART", "COMPACTOR", "INVADER",
+		"MASTER KILLER", "JUGGERNAUT", "UNDER SIEGE", "SURGEON", "SHOCK AND AWE", "COLLECTOR",
+		"EPIC COLLECTOR"
+	};
+	
+	public static The LoadFirstScene() {
+		GameObject root = new GameObject("The");
+		root.SetActive(false);
+		The the = root.AddComponent<The>();
+		
+		// the size the scene's camera keeps when MainCamera finds none for the screen
+		the.mainCamera.theCamera.orthographicSize = 160;
+		the.logMgr.maxLogFileRows = 1000;
+		
+		the.combatCardPool.prefabPath = "Prefabs/CombatCard";
+		the.combatCardYellowPool.prefabPath = "Prefabs/CombatCardYellow";
+		the.cardSkullPool.prefabPath = "Prefabs/CardSkull";
+		the.cardAbilityPool.prefabPath = "Prefabs/CardAbility";
+		the.cardListItemPool.prefabPath = "Prefabs/CardListItem";
+		the.cardCatalogListItemPool.prefabPath = "Prefabs/CardCatalogListItem";
+		the.troopPool.prefabPath = "Prefabs/TroopSprite";
+		the.bombEffectPool.prefabPath = "Prefabs/BombEffect";
+		the.tutorialArrowStraightPool.prefabPath = "Prefabs/TutorialArrowStraight";
+		the.tutorialArrowAngledPool.prefabPath = "Prefabs/TutorialArrowAngled";
+		
+		SetUpMainMenu(the.mainMenu);
+		SetUpBattleConfirm(the.battleConfirm);
+		SetUpVS(the.vs);
+		SetUpOptionsMenu(the.optionsMenu);
+		// the story panel's art is a screen wide; it slides out by that width
+		the.story.storySprite.width = 480;
+		Bind(the.story.overlayButton, the.story, "SkipStory");
+		Bind(the.ending.skipButton, the.ending, "SkipButtonTapped");
+		
+		root.SetActive(true);
+		return the;
+	}
+	
+	/// <summary>
+	/// Commander markers on the star map, indexed by EnemyCommander: a discovered one is the button
+	/// for its handler, an undiscovered one a locked marker that the unlock box can sit on.
+	/// </summary>
+	private static void SetUpMainMenu(MainMenu mainMenu) {
+		int length = (int)EnemyCommander.ShadowNerd + 1;
+		mainMenu.discoveredCommanderGOs = new GameObject[length];
+		mainMenu.undiscoveredCommanderGOs = new GameObject[length];
+		mainMenu.lockBoxPositions = new Vector3[length];
+		for (int i = (int)EnemyCommander.Fancybot; i < length; i++) {
+			string name = ((EnemyCommander)i).ToString();
+			UIButton marker = Child<UIButton>(mainMenu.starMap.transform, name);
+			Bind(marker, mainMenu, name + "Tapped");
+			mainMenu.discoveredCommanderGOs[i] = marker.gameObject;
+			mainMenu.undiscoveredCommanderGOs[i] = Child<PackedSprite>(mainMenu.starMap.transform, name + " undiscovered").gameObject;
+			mainMenu.lockBoxPositions[i] = new Vector3(0, -24, -1);
+		}
+		Bind(mainMenu.deckEditorButton, mainMenu, "DeckEditorTapped");
+		Bind(mainMenu.storeButton, mainMenu, "StoreTapped");
+		Bind(mainMenu.optionsButton, mainMenu, "OptionsTapped");
+	}
+	
+	/// <summary>
+	/// One portrait per EnemyCommander and the 19 medal icons.
+	/// </summary>
+	private static void SetUpBattleConfirm(BattleConfirm battleConfirm) {
+		int length = (int)EnemyCommander.ShadowNerd + 1;
+		battleConfirm.enemySpriteGOs = new GameObject[length];
+		for (int i = (int)EnemyCommander.SgtSlam; i < length; i++) {
+			battleConfirm.enemySpriteGOs[i] = Child<PackedSprite>(battleConfirm.transform, ((EnemyCommander)i).ToString()).gameObject;
+		}
+		battleConfirm.medalIconSprites = new PackedSprite[medalNames.Length];
+		for (int i = 0; i < medalNames.Length; i++) {
+			battleConfirm.medalIconSprites[i] = Child<PackedSprite>(battleConfirm.transform, medalNames[i]);
+		}
+		Bind(battleConfirm.retreatButton, battleConfirm, "RetreatTapped");
+		Bind(battleConfirm.medalsButton, battleConfirm, "MedalsTapped");
+		Bind(battleConfirm.cardsButton, battleConfirm, "CardsTapped");
+		Bind(battleConfirm.deck2Button, battleConfirm, "Deck2Tapped");
+		Bind(battleConfirm.deck3Button, battleConfirm, "Deck3Tapped");
+		Bind(battleConfirm.cardCollectionOverlayButton, battleConfirm, "CloseCardsPopup");
+	}
+	
+	/// <summary>
+	/// The opponent's name and avatar on the yellow door, one per EnemyCommander.
+	/// </summary>
+	private static void SetUpVS(VS vs) {
+		int length = (int)EnemyCommander.ShadowNerd + 1;
+		vs.yellowNameSprites = new PackedSprite[length];
+		vs.yellowAvatarSprites = new PackedSprite[length];
+		for (int i = (int)EnemyCommander.SgtSlam; i < length; i++) {
+			string name = ((EnemyCommander)i).ToString();
+			vs.yellowNameSprites[i] = Child<PackedSprite>(vs.yellow.transform, name + " name");
+			vs.yellowAvatarSprites[i] = Child<PackedSprite>(vs.yellow.transform, name + " avatar");
+		}
+	}
+	
+	private static void SetUpOptionsMenu(OptionsMenu optionsMenu) {
+		Bind(optionsMenu.overlayButton, optionsMenu, "OverlayTapped");
+		Bind(optionsMenu.popupOverlayButton, optionsMenu, "PopupCancelTapped");
+		Bind(optionsMenu.TurboModeToggleBtn, optionsMenu, "TurboModeToggleTapped");
+		Bind(optionsMenu.DevOptionsButton, optionsMenu, "DevOptionsButtonTapped");
+		Bind(optionsMenu.CreditsButton, optionsMenu, "ViewCreditsButtonTapped");
+		Bind(optionsMenu.RestartButton, optionsMenu, "RestartButtonTapped");
+		Bind(optionsMenu.QuitButton, optionsMenu, "QuitButtonTapped");
+		Bind(optionsMenu.DrawAgainButton, optionsMenu, "DrawAgainTapped");
+		Bind(optionsMenu.FeedbackButtonBattle, optionsMenu, "FeedbackButtonTapped");
+		Bind(optionsMenu.FeedbackButtonOther, optionsMenu, "FeedbackButtonTapped");
+		Bind(optionsMenu.RateButtonBattle, optionsMenu, "RateButtonTapped");
+		Bind(optionsMenu.RateButtonOther, optionsMenu, "RateButtonTapped");
+		Bind(optionsMenu.PopupQuitOKButton, optionsMenu, "QuitConfirmTapped");
+		Bind(optionsMenu.PopupQuitCancelButton, optionsMenu, "PopupCancelTapped");
+		Bind(optionsMenu.PopupRestartOKButton, optionsMenu, "RestartConfirmTapped");
+		Bind(optionsMenu.PopupRestartCancelButton, optionsMenu, "PopupCancelTapped");
+	}
+	
+	/// <summary>
+	/// Creates the battle, sets it up, activates it and hands it to The.One.
+	/// </summary>
+	public static BattleMgr LoadBattle() {
+		GameObject root = new GameObject("Battle");
+		root.SetActive(false);
+		BattleMgr battleMgr = root.AddComponent<BattleMgr>();
+		
+		battleMgr.CommanderBlue.team = Team.BlueTeam;
+		battleMgr.CommanderYellow.team = Team.YellowTeam;
+		battleMgr.cardHand.team = Team.BlueTeam;
+		battleMgr.cardHandYellow.team = Team.YellowTeam;
+		
+		SetUpDashboard(battleMgr);
+		SetUpLanes(battleMgr);
+		SetUpHands(battleMgr);
+		SetUpTactics(battleMgr.tactics);
+		
+		// the piles the hands discard to are the battle's own
+		Object.Destroy(battleMgr.cardPileMgr.discardPileBlueGO);
+		Object.Destroy(battleMgr.cardPileMgr.discardPileYellowGO);
+		battleMgr.cardPileMgr.discardPileBlueGO = battleMgr.discardPileBlueGO;
+		battleMgr.cardPileMgr.discardPileYellowGO = battleMgr.discardPileYellowGO;
+		
+		// the opponent's speech bubble, with its text in it
+		battleMgr.yellowSpriteText.transform.parent = battleMgr.yellowBubbleGO.transform;
+		Bind(battleMgr.yellowBubbleGO.AddComponent<UIButton>(), The.One.speechMgr, "BubbleTapped");
+		
+		Object.Destroy(battleMgr.tutorialMgr.gunnyAI.gameObject);
+		battleMgr.tutorialMgr.gunnyAI = battleMgr.AI;
+		
+		root.SetActive(true);
+		The.One.battleMgr = battleMgr;
+		return battleMgr;
+	}
+	
+	/// <summary>
+	/// One right panel with the bottom panel beside it, whichever field reaches them; the panels'
+	/// fixed sizes are the scene's.
+	/// </summary>
+	private static void SetUpDashboard(BattleMgr battleMgr) {
+		DashboardRight dashRight = battleMgr.battle.dashboard.dashboardRight;
+		Object.Destroy(battleMgr.dashRight.gameObject);
+		Object.Destroy(battleMgr.dashBottom.gameObject);
+		battleMgr.dashRight = dashRight;
+		battleMgr.dashBottom = dashRight.dashboardBottom;
+		
+		dashRight.packedSprite.width = 60;
+		dashRight.borderSprite.width = 1;
+		dashRight.dashboardBottom.packedSprite.height = 162;
+		dashRight.dashboardBottom.borderSprite.height = 1;
+	}
+	
+	/// <summary>
+	/// 21 zones a lane, indexed by ZoneID, and the lane buttons' lanes.
+	/// </summary>
+	private static void SetUpLanes(BattleMgr battleMgr) {
+		BattleLanes battleLanes = battleMgr.battlefield.battleLanes;
+		battleLanes.zonesLaneA = Zones(battleLanes.laneAGO, "A");
+		battleLanes.zonesLaneB = Zones(battleLanes.laneBGO, "B");
+		battleLanes.zonesLaneC = Zones(battleLanes.laneCGO, "C");
+		battleLanes.laneButtonA.laneID = LaneID.A;
+		battleLanes.laneButtonB.laneID = LaneID.B;
+		battleLanes.laneButtonC.laneID = LaneID.C;
+		Bind(battleLanes.cancelButton, battleMgr.deploymentMgr, "CancelTapped");
+		
+		Object.Destroy(battleLanes.dashboardRightSprite.gameObject);
+		Object.Destroy(battleLanes.dashboardBottomSprite.gameObject);
+		battleLanes.dashboardRightSprite = battleMgr.dashRight.packedSprite;
+		battleLanes.dashboardBottomSprite = battleMgr.dashBottom.packedSprite;
+	}
+	
+	private static List<Zone> Zones(GameObject laneGO, string lane) {
+		List<Zone> zones = new List<Zone>();
+		for (int i = 0; i <= (int)ZoneID.YellowBase; i++) {
+			zones.Add(Child<Zone>(laneGO.transform, "Zone " + lane + " " + (ZoneID)i));
+		}
+		return zones;
+	}
+	
+	/// <summary>
+	/// The blue hand (CardHandGO) and the calculator sit side by side on the bottom panel. The
+	/// hand has 6 projectors; the calculator 9 projectors, each with its numeral on it.
+	/// </summary>
+	private static void SetUpHands(BattleMgr battleMgr) {
+		Transform bottomPanel = battleMgr.dashBottom.packedSprite.transform;
+		
+		battleMgr.CardHandGO.transform.parent = bottomPanel;
+		battleMgr.CardHandGO.transform.localPosition = new Vector3(0, 0, -1);
+		CardHandBlue cardHandBlue = battleMgr.CardHandGO.AddComponent<CardHandBlue>();
+		cardHandBlue.projectors = new List<BTButton>();
+		for (int i = 0; i < 6; i++) {
+			cardHandBlue.projectors.Add(Child<BTButton>(cardHandBlue.transform, "projector " + i));
+		}
+		battleMgr.cardHand.transform.parent = cardHandBlue.transform;
+		
+		CalculatorLogic calcLogic = battleMgr.calcLogic;
+		CardHandNumbers cardHandNumbers = calcLogic.cardHandNumerals;
+		cardHandNumbers.transform.parent = bottomPanel;
+		Object.Destroy(cardHandNumbers.dashboardRight.gameObject);
+		Object.Destroy(cardHandNumbers.cardHandBlueButton.gameObject);
+		cardHandNumbers.dashboardRight = battleMgr.dashRight;
+		cardHandNumbers.cardHandBlueButton = cardHandBlue.borderButton;
+		
+		cardHandNumbers.projectors = new List<BTButton>();
+		cardHandNumbers.numerals = new List<Numeral>();
+		for (int i = 0; i < (int)CalculatorLogic.CardSlot.Length; i++) {
+			string slot = ((CalculatorLogic.CardSlot)i).ToString();
+			BTButton projector = Child<BTButton>(cardHandNumbers.transform, "projector " + slot);
+			cardHandNumbers.projectors.Add(projector);
+			
+			// made under the calculator, so calculatorLogic is the battle's one
+			Numeral numeral = Child<Numeral>(calcLogic.transform, "numeral " + slot);
+			numeral.transform.parent = projector.transform;
+			numeral.transform.localPosition = new Vector3(0, 0, -1);
+			numeral.label.gameObject.AddComponent<FixedSpriteLayer>().layer = SpriteLayer.CalcButtonNumerals;
+			Bind(numeral.buttonNormal, numeral, "NormalTapped");
+			Bind(numeral.buttonNormalSelected, numeral, "NormalActiveTapped");
+			Bind(numeral.buttonCalculord, numeral, "CalculordTapped");
+			Bind(numeral.buttonCalculordSelected, numeral, "CalculordActiveTapped");
+			cardHandNumbers.numerals.Add(numeral);
+		}
+	}
+	
+	/// <summary>
+	/// Phaser beams are indexed by LaneID; slot 0 stays empty.
+	/// </summary>
+	private static void SetUpTactics(Tactics tactics) {
+		tactics.phasersBlue1 = Phasers(tactics, "phaserBlue1");
+		tactics.phasersBlue2 = Phasers(tactics, "phaserBlue2");
+		tactics.phasersYellow1 = Phasers(tactics, "phaserYellow1");
+		tactics.phasersYellow2 = Phasers(tactics, "phaserYellow2");
+	}
+	
+	private static BTButton[] Phasers(Tactics tactics, string name) {
+		BTButton[] phasers = new BTButton[(int)LaneID.C + 1];
+		for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
+			phasers[i] = Child<BTButton>(tactics.transform, name + " " + (LaneID)i);
+		}
+		return phasers;
+	}
+	
+	/// <summary>
+	/// A new object under parent, at its origin, carrying a T (filled by the engine there).
+	/// </summary>
+	private static T Child<T>(Transform parent, string name) where T : Component {
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		return go.AddComponent<T>();
+	}
+	
+	private static void Bind(AutoSpriteControlBase control, MonoBehaviour script, string method) {
+		control.scriptWithMethodToInvoke = script;
+		control.methodToInvoke = method;
+	}
+}

@@ -1,0 +1,58 @@
+using UnityEngine;
+
+/// <summary>
+/// The scrolling map of opponents on the main menu. destinations is indexed by EnemyCommander;
+/// None and SgtSlam (the tutorial) have no place on the map and stay null.
+/// </summary>
+public class StarMap : MonoBehaviour {
+	public GameObject[] destinations;
+	public float destinationSpacing = 120f;
+
+	public bool isVisible { get; set; }
+	public EnemyCommander centeredOn { get; set; }
+
+	/// <summary>
+	/// Markers missing from the scene are made here, one above the other from Fancybot up, so the
+	/// map always spans every opponent. The map itself goes back to its origin.
+	/// </summary>
+	public void InitLayout() {
+		int length = (int)EnemyCommander.ShadowNerd + 1;
+		if (destinations == null || destinations.Length < length) {
+			GameObject[] oldDestinations = destinations;
+			destinations = new GameObject[length];
+			if (oldDestinations != null) {
+				for (int i = 0; i < oldDestinations.Length; i++) {
+					destinations[i] = oldDestinations[i];
+				}
+			}
+		}
+		for (int i = (int)EnemyCommander.Fancybot; i < length; i++) {
+			if (destinations[i] == null) {
+				destinations[i] = new GameObject(((EnemyCommander)i).ToString());
+				destinations[i].transform.parent = transform;
+				// Zig-zags left and right on the way up.
+				float x = (i % 2 == 0) ? -destinationSpacing / 2f : destinationSpacing / 2f;
+				destinations[i].transform.localPosition = new Vector3(x, (i - (int)EnemyCommander.Fancybot) * destinationSpacing, 0);
+			}
+		}
+		transform.localPosition = new Vector3(0, 0, transform.localPosition.z);
+	}
+
+	public void Show() {
+		gameObject.SetActive(true);
+		isVisible = true;
+	}
+
+	/// <summary>
+	/// Scrolls the map vertically so that commander's marker sits at the map's centre line.
+	/// </summary>
+	public void CenterOn(EnemyCommander commander) {
+		if ((int)commander < 0 || (int)commander >= destinations.Length || destinations[(int)commander] == null) {
+			return;
+		}
+		centeredOn = commander;
+		transform.localPosition = new Vector3(transform.localPosition.x,
+			-destinations[(int)commander].transform.localPosition.y,
+			transform.localPosition.z);
+	}
+}

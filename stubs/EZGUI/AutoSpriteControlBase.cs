@@ -1,0 +1,133 @@
+// Stand-in for EZ GUI's AutoSpriteControlBase: the base of the kit's controls (input delegates, methodToInvoke).
+using System.Reflection;
+using UnityEngine;
+
+/// A control takes pointer events in OnInput (the kit's input manager calls it; the stand-in's Tap() does it for a
+/// test or the start), passes them to its input delegates and, on the event whenToInvoke names, calls methodToInvoke
+/// on scriptWithMethodToInvoke.
+public class AutoSpriteControlBase : AutoSpriteBase {
+	public MonoBehaviour scriptWithMethodToInvoke;
+	public string methodToInvoke = string.Empty;
+	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
+	/// Played on each invoke. Optional in the kit, so it is left unset here until the game sets it.
+	[System.NonSerialized]
+	public AudioSource soundOnClick;
+
+	[SerializeField]
+	protected bool m_controlIsEnabled = true;
+	protected SpriteText spriteText;
+	protected EZInputDelegate inputDelegate;
+
+	public bool controlIsEnabled {
+		get { return m_controlIsEnabled; }
+		set { m_controlIsEnabled = value; }
+	}
+
+	/// The control's label: a child SpriteText, made on first use as the kit does.
+	public virtual string Text {
+		get {
+			FindSpriteText();
+			return spriteText == null ? string.Empty : spriteText.Text;
+		}
+		set {
+			FindSpriteText();
+			if (spriteText == null) {
+				if (string.IsNullOrEmpty(value)) {
+					return;
+				}
+				GameObject go = new GameObject("control_text");
+				go.transform.parent = transform;
+				go.transform.localPosition = Vector3.zero;
+				spriteText = go.AddComponent<SpriteText>();
+			}
+			spriteText.Text = value;
+		}
+	}
+
+	void FindSpriteText() {
+		if (spriteText == null) {
+			Transform child = transform.FindChild("control_text");
+			if (child != null) {
+				spriteText = child.GetComponent<SpriteText>();
+			}
+		}
+	}
+
+	public void SetInputDelegate(EZInputDelegate del) {
+		inputDelegate = del;
+	}
+
+	public void AddInputDelegate(EZInputDelegate del) {
+		inputDelegate += del;
+	}
+
+	public void RemoveInputDelegate(EZInputDelegate del) {
+		inputDelegate -= del;
+	}
+
+	/// A pointer event on the control. A disabled or hidden control ignores it.
+	public virtual void OnInput(ref POINTER_INFO ptr) {
+		if (!m_controlIsEnabled || IsHidden()) {
+			return;
+		}
+		if (inputDelegate != null) {
+			inputDelegate(ref ptr);
+		}
+		if (m_controlIsEnabled && ptr.evt == whenToInvoke) {
+			Invoked();
+		}
+	}
+
+	/// The control acting on its event, before the method is invoked.
+	protected virtual void Invoked() {
+		if (soundOnClick != null) {
+			soundOnClick.PlayOneShot(soundOnClick.clip);
+		}
+		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
+			InvokeMethod(scriptWithMethodToInvoke, methodToInvoke);
+		}
+	}
+
+	/// Calls the named method with no arguments by reflection, as the engine's Invoke does: a missing method or an
+	/// exception it throws is logged.
+	static void InvokeMethod(MonoBehaviour script, string method) {
+		MethodInfo info = null;
+		for (System.Type t = script.GetType(); t != null && info == null; t = t.BaseType) {
+			info = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
+		}
+		if (info == null) {
+			Debug.LogError("Trying to Invoke method: " + script.GetType().Name + "." + method + " couldn't be called.");
+			return;
+		}
+		try {
+			info.Invoke(script, null);
+		} catch (TargetInvocationException e) {
+			Debug.LogException(e.InnerException);
+		}
+	}
+
+	/// Stand-in only: a finger pressed and lifted on the control at once, as the kit's input manager reports it:
+	/// PRESS, then TAP. Only a control active in the scene gets it; an exception from a delegate is logged.
+	public void Tap() {
+		Send(POINTER_INFO.INPUT_EVENT.PRESS);
+		Send(POINTER_INFO.INPUT_EVENT.TAP);
+	}
+
+	/// Stand-in only: one pointer event on the control, as the kit's input manager sends it (for a hold, a drag or a
+	/// release that Tap() does not cover).
+	public void Send(POINTER_INFO.INPUT_EVENT evt) {
+		if (!gameObject.activeInHierarchy) {
+			return;
+		}
+		POINTER_INFO ptr = new POINTER_INFO();
+		ptr.evt = evt;
+		ptr.devicePos = transform.position;
+		ptr.origPos = transform.position;
+		ptr.activeTime = Time.time;
+		try {
+			OnInput(ref ptr);
+		} catch (System.Exception e) {
+			Debug.LogException(e);
+		}
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for EZ GUI's SpriteRoot: the base of every sprite and control; size, offset, colour and hiding are data.
+using UnityEngine;
+
+public class SpriteRoot : MonoBehaviour {
+	public float width;
+	public float height;
+	/// Where the sprite is drawn relative to its transform.
+	public Vector3 offset;
+	public Color color = Color.white;
+	[SerializeField]
+	protected bool m_hidden;
+
+	/// Sets the size the sprite is drawn at.
+	public virtual void SetSize(float w, float h) {
+		width = w;
+		height = h;
+	}
+
+	public void SetOffset(Vector3 o) {
+		offset = o;
+		SetSize(width, height);
+	}
+
+	/// Applies width, height and offset after they were set directly, as the kit does when the camera changes.
+	public void UpdateCamera() {
+		SetSize(width, height);
+	}
+
+	public virtual void Hide(bool tf) {
+		m_hidden = tf;
+	}
+
+	public bool IsHidden() {
+		return m_hidden;
+	}
+
+	public void SetColor(Color c) {
+		color = c;
+	}
+}

@@ -1,0 +1,40 @@
+// Stand-in for EZ GUI's UIStateToggleBtn: a button that steps through named states, one each tap, before it invokes.
+using UnityEngine;
+
+public class UIStateToggleBtn : AutoSpriteControlBase {
+	/// The states' names, as the scene names them.
+	public string[] stateNames = new string[] { "Unchecked", "Checked" };
+
+	[SerializeField]
+	int curStateIndex;
+
+	public int StateNum {
+		get { return curStateIndex; }
+	}
+
+	public string StateName {
+		get { return stateNames[curStateIndex]; }
+	}
+
+	public void SetToggleState(int s) {
+		curStateIndex = s % stateNames.Length;
+	}
+
+	public void SetToggleState(string stateName) {
+		for (int i = 0; i < stateNames.Length; i++) {
+			if (stateNames[i] == stateName) {
+				SetToggleState(i);
+				return;
+			}
+		}
+	}
+
+	public void ToggleState() {
+		SetToggleState(curStateIndex + 1);
+	}
+
+	protected override void Invoked() {
+		ToggleState();
+		base.Invoked();
+	}
+}

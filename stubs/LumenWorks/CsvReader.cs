@@ -1,0 +1,96 @@
+// Stand-in for LumenWorks' CsvReader (LumenWorks.Framework.IO.Csv), handing the parsing to the NuGet package CsvHelper.
+using System;
+using System.Globalization;
+using System.IO;
+using CsvHelper;
+using CsvHelper.Configuration;
+
+namespace LumenWorks.Framework.IO.Csv {
+
+	public class CsvReader : IDisposable {
+		CsvParser parser;
+		bool hasHeaders;
+		string[] headers;
+		string[] record;
+
+		public CsvReader(TextReader reader, bool hasHeaders) : this(reader, hasHeaders, ',') {
+		}
+
+		public CsvReader(TextReader reader, bool hasHeaders, char delimiter) {
+			CsvConfiguration config = new CsvConfiguration(CultureInfo.InvariantCulture);
+			config.Delimiter = delimiter.ToString();
+			config.BadDataFound = null;
+			// LumenWorks' defaults: unquoted values trimmed, lines starting with '#' skipped.
+			config.TrimOptions = TrimOptions.Trim;
+			config.AllowComments = true;
+			config.Comment = '#';
+			parser = new CsvParser(reader, config);
+			this.hasHeaders = hasHeaders;
+		}
+
+		/// The header names (read with the first record when needed); empty without headers.
+		public string[] GetFieldHeaders() {
+			ReadHeaders();
+			return headers;
+		}
+
+		public int FieldCount {
+			get {
+				ReadHeaders();
+				if (hasHeaders) {
+					return headers.Length;
+				}
+				return record == null ? 0 : record.Length;
+			}
+		}
+
+		public bool ReadNextRecord() {
+			ReadHeaders();
+			if (!parser.Read()) {
+				record = null;
+				return false;
+			}
+			record = parser.Record;
+			return true;
+		}
+
+		/// The field of the current record; a missing field reads as an empty string.
+		public string this[int field] {
+			get {
+				if (record == null) {
+					throw new InvalidOperationException("No current record.");
+				}
+				return field < record.Length ? record[field] : string.Empty;
+			}
+		}
+
+		public string this[string field] {
+			get {
+				int index = GetFieldIndex(field);
+				if (index < 0) {
+					throw new ArgumentException("'" + field + "' field header not found.", "field");
+				}
+				return this[index];
+			}
+		}
+
+		/// The index of the named column, or -1.
+		public int GetFieldIndex(string header) {
+			return Array.IndexOf(GetFieldHeaders(), header);
+		}
+
+		void ReadHeaders() {
+			if (headers != null) {
+				return;
+			}
+			headers = new string[0];
+			if (hasHeaders && parser.Read()) {
+				headers = parser.Record;
+			}
+		}
+
+		public void Dispose() {
+			parser.Dispose();
+		}
+	}
+}

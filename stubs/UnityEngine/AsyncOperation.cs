@@ -1,0 +1,6 @@
+// Stand-in for the Unity engine's AsyncOperation: here every operation is already finished.
+namespace UnityEngine {
+
+	public class AsyncOperation : YieldInstruction {
+	}
+}

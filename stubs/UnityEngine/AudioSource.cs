@@ -1,0 +1,31 @@
+// Stand-in for the Unity engine's AudioSource: plays a clip (silently here).
+namespace UnityEngine {
+
+	public class AudioSource : Behaviour {
+		public AudioClip clip;
+		public float volume = 1f;
+		public bool loop;
+		public bool mute;
+		bool playing;
+
+		public bool isPlaying {
+			get { return playing; }
+		}
+
+		public void Play() {
+			playing = clip != null;
+		}
+
+		public void Stop() {
+			playing = false;
+		}
+
+		public void PlayOneShot(AudioClip clip) {
+			PlayOneShot(clip, 1f);
+		}
+
+		public void PlayOneShot(AudioClip clip, float volumeScale) {
+			playing = clip != null;
+		}
+	}
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine's KeyCode: the keys the game reads (Escape is the phone's back key).
+namespace UnityEngine {
+
+	public enum KeyCode {
+		None = 0,
+		Escape = 27
+	}
+}

@@ -1,0 +1,112 @@
+// Stand-in for the Unity engine's Resources: text assets and prefab placeholders under the output folder's Resources/.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+
+namespace UnityEngine {
+
+	public static class Resources {
+		static readonly string[] textExtensions = { ".csv", ".txt", ".xml", ".json" };
+		static Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+
+		/// path.csv|txt|xml|json gives a TextAsset; path.prefab (one component type name a line) gives an inactive
+		/// GameObject template that Instantiate copies; missing gives null.
+		public static Object Load(string path) {
+			Object asset;
+			if (loaded.TryGetValue(path, out asset) && asset != null) {
+				return asset;
+			}
+			string file = Path.Combine(AppContext.BaseDirectory, "Resources", path);
+			asset = null;
+			foreach (string extension in textExtensions) {
+				if (File.Exists(file + extension)) {
+					TextAsset text = new TextAsset();
+					text.name = Path.GetFileName(path);
+					text.content = File.ReadAllText(file + extension);
+					asset = text;
+					break;
+				}
+			}
+			if (asset == null && File.Exists(file + ".prefab")) {
+				asset = LoadPrefab(Path.GetFileName(path), file + ".prefab");
+			}
+			if (asset != null) {
+				loaded[path] = asset;
+			}
+			return asset;
+		}
+
+		public static AsyncOperation UnloadUnusedAssets() {
+			return new AsyncOperation();
+		}
+
+		// Lines: "Type" (a component on the root), "child/Type" or "a/b/Type" (on a child of that name, made on first
+		// mention; children are built before the root's own components), "tag=NAME" (the root's tag), "#..." (a note).
+		static GameObject LoadPrefab(string name, string file) {
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			go.isTemplate = true;
+			List<string> rootTypes = new List<string>();
+			foreach (string line in File.ReadAllLines(file)) {
+				string entry = line.Trim();
+				if (entry.Length == 0 || entry.StartsWith("#")) {
+					continue;
+				}
+				if (entry.StartsWith("tag=")) {
+					go.tag = entry.Substring(4).Trim();
+					continue;
+				}
+				int slash = entry.LastIndexOf('/');
+				if (slash < 0) {
+					rootTypes.Add(entry);
+					continue;
+				}
+				Transform parent = go.transform;
+				foreach (string part in entry.Substring(0, slash).Split('/')) {
+					Transform child = parent.Find(part);
+					if (child == null) {
+						child = new GameObject(part).transform;
+						child.SetParentKeepLocal(parent);
+					}
+					parent = child;
+				}
+				AddPrefabComponent(parent.gameObject, entry.Substring(slash + 1).Trim(), name);
+			}
+			foreach (string typeName in rootTypes) {
+				AddPrefabComponent(go, typeName, name);
+			}
+			return go;
+		}
+
+		static void AddPrefabComponent(GameObject go, string typeName, string prefabName) {
+			Type type = FindComponentType(typeName);
+			if (type == null) {
+				Debug.LogWarning("Prefab " + prefabName + ": no component type named " + typeName);
+			} else if (type != typeof(Transform)) {
+				go.AddComponent(type);
+			}
+		}
+
+		static Type FindComponentType(string typeName) {
+			foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
+				Type[] types;
+				try {
+					types = assembly.GetTypes();
+				} catch (ReflectionTypeLoadException e) {
+					types = e.Types;
+				}
+				foreach (Type type in types) {
+					if (type != null && (type.Name == typeName || type.FullName == typeName) && typeof(Component).IsAssignableFrom(type) && !type.IsAbstract) {
+						return type;
+					}
+				}
+			}
+			return null;
+		}
+
+		internal static void Reset() {
+			loaded.Clear();
+		}
+	}
+}

@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine's Time: advanced by the frame loop in fixed steps of 1/60 s scaled by timeScale.
+namespace UnityEngine {
+
+	public static class Time {
+		internal const float step = 1f / 60f;
+		internal static double timeD;
+		internal static double realtimeD;
+		static float delta = step;
+		static float scale = 1f;
+		static int frames;
+
+		public static float time {
+			get { return (float)timeD; }
+		}
+
+		public static float deltaTime {
+			get { return delta; }
+		}
+
+		public static float timeScale {
+			get { return scale; }
+			set { scale = value; }
+		}
+
+		public static float realtimeSinceStartup {
+			get { return (float)realtimeD; }
+		}
+
+		public static int frameCount {
+			get { return frames; }
+		}
+
+		internal static void Advance() {
+			frames++;
+			delta = step * scale;
+			timeD += delta;
+			realtimeD += step;
+		}
+
+		internal static void Reset() {
+			timeD = 0;
+			realtimeD = 0;
+			delta = step;
+			scale = 1f;
+			frames = 0;
+		}
+	}
+}

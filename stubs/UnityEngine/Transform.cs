@@ -1,0 +1,145 @@
+// Stand-in for the Unity engine's Transform: position, rotation and scale in a parent/child hierarchy.
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine {
+
+	public class Transform : Component, IEnumerable {
+		Transform parentTransform;
+		internal List<Transform> children = new List<Transform>();
+		Vector3 localPositionValue = Vector3.zero;
+		Quaternion localRotationValue = Quaternion.identity;
+		Vector3 localScaleValue = Vector3.one;
+
+		internal Transform() {
+		}
+
+		/// Setting the parent keeps the world position, rotation and scale, as the engine does.
+		public Transform parent {
+			get { return parentTransform; }
+			set {
+				if (value == parentTransform) {
+					return;
+				}
+				for (Transform t = value; t != null; t = t.parentTransform) {
+					if (t == this) {
+						Debug.LogError("Can't make '" + name + "' a child of its own descendant.");
+						return;
+					}
+				}
+				Vector3 worldPosition = position;
+				Quaternion worldRotation = rotation;
+				Vector3 worldScale = lossyScale;
+				bool was = gameObject.activeInHierarchy;
+				SetParentKeepLocal(value);
+				position = worldPosition;
+				rotation = worldRotation;
+				Vector3 parentScale = value == null ? Vector3.one : value.lossyScale;
+				localScaleValue = new Vector3(Divide(worldScale.x, parentScale.x), Divide(worldScale.y, parentScale.y), Divide(worldScale.z, parentScale.z));
+				gameObject.ActiveChanged(was);
+			}
+		}
+
+		internal void SetParentKeepLocal(Transform value) {
+			if (parentTransform != null) {
+				parentTransform.children.Remove(this);
+			}
+			parentTransform = value;
+			if (value != null) {
+				value.children.Add(this);
+			}
+		}
+
+		static float Divide(float a, float b) {
+			return b == 0f ? 0f : a / b;
+		}
+
+		public Vector3 localPosition {
+			get { return localPositionValue; }
+			set { localPositionValue = value; }
+		}
+
+		public Quaternion localRotation {
+			get { return localRotationValue; }
+			set { localRotationValue = value; }
+		}
+
+		public Vector3 localScale {
+			get { return localScaleValue; }
+			set { localScaleValue = value; }
+		}
+
+		public Vector3 position {
+			get { return parentTransform == null ? localPositionValue : parentTransform.TransformPoint(localPositionValue); }
+			set { localPositionValue = parentTransform == null ? value : parentTransform.InverseTransformPoint(value); }
+		}
+
+		public Quaternion rotation {
+			get { return parentTransform == null ? localRotationValue : parentTransform.rotation * localRotationValue; }
+			set { localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+		}
+
+		public Vector3 lossyScale {
+			get {
+				Vector3 scale = localScaleValue;
+				if (parentTransform != null) {
+					Vector3 p = parentTransform.lossyScale;
+					scale = new Vector3(scale.x * p.x, scale.y * p.y, scale.z * p.z);
+				}
+				return scale;
+			}
+		}
+
+		public Vector3 TransformPoint(Vector3 point) {
+			Vector3 scaled = new Vector3(point.x * localScaleValue.x, point.y * localScaleValue.y, point.z * localScaleValue.z);
+			Vector3 inParent = localRotationValue * scaled + localPositionValue;
+			return parentTransform == null ? inParent : parentTransform.TransformPoint(inParent);
+		}
+
+		public Vector3 InverseTransformPoint(Vector3 point) {
+			Vector3 inParent = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
+			Vector3 unrotated = Quaternion.Inverse(localRotationValue) * (inParent - localPositionValue);
+			return new Vector3(Divide(unrotated.x, localScaleValue.x), Divide(unrotated.y, localScaleValue.y), Divide(unrotated.z, localScaleValue.z));
+		}
+
+		/// Moves in the object's own axes (Space.Self, the engine's default).
+		public void Translate(Vector3 translation) {
+			position = position + rotation * translation;
+		}
+
+		public int childCount {
+			get { return children.Count; }
+		}
+
+		public Transform GetChild(int index) {
+			return children[index];
+		}
+
+		/// A child by name, or by a path of names split with '/'.
+		public Transform Find(string name) {
+			Transform current = this;
+			foreach (string part in name.Split('/')) {
+				Transform next = null;
+				foreach (Transform child in current.children) {
+					if (child.name == part) {
+						next = child;
+						break;
+					}
+				}
+				if (next == null) {
+					return null;
+				}
+				current = next;
+			}
+			return current;
+		}
+
+		public Transform FindChild(string name) {
+			return Find(name);
+		}
+
+		public IEnumerator GetEnumerator() {
+			return children.ToArray().GetEnumerator();
+		}
+	}
+}

@@ -1,0 +1,6 @@
+// Stand-in for the Unity engine's YieldInstruction: the base of what a coroutine can wait on.
+namespace UnityEngine {
+
+	public class YieldInstruction {
+	}
+}

@@ -1,0 +1,45 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Builds the game the way the start does: a reset engine, a fresh data folder, the first scene,
+/// and frames until the data, prefs and level are loaded.
+/// </summary>
+public static class TestGame {
+	public static string dataDir { get; private set; }
+
+	public static The Start() {
+		dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dataDir);
+		return Restart();
+	}
+
+	/// <summary>
+	/// Builds the game again on the same data folder, as a second launch would.
+	/// </summary>
+	public static The Restart() {
+		Engine.Reset();
+		Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+		The the = SceneSetup.LoadFirstScene();
+		Engine.RunUntil(() => the.csvMgr.isReady && the.xpMgr.levelInfo != null, 10f);
+		return the;
+	}
+
+	/// <summary>
+	/// Starts the game and lets the story and the title hand over to the main menu.
+	/// </summary>
+	public static The StartAtMainMenu() {
+		The the = Start();
+		RunToMainMenu(the);
+		return the;
+	}
+
+	public static void RunToMainMenu(The the) {
+		Engine.RunUntil(() => the.mainMenu.state == MainMenu.State.Visible, 30f);
+		// The menu's labels are filled a few frames after it shows.
+		Engine.Run(0.5f);
+	}
+}
