@@ -2,8 +2,5 @@
 namespace UnityEngine {
 
 	public class AudioClip : Object {
-		public float length {
-			get { return 0f; }
-		}
 	}
 }

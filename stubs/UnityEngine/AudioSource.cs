@@ -5,7 +5,6 @@ namespace UnityEngine {
 		public AudioClip clip;
 		public float volume = 1f;
 		public bool loop;
-		public bool mute;
 		bool playing;
 
 		public bool isPlaying {
@@ -21,10 +20,6 @@ namespace UnityEngine {
 		}
 
 		public void PlayOneShot(AudioClip clip) {
-			PlayOneShot(clip, 1f);
-		}
-
-		public void PlayOneShot(AudioClip clip, float volumeScale) {
 			playing = clip != null;
 		}
 	}
