@@ -8,7 +8,8 @@ using System.Collections.Generic;
 public class GameObjectPool : MonoBehaviour {
 	public string prefabPath;
 	/// <summary>
-	/// When false, an empty pool makes no new instance and Pop returns null.
+	/// When false, the pool stops refilling its stock: instances given back are destroyed, not parked.
+	/// Pop always hands out an instance, making one when the stock is empty.
 	/// </summary>
 	public bool allowRegenerate = true;
 	
@@ -26,9 +27,6 @@ public class GameObjectPool : MonoBehaviour {
 			_parked.RemoveAt(_parked.Count - 1);
 		}
 		if (go == null) {
-			if (!allowRegenerate) {
-				return null;
-			}
 			if (_prefab == null) {
 				_prefab = (GameObject)Resources.Load(prefabPath);
 			}
@@ -41,6 +39,10 @@ public class GameObjectPool : MonoBehaviour {
 	
 	public void Add(GameObject go) {
 		if (_parked.Contains(go)) {
+			return;
+		}
+		if (!allowRegenerate) {
+			Destroy(go);
 			return;
 		}
 		go.transform.parent = transform;

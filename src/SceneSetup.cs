@@ -53,19 +53,22 @@ public static class SceneSetup {
 	
 	/// <summary>
 	/// Commander markers on the star map, indexed by EnemyCommander: a discovered one is the button
-	/// for its handler, an undiscovered one a locked marker that the unlock box can sit on.
+	/// for its handler, an undiscovered one a locked marker that the unlock box can sit on. Both sit
+	/// on that commander's star map destination, so centering on it brings them into view.
 	/// </summary>
 	private static void SetUpMainMenu(MainMenu mainMenu) {
 		int length = (int)EnemyCommander.ShadowNerd + 1;
 		mainMenu.discoveredCommanderGOs = new GameObject[length];
 		mainMenu.undiscoveredCommanderGOs = new GameObject[length];
 		mainMenu.lockBoxPositions = new Vector3[length];
+		mainMenu.starMap.InitLayout();
 		for (int i = (int)EnemyCommander.Fancybot; i < length; i++) {
 			string name = ((EnemyCommander)i).ToString();
-			UIButton marker = Child<UIButton>(mainMenu.starMap.transform, name);
+			Transform destination = mainMenu.starMap.destinations[i].transform;
+			UIButton marker = Child<UIButton>(destination, name);
 			Bind(marker, mainMenu, name + "Tapped");
 			mainMenu.discoveredCommanderGOs[i] = marker.gameObject;
-			mainMenu.undiscoveredCommanderGOs[i] = Child<PackedSprite>(mainMenu.starMap.transform, name + " undiscovered").gameObject;
+			mainMenu.undiscoveredCommanderGOs[i] = Child<PackedSprite>(destination, name + " undiscovered").gameObject;
 			mainMenu.lockBoxPositions[i] = new Vector3(0, -24, -1);
 		}
 		Bind(mainMenu.deckEditorButton, mainMenu, "DeckEditorTapped");

@@ -28,7 +28,7 @@ public class StarMap : MonoBehaviour {
 		}
 		for (int i = (int)EnemyCommander.Fancybot; i < length; i++) {
 			if (destinations[i] == null) {
-				destinations[i] = new GameObject(((EnemyCommander)i).ToString());
+				destinations[i] = new GameObject(((EnemyCommander)i).ToString() + " destination");
 				destinations[i].transform.parent = transform;
 				// Zig-zags left and right on the way up.
 				float x = (i % 2 == 0) ? -destinationSpacing / 2f : destinationSpacing / 2f;

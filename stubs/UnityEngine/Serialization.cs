@@ -30,7 +30,8 @@ namespace UnityEngine {
 		}
 
 		/// Fills each unset GameObject or component field as the editor would have: the nearest such component on the
-		/// object or an ancestor, else the child named after the field (given that component if it lacks it), else a
+		/// object or an ancestor, else the child named after the field, ignoring case (given that component if it lacks it), else a
+		/// deeper object of that name carrying that component, else a
 		/// new child of that name carrying one. New children are returned inactive, to be activated after the
 		/// component's own Awake.
 		public static void Fill(Component component, List<GameObject> newChildren) {
@@ -49,6 +50,14 @@ namespace UnityEngine {
 				}
 				if (found == null) {
 					Transform named = component.transform.Find(field.Name);
+					foreach (Transform c in component.transform) {
+						if (named == null && string.Equals(c.name, field.Name, StringComparison.OrdinalIgnoreCase)) {
+							named = c;
+						}
+					}
+					if (named == null && !isGameObject) {
+						named = Descendant(component.transform, field.Name, type);
+					}
 					GameObject child = named == null ? null : named.gameObject;
 					if (child == null) {
 						child = NewChild(component, field.Name);
@@ -62,6 +71,20 @@ namespace UnityEngine {
 				}
 				field.SetValue(component, found);
 			}
+		}
+
+		/// A deeper object of that name already carrying the component (a prefab's "a/b/Type" line), depth-first.
+		static Transform Descendant(Transform parent, string name, Type type) {
+			foreach (Transform c in parent) {
+				if (c.name == name && c.gameObject.GetComponent(type) != null) {
+					return c;
+				}
+				Transform found = Descendant(c, name, type);
+				if (found != null) {
+					return found;
+				}
+			}
+			return null;
 		}
 
 		static GameObject NewChild(Component component, string name) {
