@@ -87,11 +87,12 @@ public class DeploymentManager : MonoBehaviour {
 			yield return StartCoroutine(The.One.battleMgr.tactics.Execute(card, laneID));
 		} else {
 			The.One.battleMgr.calcLogic.CardSuccessfullyUsedEventHandler(card);
+			// counted before the deploy, which saves the battle when it ends
+			The.One.medalMgr.CardSuccessfullyUsedEventHandler(card);
+			The.One.battleMgr.scoreMgr.CardSuccessfullyUsedEventHandler(card);
 
 			yield return The.One.battleMgr.battlefield.StartCoroutine(The.One.battleMgr.battlefield.DeployTroop(card, laneID));
 
-			The.One.medalMgr.CardSuccessfullyUsedEventHandler(card);
-			The.One.battleMgr.scoreMgr.CardSuccessfullyUsedEventHandler(card);
 			if (The.One.gameMgr.isTutorial) {
 				The.One.battleMgr.tutorialMgr.CardSuccessfullyUsedEventHandler(card);
 			}

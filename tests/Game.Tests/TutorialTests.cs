@@ -7,14 +7,17 @@ public class TutorialTests {
 	static The the;
 	static BattleMgr B { get { return the.battleMgr; } }
 
+	public static System.IO.StringWriter err = new System.IO.StringWriter();
 	static void Wait(Func<bool> done, string what) {
-		Assert.True(Engine.RunUntil(done, 60f), "stalled at " + what + ": " + B.yellowSpriteText.Text);
+		Console.SetError(err);
+		if (!Engine.RunUntil(done, 60f)) System.IO.File.WriteAllText("/tmp/t-tutorial/err.txt", err.ToString() + the.battleMgrExists + the.battleTransitionMgr.isTransitioning + (the.battleMgrExists ? " hp " + B.CommanderBlue.currentHp + "/" + B.CommanderBlue.maxHp + " " + B.CommanderYellow.currentHp + "/" + B.CommanderYellow.maxHp : ""));
+		Assert.True(Engine.RunUntil(done, 60f), "stalled at " + what + ": " + (the.battleMgrExists ? B.yellowSpriteText.Text : ""));
 	}
 
 	/// A "tap to continue" once the prompt is up.
 	static void Next(int times = 1) {
 		for (int i = 0; i < times; i++) {
-			Wait(() => the.tapToContinue.gameObject.activeSelf, "continue");
+			Wait(() => the.tapToContinue.button.methodToInvoke == "Continue", "continue");
 			the.tapToContinue.button.Tap();
 			Engine.Frame();
 		}
@@ -50,6 +53,7 @@ public class TutorialTests {
 	static void StartTutorial() {
 		the = TestGame.StartAtMainMenu();
 		the.mainMenu.OptionsTapped();
+		Engine.Run(0.2f);
 		the.optionsMenu.TutorialButtonTapped();
 		Assert.Equal(EnemyCommander.SgtSlam, the.gameMgr.opposingCommander);
 		Assert.True(the.gameMgr.isOnRailsTutorial);
