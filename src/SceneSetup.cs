@@ -205,7 +205,11 @@ public static class SceneSetup {
 	private static List<Zone> Zones(GameObject laneGO, string lane) {
 		List<Zone> zones = new List<Zone>();
 		for (int i = 0; i <= (int)ZoneID.YellowBase; i++) {
-			zones.Add(Child<Zone>(laneGO.transform, "Zone " + lane + " " + (ZoneID)i));
+			Zone zone = Child<Zone>(laneGO.transform, "Zone " + lane + " " + (ZoneID)i);
+			// Battlefield.Start links the neighbours before BattleLanes.InitLayout runs
+			zone.LaneID = (LaneID)System.Enum.Parse(typeof(LaneID), lane);
+			zone.ZoneID = (ZoneID)i;
+			zones.Add(zone);
 		}
 		return zones;
 	}

@@ -543,9 +543,9 @@ public class Tactics : MonoBehaviour
                         // Max HP is raised only as far as the new HP needs, so a damaged troop
                         // heals by 2 without its max HP growing. Example: 3/5 HP becomes 5/5,
                         // while 5/5 becomes 7/7.
-                        if (troopSprite.card.healthPoints > troopSprite.card.maxHealthPoints)
+                        if (troopSprite.troop.healthPoints > troopSprite.card.maxHealthPoints)
                         {
-                            troopSprite.card.maxHealthPoints = troopSprite.card.healthPoints;
+                            troopSprite.card.maxHealthPoints = troopSprite.troop.healthPoints;
                         }
                         troopSprite.UpdateApHpText();
 
@@ -861,6 +861,7 @@ public class Tactics : MonoBehaviour
                         troopSprite.card.StackAbility("ARMOR", 1);
                         troopSprite.troop.healthPoints += 2;
                         troopSprite.card.healthPoints += 2;
+                        troopSprite.card.maxHealthPoints += 2;
                         troopSprite.UpdateApHpText();
                         StartCoroutine(troopSprite.AnimateBuff());
                         troopSprite.ShowBuffIcon();
@@ -1247,11 +1248,10 @@ public class Tactics : MonoBehaviour
                 foreach (TroopSprite troopSprite in markForDestroy)
                 {
                     // Health is set to 0 directly here, and death is only animated, with no
-                    // CheckForDeath call. In turbo mode not even the death animation is started.
+                    // CheckForDeath call.
                     troopSprite.troop.healthPoints = 0;
                     troopSprite.UpdateApHpText();
                     troopSprite.StopShouting();
-                    if (!The.One.persistenceMgr.isTurboMode)
                     {
                         StartCoroutine(troopSprite.AnimateDeath());
                     }

@@ -102,6 +102,7 @@ public class TurnManager : MonoBehaviour {
 	public IEnumerator BeginTurn(Team team) {
 		BattleMgr battleMgr = The.One.battleMgr;
 
+		DisablePlayerControls();
 		currentTeam = team;
 		phase = Phase.Deployment;
 		currentTurnCounts[(int)team]++;
@@ -137,8 +138,6 @@ public class TurnManager : MonoBehaviour {
 			}
 			EnablePlayerControls();
 		} else {
-			DisablePlayerControls();
-
 			yield return battleMgr.cardHand.StartCoroutine(battleMgr.cardHand.Deal());
 			yield return battleMgr.cardHandYellow.StartCoroutine(battleMgr.cardHandYellow.Deal());
 			ApplyTurnStartTactics(team);
@@ -195,11 +194,14 @@ public class TurnManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// ResolvePushings starts DoCombats as its last act and returns, so combat begins there.
+	/// ResolvePushings starts DoCombats as its last act and returns, so combat begins there. A
+	/// combat with nobody to fight may already have passed the turn by then.
 	/// </summary>
 	private IEnumerator PushingPhaseLoop() {
 		yield return The.One.battleMgr.battlefield.StartCoroutine(The.One.battleMgr.battlefield.ResolvePushings());
-		phase = Phase.Combat;
+		if (phase == Phase.Pushing) {
+			phase = Phase.Combat;
+		}
 	}
 
 	/// <summary>

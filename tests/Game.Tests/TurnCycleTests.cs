@@ -1,0 +1,153 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+public class TurnCycleTests {
+	/// <summary>
+	/// Fancybot with deck 1, up to the player's first turn. enemyMeta replaces the commander's
+	/// meta budget for every turn.
+	/// </summary>
+	static BattleMgr EnterBattle(The the, int enemyMeta) {
+		the.mainMenu.FancybotTapped();
+		Engine.Run(0.5f);
+		the.battleConfirm.Deck1Tapped();
+		BattleMgr battle = null;
+		Engine.RunUntil(() => the.battleMgrExists && (battle = the.battleMgr).turnMgr.currentTurnCounts[1] == 1 && PlayerTurn(battle), 30f);
+		for (int i = 0; i < battle.AI.commanderInfo.meta.Length; i++) {
+			battle.AI.commanderInfo.meta[i] = enemyMeta;
+		}
+		return battle;
+	}
+
+	static bool PlayerTurn(BattleMgr battle) {
+		return battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
+			&& battle.dashboard.fightButton.controlIsEnabled;
+	}
+
+	static List<CombatCard> Hand(The the) {
+		return the.gameMgr.allCombatCards.FindAll(c => c != null && c.gameObject.activeInHierarchy
+			&& c.transform.parent != null && c.transform.parent.parent == the.battleMgr.cardHand.transform);
+	}
+
+	/// <summary>
+	/// Taps a number, a troop card in the hand (the dev option pays any number) and lane B.
+	/// </summary>
+	static TroopSprite PlayTroop(The the) {
+		BattleMgr battle = the.battleMgr;
+		the.persistenceMgr.payAnyNumeral = true;
+		CombatCard card = Hand(the).Find(c => c.card.role != CardRole.Tactic && !c.card.HasAbility("PHALANX"));
+		System.Array.Find(battle.calcLogic.cardHandNumerals.numerals.ToArray(), n => n.gameObject.activeInHierarchy).buttonNormal.Tap();
+		card.button.Tap();
+		Engine.Run(0.2f);
+		battle.deploymentMgr.laneButtonB.buttonScript.Tap();
+		Engine.RunUntil(() => PlayerTurn(battle), 20f);
+		return the.gameMgr.allTroopSprites.Find(t => t.team == Team.BlueTeam);
+	}
+
+	static void FightUntil(The the, System.Func<bool> done, int fights) {
+		for (int i = 0; i < fights && !done(); i++) {
+			BattleMgr battle = the.battleMgr;
+			int turn = battle.turnMgr.currentTurnCounts[1];
+			battle.dashboard.FightTapped();
+			Engine.RunUntil(() => done() || !the.battleMgrExists || (battle.turnMgr.currentTurnCounts[1] > turn && PlayerTurn(battle)), 90f);
+		}
+	}
+
+	[Fact]
+	public void APlayerTroopThatMarchesIntoTheEnemyBaseDamagesItsCommanderWithScoreMedalAndSpeech() {
+		The the = TestGame.StartAtMainMenu();
+		BattleMgr battle = EnterBattle(the, 0);
+		Commander yellow = battle.CommanderYellow;
+		int hp = yellow.currentHp;
+		TroopSprite troop = PlayTroop(the);
+		int score = battle.scoreMgr.currentScore;
+		List<string> lines = the.csvMgr.GetDialog("FANCYBOT", "AI DAMAGED");
+		bool spoke = false;
+
+		FightUntil(the, () => {
+			spoke |= the.speechMgr.state == SpeechManager.State.Talking;
+			return yellow.currentHp < hp && !yellow.isTakingDamage;
+		}, 8);
+
+		int ap = troop.troop.attackPoints;
+		Assert.Equal(ZoneID.YellowTube, troop.zone.ZoneID);
+		Assert.Equal(hp - ap, yellow.currentHp);
+		Assert.Equal(score + ap * the.csvMgr.scoreAmountDict["ENEMY_BASE_1_DAMAGE"], battle.scoreMgr.currentScore);
+		Assert.Equal(ap, the.medalMgr.damageDoneThisTurn);
+		// The opponent says one of its lines in the bubble, typed out while it talks.
+		Assert.True(spoke);
+		Engine.RunUntil(() => the.speechMgr.state == SpeechManager.State.Idle, 5f);
+		Assert.Contains(battle.yellowSpriteText.Text, lines);
+	}
+
+	[Fact]
+	public void TheEnemysTurnDeploysAndHandsBackAFreshHandAndNumbers() {
+		The the = TestGame.StartAtMainMenu();
+		BattleMgr battle = EnterBattle(the, 10);
+		battle.cardHandYellow.DealCard("TIN SOLDIER");
+		PlayTroop(the);
+		Assert.Equal(the.xpMgr.levelInfo.maxCardsInHand - 1, Hand(the).Count);
+		Assert.Equal(the.xpMgr.levelInfo.maxCalcSize - 1, battle.calcLogic.NumeralCount());
+
+		FightUntil(the, () => false, 1);
+
+		Assert.Contains(the.gameMgr.allTroopSprites, t => t.team == Team.YellowTeam);
+		Assert.NotEmpty(battle.cardPileMgr.discardPiles[Team.YellowTeam]);
+		Assert.Equal(new[] { 0, 2, 1 }, battle.turnMgr.currentTurnCounts);
+		Assert.Equal(TurnManager.Phase.Deployment, battle.turnMgr.phase);
+		Assert.Equal(the.xpMgr.levelInfo.maxCardsInHand, Hand(the).Count);
+		Assert.Equal(the.xpMgr.levelInfo.maxCalcSize, battle.calcLogic.NumeralCount());
+		Assert.True(Hand(the).TrueForAll(c => c.tapEnabled));
+	}
+
+	[Fact]
+	public void AWonBattleAwardsXPMedalsRewardsAndTheNextCommander() {
+		The the = TestGame.StartAtMainMenu();
+		// One point short of level 3, where Stardog is found once Fancybot falls.
+		the.xpMgr.AddXP(the.csvMgr.GetLevel(3).xp - 1);
+		the.xpMgr.RefreshLevelInfo();
+		int xp = the.persistenceMgr.xp;
+		BattleMgr battle = EnterBattle(the, 0);
+		battle.CommanderYellow.currentHp = 1;
+		PlayTroop(the);
+		FightUntil(the, () => the.debrief.state == Debrief.State.Visible, 8);
+
+		Debrief debrief = the.debrief;
+		Assert.True(debrief.isVictory);
+		Assert.Equal("VICTORY!", debrief.titleLabel.Text);
+		Assert.True(debrief.xpAwarded > 0);
+		Assert.Equal(Mathf.RoundToInt(debrief.scoreThisBattle * the.xpMgr.levelInfo.multiplier[EnemyCommander.Fancybot]), debrief.xpAwarded);
+		Assert.Equal(xp + debrief.xpAwarded, the.persistenceMgr.xp);
+		Assert.NotEmpty(debrief.medalsAwarded);
+		Assert.Equal(string.Join(",", debrief.medalsAwarded), PlayerPrefs.GetString("player1_medals_Fancybot", ""));
+		Assert.Contains(debrief.rewardCards[0], the.deckMgr.LoadLibrary());
+		Assert.Equal(3, PlayerPrefs.GetInt("max_commander", 2));
+		Assert.False(ES2.Exists("asg.txt"));
+
+		debrief.continueButton.Tap();
+		TestGame.RunToMainMenu(the);
+		Assert.False(the.battleMgrExists);
+		Assert.Contains("LVL: 3", the.mainMenu.playerXPLabel.Text);
+		Assert.True(the.mainMenu.discoveredCommanderGOs[3].activeSelf);
+	}
+
+	[Fact]
+	public void ALostBattleEndsInTheDefeatDebriefWithNothingAwarded() {
+		The the = TestGame.StartAtMainMenu();
+		BattleMgr battle = EnterBattle(the, 10);
+		battle.CommanderBlue.currentHp = 1;
+		battle.cardHandYellow.DealCard("TIN SOLDIER");
+		FightUntil(the, () => the.debrief.state == Debrief.State.Visible, 8);
+
+		Assert.False(the.debrief.isVictory);
+		Assert.Equal("DEFEAT", the.debrief.titleLabel.Text);
+		Assert.Equal(0, the.persistenceMgr.xp);
+		Assert.Equal(2, PlayerPrefs.GetInt("max_commander", 2));
+		Assert.Equal("", PlayerPrefs.GetString("player1_medals_Fancybot", ""));
+
+		the.debrief.continueButton.Tap();
+		TestGame.RunToMainMenu(the);
+		Assert.False(the.battleMgrExists);
+		Assert.Equal(EnemyCommander.None, the.gameMgr.opposingCommander);
+	}
+}

@@ -10,6 +10,7 @@ public class TutorialTests {
 	public static System.IO.StringWriter err = new System.IO.StringWriter();
 	static void Wait(Func<bool> done, string what) {
 		Console.SetError(err);
+		System.IO.File.AppendAllText("/tmp/t-tutorial/trace.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " " + what + " t=" + Time.time + "\n");
 		if (!Engine.RunUntil(done, 60f)) System.IO.File.WriteAllText("/tmp/t-tutorial/err.txt", err.ToString() + the.battleMgrExists + the.battleTransitionMgr.isTransitioning + (the.battleMgrExists ? " hp " + B.CommanderBlue.currentHp + "/" + B.CommanderBlue.maxHp + " " + B.CommanderYellow.currentHp + "/" + B.CommanderYellow.maxHp : ""));
 		Assert.True(Engine.RunUntil(done, 60f), "stalled at " + what + ": " + (the.battleMgrExists ? B.yellowSpriteText.Text : ""));
 	}
