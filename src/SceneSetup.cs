@@ -128,6 +128,8 @@ public static class SceneSetup {
 		Bind(optionsMenu.PopupQuitCancelButton, optionsMenu, "PopupCancelTapped");
 		Bind(optionsMenu.PopupRestartOKButton, optionsMenu, "RestartConfirmTapped");
 		Bind(optionsMenu.PopupRestartCancelButton, optionsMenu, "PopupCancelTapped");
+		// the tutorial is offered off the battle, beside feedback and rate
+		Bind(Child<UIButton>(optionsMenu.ButtonWrapperOther.transform, "TutorialButton"), optionsMenu, "TutorialButtonTapped");
 	}
 	
 	/// <summary>

@@ -1061,8 +1061,8 @@ public class Tutorial : MonoBehaviour
 		
 		// switch mode back to normal
 		_mode = TutorialMode.Normal;
-		// With the two calls above, this third advance leaves _step at 50. The wait below for 51
-		// needs one more call to Continue or ContinueWithoutTapping. Because _mode is already
+		// With the two calls above, this third advance leaves _step at 50. The advancement phase
+		// below raises it to 51 when it finishes. Because _mode is already
 		// Normal, the closing lines always wait for real taps.
 		ContinueWithoutTapping();
 		
@@ -1444,7 +1444,7 @@ public class Tutorial : MonoBehaviour
 	}
 	
 	/// <summary>
-	/// Steps 26 and 39 are the two fight steps. Finishing advancement is what releases their waits.
+	/// Steps 26 and 39 are the two fight steps, 50 the hand-back. Finishing advancement is what releases their waits.
 	/// </summary>
 	public void AdvancementPhaseFinishedEventHandler()
 	{
@@ -1452,7 +1452,7 @@ public class Tutorial : MonoBehaviour
 		{
 			ContinueWithoutTapping();
 		}		
-		else if (_step == 39)
+		else if (_step == 39 || _step == 50)
 		{
 			ContinueWithoutTapping();
 		}

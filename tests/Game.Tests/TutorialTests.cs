@@ -3,19 +3,20 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
+/// <summary>
+/// The tutorial played as a new user would: started from the options, every instruction followed
+/// with the player's own taps on the prompt, the numbers, the math buttons, the cards and the lanes.
+/// </summary>
 public class TutorialTests {
 	static The the;
 	static BattleMgr B { get { return the.battleMgr; } }
+	static string said { get { return B.yellowSpriteText.Text; } }
 
-	public static System.IO.StringWriter err = new System.IO.StringWriter();
 	static void Wait(Func<bool> done, string what) {
-		Console.SetError(err);
-		System.IO.File.AppendAllText("/tmp/t-tutorial/trace.txt", DateTime.Now.ToString("HH:mm:ss.fff") + " " + what + " t=" + Time.time + "\n");
-		if (!Engine.RunUntil(done, 60f)) System.IO.File.WriteAllText("/tmp/t-tutorial/err.txt", err.ToString() + the.battleMgrExists + the.battleTransitionMgr.isTransitioning + (the.battleMgrExists ? " hp " + B.CommanderBlue.currentHp + "/" + B.CommanderBlue.maxHp + " " + B.CommanderYellow.currentHp + "/" + B.CommanderYellow.maxHp : ""));
-		Assert.True(Engine.RunUntil(done, 60f), "stalled at " + what + ": " + (the.battleMgrExists ? B.yellowSpriteText.Text : ""));
+		Assert.True(Engine.RunUntil(done, 60f), "stalled at " + what);
 	}
 
-	/// A "tap to continue" once the prompt is up.
+	/// Taps "tap to continue" once the prompt asks for it.
 	static void Next(int times = 1) {
 		for (int i = 0; i < times; i++) {
 			Wait(() => the.tapToContinue.button.methodToInvoke == "Continue", "continue");
@@ -26,23 +27,27 @@ public class TutorialTests {
 
 	static void Number(int slot) {
 		Numeral n = B.calcLogic.cardHandNumerals.numerals[slot];
-		Wait(() => n.tapEnabled && n.gameObject.activeInHierarchy, "number " + slot);
-		new[] { n.buttonNormal, n.buttonNormalSelected, n.buttonCalculord, n.buttonCalculordSelected }
-			.First(b => b.gameObject.activeInHierarchy).Tap();
+		UIButton[] buttons = { n.buttonNormal, n.buttonNormalSelected, n.buttonCalculord, n.buttonCalculordSelected };
+		Wait(() => n.tapEnabled && buttons.Any(b => b.gameObject.activeInHierarchy), "number " + slot);
+		buttons.First(b => b.gameObject.activeInHierarchy).Tap();
 		Engine.Frame();
 	}
 
-	static void Button(DashboardButton button) {
+	static void Tap(DashboardButton button) {
 		Wait(() => button.controlIsEnabled, button.name);
 		button.Tap();
 		Engine.Frame();
 	}
 
-	/// The card, then lane C, and the troop lands.
+	static CombatCard Tappable(string cardName) {
+		return the.gameMgr.allCombatCards.FirstOrDefault(c => c != null && c.card.cardName == cardName &&
+			c.tapEnabled && c.gameObject.activeInHierarchy);
+	}
+
+	/// Taps the card the tutorial lets through, then lane C, until the unit or tactic is in.
 	static void Deploy(string cardName) {
 		CombatCard card = null;
-		Wait(() => (card = the.gameMgr.allCombatCards.FirstOrDefault(c => c != null && c.card.cardName == cardName &&
-			c.tapEnabled && c.gameObject.activeInHierarchy)) != null, cardName);
+		Wait(() => (card = Tappable(cardName)) != null, cardName);
 		Engine.Run(0.6f);
 		card.button.Tap();
 		LaneButton lane = B.battlefield.battleLanes.laneButtonC;
@@ -51,45 +56,87 @@ public class TutorialTests {
 		Wait(() => B.deploymentMgr.nextCardToDeploy == null, "deploying " + cardName);
 	}
 
-	static void StartTutorial() {
+	/// From the options to the lesson of the free calculation, 3 x 4 - 10.
+	static void PlayToFreeCalculation() {
 		the = TestGame.StartAtMainMenu();
 		the.mainMenu.OptionsTapped();
 		Engine.Run(0.2f);
-		the.optionsMenu.TutorialButtonTapped();
+		the.optionsMenu.ButtonWrapperOther.transform.Find("TutorialButton").GetComponent<UIButton>().Tap();
 		Assert.Equal(EnemyCommander.SgtSlam, the.gameMgr.opposingCommander);
 		Assert.True(the.gameMgr.isOnRailsTutorial);
 		Wait(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning, "transition");
+		Next(7);
+		Number(3); Deploy("SMC GRUNT");
+		Next(3);
+		Number(4); Tap(B.dashboard.subtractButton); Number(5); Deploy("SMC GRUNT");
+		Next(1);
+		Wait(() => B.dashboard.clearButton.controlIsEnabled, "free calculation");
+	}
+
+	static void CalculateTwoAndDeploy() {
+		Number(2); Tap(B.dashboard.multiplyButton); Number(1); Tap(B.dashboard.subtractButton); Number(0);
+		Deploy("SMC GRUNT");
 	}
 
 	[Fact]
 	public void TheTutorialFollowedByThePlayersTapsEndsInTheDebriefAndTheMainMenu() {
-		StartTutorial();
-		Next(7);
-		Number(3); Deploy("SMC GRUNT");
-		Next(3);
-		Number(4); Button(B.dashboard.subtractButton); Number(5); Deploy("SMC GRUNT");
-		Next(1);
-		Number(2); Button(B.dashboard.multiplyButton); Number(1); Button(B.dashboard.subtractButton); Number(0);
-		Deploy("SMC GRUNT");
+		PlayToFreeCalculation();
+		CalculateTwoAndDeploy();
 		Next(6);
-		Button(B.dashboard.fightButton);
+		Tap(B.dashboard.fightButton);
 		Next(3);
+		// The megatank turn: a 2 for each of two grunts, then Gung Ho paid with every number, 4 x 2 + 3 + 1.
 		Number(2); Deploy("SMC GRUNT");
 		Number(3); Deploy("SMC GRUNT");
 		Next(4);
-		Number(4); Button(B.dashboard.multiplyButton); Number(5); Button(B.dashboard.addButton); Number(1);
-		Button(B.dashboard.addButton); Number(0);
+		Number(4); Tap(B.dashboard.multiplyButton); Number(5); Tap(B.dashboard.addButton); Number(1);
+		Tap(B.dashboard.addButton); Number(0);
 		Deploy("GUNG HO!");
 		Next(2);
-		Button(B.dashboard.fightButton);
+		Tap(B.dashboard.fightButton);
 		Next(7);
-		Wait(() => the.gameMgr.tutorialIsOffTheRails, "off the rails");
-		Assert.False(the.gameMgr.isOnRailsTutorial);
-		Next(3);
+
+		// Control is handed back; the enemy's advancement ends the script's last wait.
+		Wait(() => !the.gameMgr.isOnRailsTutorial, "off the rails");
+		Wait(() => said.StartsWith("YOU AIN'T ALL BAD"), "closing lines");
+		Next(2);
+		Wait(() => said == "DISMISSED!", "dismissed");
+		Engine.Run(the.soundMgr.fadeOutTime);
+		Assert.False(the.soundMgr.themeBattleSource.isPlaying);
+		Next();
 		Wait(() => the.debrief.state == Debrief.State.Visible, "debrief");
 		Assert.Equal("TUTORIAL COMPLETE!", the.debrief.titleLabel.Text);
-		the.debrief.continueButton.Tap();
-		Wait(() => the.mainMenu.state == MainMenu.State.Visible, "main menu");
 		Assert.Equal(1, PlayerPrefs.GetInt("tutorial_complete", 0));
+
+		the.debrief.continueButton.Tap();
+		Wait(() => the.mainMenu.state == MainMenu.State.Visible && !the.battleMgrExists, "main menu");
+		Assert.False(the.gameMgr.isTutorial);
+	}
+
+	[Fact]
+	public void AWrongTapDoesNotAdvanceAndThreeClearsGetTheScolding() {
+		PlayToFreeCalculation();
+		string lesson = said;
+		CombatCard grunt = Tappable("SMC GRUNT");
+
+		// 10 is not the cost: the grunt cannot be paid, and the lesson waits.
+		Number(0);
+		grunt.button.Tap();
+		Engine.Run(1f);
+		Assert.Null(B.deploymentMgr.nextCardToDeploy);
+		Assert.Equal(lesson, said);
+		Assert.False(the.tapToContinue.button.methodToInvoke == "Continue");
+
+		Tap(B.dashboard.clearButton);
+		Tap(B.dashboard.clearButton);
+		Engine.Run(1f);
+		Assert.Equal(lesson, said);
+		Tap(B.dashboard.clearButton);
+		Engine.Run(3f);
+		Assert.StartsWith("WHAT KIND OF $@*% IS BETWEEN YOUR EARS", said);
+
+		// The lesson goes on once the 2 is made after all.
+		CalculateTwoAndDeploy();
+		Wait(() => said.StartsWith("ALRIGHT THEN"), "next lesson");
 	}
 }
