@@ -31,24 +31,8 @@ public class BattleTransitionMgr : MonoBehaviour {
 		The.One.soundMgr.FadeOutTheme(SoundMgr.SoundName.ThemeMain);
 		yield return StartCoroutine(The.One.vs.CloseDoors());
 
-		// A battle left over (a restart unloads its own first) never stays under the new one.
-		if (The.One.battleMgrExists) {
-			The.One.UnloadBattle();
-		}
-		The.One.battleMgr = SceneSetup.LoadBattle();
+		yield return StartCoroutine(LoadBattle());
 		BattleMgr battleMgr = The.One.battleMgr;
-
-		// Start has to run on the battle before its zones can be used; TurnManager's empties the
-		// piles and hands, so nothing is dealt before a frame has passed.
-		while (!battleMgr.battlefield.isReady) {
-			yield return null;
-		}
-		yield return null;
-
-		battleMgr.InitLayout();
-		battleMgr.battlefield.battleLanes.InitLayout();
-		battleMgr.GetComponentInChildren<CardHandBlue>().InitLayout();
-		battleMgr.calcLogic.cardHandNumerals.InitLayout();
 
 		// The player's HP comes from the level, the enemy's from its commander row.
 		XPLevel levelInfo = The.One.xpMgr.levelInfo;
@@ -86,6 +70,30 @@ public class BattleTransitionMgr : MonoBehaviour {
 		} else {
 			yield return battleMgr.turnMgr.StartCoroutine(battleMgr.turnMgr.BeginTurn(Team.BlueTeam));
 		}
+	}
+
+	/// <summary>
+	/// Creates the battle and lays it out, ready to be dealt or restored.
+	/// </summary>
+	public IEnumerator LoadBattle() {
+		// A battle left over (a restart unloads its own first) never stays under the new one.
+		if (The.One.battleMgrExists) {
+			The.One.UnloadBattle();
+		}
+		The.One.battleMgr = SceneSetup.LoadBattle();
+		BattleMgr battleMgr = The.One.battleMgr;
+
+		// Start has to run on the battle before its zones can be used; TurnManager's empties the
+		// piles and hands, so nothing is dealt or restored before a frame has passed.
+		while (!battleMgr.battlefield.isReady) {
+			yield return null;
+		}
+		yield return null;
+
+		battleMgr.InitLayout();
+		battleMgr.battlefield.battleLanes.InitLayout();
+		battleMgr.GetComponentInChildren<CardHandBlue>().InitLayout();
+		battleMgr.calcLogic.cardHandNumerals.InitLayout();
 	}
 
 	/// <summary>

@@ -121,19 +121,8 @@ public class PersistenceMgr : MonoBehaviour {
 			The.One.gameMgr.tutorialIsOffTheRails = false;
 			The.One.battleTransitionMgr.deckNameToLoad = reader.Read<string>("pm-deck");
 
-			The.One.battleMgr = SceneSetup.LoadBattle();
+			yield return StartCoroutine(The.One.battleTransitionMgr.LoadBattle());
 			BattleMgr battleMgr = The.One.battleMgr;
-
-			// TurnManager's Start empties the new battle, so nothing is restored before it has run.
-			while (!battleMgr.battlefield.isReady) {
-				yield return null;
-			}
-			yield return null;
-
-			battleMgr.InitLayout();
-			battleMgr.battlefield.battleLanes.InitLayout();
-			battleMgr.GetComponentInChildren<CardHandBlue>().InitLayout();
-			battleMgr.calcLogic.cardHandNumerals.InitLayout();
 
 			battleMgr.CommanderBlue.Reset();
 			battleMgr.CommanderBlue.maxHp = The.One.xpMgr.levelInfo.startingHealth;
