@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using System.Collections.Generic;
 
 /// <summary>
 /// Takes the player from a menu into a battle against gameMgr.opposingCommander: the VS doors
@@ -34,11 +33,8 @@ public class BattleTransitionMgr : MonoBehaviour {
 		yield return StartCoroutine(LoadBattle());
 		BattleMgr battleMgr = The.One.battleMgr;
 
-		// The player's HP comes from the level, the enemy's from its commander row.
-		XPLevel levelInfo = The.One.xpMgr.levelInfo;
-		CommanderInfo commanderInfo = The.One.csvMgr.GetCommanderInfo(The.One.gameMgr.opposingCommander);
-		SetUpCommander(battleMgr.CommanderBlue, levelInfo.startingHealth);
-		SetUpCommander(battleMgr.CommanderYellow, commanderInfo.hp);
+		CountUpHp(battleMgr.CommanderBlue);
+		CountUpHp(battleMgr.CommanderYellow);
 
 		battleMgr.cardPileMgr.CreateDrawPile(Team.BlueTeam, The.One.deckMgr.LoadDeck(deckNameToLoad));
 		battleMgr.cardPileMgr.CreateDrawPile(Team.YellowTeam, The.One.csvMgr.GetDeck(The.One.gameMgr.opposingCommanderSpriteName));
@@ -73,7 +69,8 @@ public class BattleTransitionMgr : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Creates the battle and lays it out, ready to be dealt or restored.
+	/// Creates the battle and lays it out, with both commanders at 0 HP and their maximum set, ready
+	/// to be dealt or restored.
 	/// </summary>
 	public IEnumerator LoadBattle() {
 		// A battle left over (a restart unloads its own first) never stays under the new one.
@@ -94,16 +91,20 @@ public class BattleTransitionMgr : MonoBehaviour {
 		battleMgr.battlefield.battleLanes.InitLayout();
 		battleMgr.GetComponentInChildren<CardHandBlue>().InitLayout();
 		battleMgr.calcLogic.cardHandNumerals.InitLayout();
+
+		// The player's HP comes from the level, the enemy's from its commander row.
+		battleMgr.CommanderBlue.Reset();
+		battleMgr.CommanderBlue.maxHp = The.One.xpMgr.levelInfo.startingHealth;
+		battleMgr.CommanderYellow.Reset();
+		battleMgr.CommanderYellow.maxHp = The.One.csvMgr.GetCommanderInfo(The.One.gameMgr.opposingCommander).hp;
 	}
 
 	/// <summary>
 	/// HP counts up from 0 to its maximum, at once in turbo mode.
 	/// </summary>
-	private void SetUpCommander(Commander commander, int hp) {
-		commander.Reset();
-		commander.maxHp = hp;
+	private void CountUpHp(Commander commander) {
 		if (The.One.persistenceMgr.isTurboMode) {
-			commander.currentHp = hp;
+			commander.currentHp = commander.maxHp;
 			commander.UpdateHpText();
 		} else {
 			commander.StartIncrementingHp();

@@ -53,14 +53,6 @@ public class CalculatorLogic : MonoBehaviour {
 
 	private int _calculordsThisTurn;
 
-	public void Reset() {
-		StopAllCoroutines();
-		_spawningNumerals = 0;
-		_calculordsThisTurn = 0;
-		isCalculord = false;
-		ResetAllNumerals();
-	}
-
 	public void ResetAllNumerals() {
 		foreach (Numeral numeral in cardHandNumerals.numerals) {
 			numeral.Reset();

@@ -8,18 +8,12 @@ public class CardCatalogListItem : MonoBehaviour {
 	public SpriteText ownedLabel;
 
 	public Card card { get; set; }
-	public int ownedCount { get; set; }
 
 	private GameObject _portraitGO;
 
-	public void Configure(Card inCard, int inOwnedCount) {
+	public void Configure(Card inCard, int ownedCount) {
 		card = inCard;
-		ownedCount = inOwnedCount;
 
-		if (_portraitGO != null) {
-			Destroy(_portraitGO);
-			_portraitGO = null;
-		}
 		// Same portrait files as CombatCard: tactics in their own folder, without "!" and "'".
 		string fileName = card.cardName;
 		if (card.role == CardRole.Tactic) {

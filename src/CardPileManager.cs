@@ -28,17 +28,6 @@ public class CardPileManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Empties both piles; the discarded cards go back to their pools.
-	/// </summary>
-	public void Reset() {
-		RecycleDiscards(Team.BlueTeam);
-		RecycleDiscards(Team.YellowTeam);
-		drawPiles[Team.BlueTeam] = new List<string>();
-		drawPiles[Team.YellowTeam] = new List<string>();
-		selectedCardGO = null;
-	}
-
-	/// <summary>
 	/// The team's pile from its deck's card names, shuffled.
 	/// </summary>
 	public void CreateDrawPile(Team team, List<string> cardNames) {
@@ -100,24 +89,13 @@ public class CardPileManager : MonoBehaviour {
 		selectedCardGO = null;
 	}
 
-	/// <summary>
-	/// Only cards still lying on the pile go back in; a trap card in the list was recycled by the
-	/// hand and may be in use again.
-	/// </summary>
 	private void ReshuffleDiscards(Team team) {
-		GameObject pileGO = team == Team.BlueTeam ? discardPileBlueGO : discardPileYellowGO;
-		List<string> cardNames = new List<string>();
-		foreach (GameObject cardGO in discardPiles[team]) {
-			if (cardGO != null && cardGO.transform.parent == pileGO.transform) {
-				if (team == Team.BlueTeam) {
-					CombatCard combatCard = cardGO.GetComponent<CombatCard>();
-					cardNames.Add(combatCard.card.code);
-					combatCard.Recycle();
-				} else {
-					CombatCardYellow combatCard = cardGO.GetComponent<CombatCardYellow>();
-					cardNames.Add(combatCard.card.code);
-					combatCard.Recycle();
-				}
+		List<string> cardNames = DiscardCodes(team);
+		foreach (GameObject cardGO in DiscardsOnPile(team)) {
+			if (team == Team.BlueTeam) {
+				cardGO.GetComponent<CombatCard>().Recycle();
+			} else {
+				cardGO.GetComponent<CombatCardYellow>().Recycle();
 			}
 		}
 		discardPiles[team] = new List<GameObject>();
@@ -125,18 +103,19 @@ public class CardPileManager : MonoBehaviour {
 		drawPiles[team].AddRange(cardNames);
 	}
 
-	private void RecycleDiscards(Team team) {
+	/// <summary>
+	/// Only cards still lying on the pile count; a trap card in the list was recycled by the hand
+	/// and may be in use again.
+	/// </summary>
+	private List<GameObject> DiscardsOnPile(Team team) {
 		GameObject pileGO = team == Team.BlueTeam ? discardPileBlueGO : discardPileYellowGO;
+		List<GameObject> cardGOs = new List<GameObject>();
 		foreach (GameObject cardGO in discardPiles[team]) {
 			if (cardGO != null && cardGO.transform.parent == pileGO.transform) {
-				if (team == Team.BlueTeam) {
-					cardGO.GetComponent<CombatCard>().Recycle();
-				} else {
-					cardGO.GetComponent<CombatCardYellow>().Recycle();
-				}
+				cardGOs.Add(cardGO);
 			}
 		}
-		discardPiles[team] = new List<GameObject>();
+		return cardGOs;
 	}
 
 	private void Shuffle(List<string> cardNames) {
@@ -159,7 +138,6 @@ public class CardPileManager : MonoBehaviour {
 	}
 
 	public void RestoreState(ES2Reader reader) {
-		Reset();
 		drawPiles[Team.BlueTeam] = reader.ReadList<string>("cp-drpb");
 		drawPiles[Team.YellowTeam] = reader.ReadList<string>("cp-drpy");
 		foreach (string code in reader.ReadList<string>("cp-dipb")) {
@@ -171,15 +149,12 @@ public class CardPileManager : MonoBehaviour {
 	}
 
 	private List<string> DiscardCodes(Team team) {
-		GameObject pileGO = team == Team.BlueTeam ? discardPileBlueGO : discardPileYellowGO;
 		List<string> codes = new List<string>();
-		foreach (GameObject cardGO in discardPiles[team]) {
-			if (cardGO != null && cardGO.transform.parent == pileGO.transform) {
-				if (team == Team.BlueTeam) {
-					codes.Add(cardGO.GetComponent<CombatCard>().card.code);
-				} else {
-					codes.Add(cardGO.GetComponent<CombatCardYellow>().card.code);
-				}
+		foreach (GameObject cardGO in DiscardsOnPile(team)) {
+			if (team == Team.BlueTeam) {
+				codes.Add(cardGO.GetComponent<CombatCard>().card.code);
+			} else {
+				codes.Add(cardGO.GetComponent<CombatCardYellow>().card.code);
 			}
 		}
 		return codes;

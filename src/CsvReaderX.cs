@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
@@ -12,52 +11,53 @@ using UnityEngine;
 public class CsvReaderX {
 
 	public static List<ICsv> GetCsvCardsArray() {
-		return GetCsvArray<CsvCard>(Application.persistentDataPath + "/csv/cards.csv");
+		return GetCsvArray<CsvCard>("/csv/cards.csv");
 	}
 
 	public static List<ICsv> GetCsvAbilitiesArray() {
-		return GetCsvArray<CsvAbility>(Application.persistentDataPath + "/csv/abilities.csv");
+		return GetCsvArray<CsvAbility>("/csv/abilities.csv");
 	}
 
 	public static List<ICsv> GetCsvDialogArray() {
-		return GetCsvArray<CsvDialog>(Application.persistentDataPath + "/csv/dialog.csv");
+		return GetCsvArray<CsvDialog>("/csv/dialog.csv");
 	}
 
 	public static List<ICsv> GetCsvDecksArray() {
-		return GetCsvArray<CsvDeck>(Application.persistentDataPath + "/csv/decks.csv");
+		return GetCsvArray<CsvDeck>("/csv/decks.csv");
 	}
 
 	public static List<ICsv> GetCsvTacticsArray() {
-		return GetCsvArray<CsvTactic>(Application.persistentDataPath + "/csv/tactics.csv");
+		return GetCsvArray<CsvTactic>("/csv/tactics.csv");
 	}
 
 	public static List<ICsv> GetCsvCommandersArray() {
-		return GetCsvArray<CsvCommander>(Application.persistentDataPath + "/csv/commanders.csv");
+		return GetCsvArray<CsvCommander>("/csv/commanders.csv");
 	}
 
 	public static List<ICsv> GetCsvLevelsArray() {
-		return GetCsvArray<CsvLevel>(Application.persistentDataPath + "/csv/levels.csv");
+		return GetCsvArray<CsvLevel>("/csv/levels.csv");
 	}
 
 	public static List<ICsv> GetCsvScoringArray() {
-		return GetCsvArray<CsvScoring>(Application.persistentDataPath + "/csv/scoring.csv");
+		return GetCsvArray<CsvScoring>("/csv/scoring.csv");
 	}
 
 	public static List<ICsv> GetCsvNumberArray() {
-		return GetCsvArray<CsvNumber>(Application.persistentDataPath + "/csv/numbers.csv");
+		return GetCsvArray<CsvNumber>("/csv/numbers.csv");
 	}
 
 	/// <summary>
 	/// The lines of the current match, as LogMgr writes them.
 	/// </summary>
 	public static List<ICsv> GetCsvCurrentGameLogArray() {
-		return GetCsvArray<CsvLog>(Application.persistentDataPath + "/log/match.log.csv");
+		return GetCsvArray<CsvLog>("/log/match.log.csv");
 	}
 
 	/// <summary>
 	/// Rows come back in file order. A missing file gives an empty list.
 	/// </summary>
-	private static List<ICsv> GetCsvArray<T>(string path) where T : ICsv, new() {
+	private static List<ICsv> GetCsvArray<T>(string file) where T : ICsv, new() {
+		string path = Application.persistentDataPath + file;
 		List<ICsv> rows = new List<ICsv>();
 		if (!File.Exists(path)) {
 			Debug.LogWarning("csv file not found: " + path);
@@ -75,10 +75,9 @@ public class CsvReaderX {
 
 				while (csv.ReadNextRecord()) {
 					T row = new T();
-					for (int i = 0; i < headers.Length && i < csv.FieldCount; i++) {
+					for (int i = 0; i < headers.Length; i++) {
 						if (fields[i] != null) {
-							string value = csv[i];
-							fields[i].SetValue(row, value == null ? string.Empty : value);
+							fields[i].SetValue(row, csv[i]);
 						}
 					}
 					rows.Add(row);

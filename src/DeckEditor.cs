@@ -108,7 +108,7 @@ public class DeckEditor : MonoBehaviour {
 
 	/// <summary>
 	/// A card in the deck row goes back to the library; a card in the library row joins the deck,
-	/// unless the deck already holds the most copies of it allowed. Both are saved at once.
+	/// unless the deck already holds the most copies of it allowed. The deck is saved at once.
 	/// </summary>
 	public void CombatCardDeckEditorTapEventHandler(CombatCard combatCard) {
 		string cardName = combatCard.card.cardName;
@@ -118,7 +118,8 @@ public class DeckEditor : MonoBehaviour {
 		if (isInDeck) {
 			deck.Remove(cardName);
 		} else {
-			if (CopiesInDeck(cardName) >= DeckMgr.maxCopiesInDeck || CopiesInDeck(cardName) >= CopiesOwned(cardName)) {
+			int copiesInDeck = Copies(deck, cardName);
+			if (copiesInDeck >= DeckMgr.maxCopiesInDeck || copiesInDeck >= Copies(library, cardName)) {
 				The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.Fail);
 				return;
 			}
@@ -127,23 +128,12 @@ public class DeckEditor : MonoBehaviour {
 		The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.Button);
 
 		The.One.deckMgr.SaveDeck(deck, deckName, DeckMgr.maxCopiesInDeck);
-		The.One.deckMgr.SaveLibrary(library);
 		Redraw();
 	}
 
-	public int CopiesInDeck(string cardName) {
+	private static int Copies(List<string> cardNames, string cardName) {
 		int copies = 0;
-		foreach (string name in deck) {
-			if (name == cardName) {
-				copies++;
-			}
-		}
-		return copies;
-	}
-
-	public int CopiesOwned(string cardName) {
-		int copies = 0;
-		foreach (string name in library) {
+		foreach (string name in cardNames) {
 			if (name == cardName) {
 				copies++;
 			}

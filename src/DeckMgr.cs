@@ -1,5 +1,4 @@
 using UnityEngine;
-using System;
 using System.Collections.Generic;
 
 /// <summary>
@@ -48,19 +47,11 @@ public class DeckMgr : MonoBehaviour {
 	/// Until the player owns a library of their own, it is the starter deck.
 	/// </summary>
 	public List<string> LoadLibrary() {
-		List<string> library = Load(libraryKey);
-		if (library == null) {
-			library = The.One.csvMgr.GetDeck(starterDeckName);
-		}
-		return library;
+		return Load(libraryKey, starterDeckName);
 	}
 
 	public List<string> LoadLibraryNumerals() {
-		List<string> numerals = Load(libraryNumeralsKey);
-		if (numerals == null) {
-			numerals = The.One.csvMgr.GetDeck(starterNumeralsName);
-		}
-		return numerals;
+		return Load(libraryNumeralsKey, starterNumeralsName);
 	}
 
 	/// <summary>
@@ -70,23 +61,15 @@ public class DeckMgr : MonoBehaviour {
 		return Count(LoadLibrary());
 	}
 
-	public Dictionary<string, int> LoadLibraryNumeralsDict() {
-		return Count(LoadLibraryNumerals());
-	}
-
 	/// <summary>
 	/// A deck never saved is the starter deck.
 	/// </summary>
 	public List<string> LoadDeck(string deckName) {
-		List<string> deck = Load(deckName);
-		if (deck == null) {
-			deck = The.One.csvMgr.GetDeck(starterDeckName);
-		}
-		return deck;
+		return Load(deckName, starterDeckName);
 	}
 
 	public bool IsDeckEdited(string deckName) {
-		return Load(deckName) != null;
+		return PlayerPrefs.GetString(deckName, null) != null;
 	}
 
 	public void AddToLibrary(string cardName) {
@@ -119,12 +102,13 @@ public class DeckMgr : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Null when nothing was ever saved under the key; an empty list when an empty one was.
+	/// What was saved under the key (an empty list when an empty one was), else the starter list of
+	/// that name when nothing ever was.
 	/// </summary>
-	private List<string> Load(string key) {
+	private List<string> Load(string key, string starterName) {
 		string saved = PlayerPrefs.GetString(key, null);
 		if (saved == null) {
-			return null;
+			return The.One.csvMgr.GetDeck(starterName);
 		}
 		List<string> names = new List<string>();
 		foreach (string name in saved.Split(new char[]{','})) {

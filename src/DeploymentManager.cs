@@ -28,12 +28,6 @@ public class DeploymentManager : MonoBehaviour {
 		HideLaneButtons();
 	}
 
-	public void Reset() {
-		StopAllCoroutines();
-		nextCardToDeploy = null;
-		_isDeploying = false;
-	}
-
 	/// <summary>
 	/// A troop cannot go into a lane sealed against the player; a tactic can target any lane.
 	/// </summary>

@@ -76,7 +76,7 @@ public class GameMgr : MonoBehaviour {
 			yield return null;
 		}
 
-		if (ES2.Exists("asg.txt")) {
+		if (ES2.Exists(PersistenceMgr.saveGameFile)) {
 			yield return StartCoroutine(The.One.persistenceMgr.RestoreGameInProgress());
 		} else {
 			The.One.story.InitLayout();
@@ -178,8 +178,8 @@ public class GameMgr : MonoBehaviour {
 			The.One.battleMgr.turnMgr.StopAllCoroutines();
 			The.One.battleMgr.AI.StopAllCoroutines();
 		}
-		if (ES2.Exists("asg.txt")) {
-			ES2.Delete("asg.txt");
+		if (ES2.Exists(PersistenceMgr.saveGameFile)) {
+			ES2.Delete(PersistenceMgr.saveGameFile);
 		}
 	}
 

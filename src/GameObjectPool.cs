@@ -12,10 +12,10 @@ public class GameObjectPool : MonoBehaviour {
 	/// Pop always hands out an instance, making one when the stock is empty.
 	/// </summary>
 	public bool allowRegenerate = true;
-	
+
 	private GameObject _prefab;
 	private List<GameObject> _parked = new List<GameObject>();
-	
+
 	/// <summary>
 	/// The object comes back active (so Awake has run) and with no parent.
 	/// </summary>
@@ -36,7 +36,7 @@ public class GameObjectPool : MonoBehaviour {
 		go.SetActive(true);
 		return go;
 	}
-	
+
 	public void Add(GameObject go) {
 		if (_parked.Contains(go)) {
 			return;
@@ -49,7 +49,7 @@ public class GameObjectPool : MonoBehaviour {
 		go.SetActive(false);
 		_parked.Add(go);
 	}
-	
+
 	/// <summary>
 	/// Destroys the parked instances; those handed out are left to their users.
 	/// </summary>

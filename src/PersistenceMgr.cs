@@ -77,7 +77,6 @@ public class PersistenceMgr : MonoBehaviour {
 	}
 
 	public void SavePrefs() {
-		PlayerPrefs.SetInt("player1_xp", xp);
 		PlayerPrefs.SetInt("player1_turbo_mode", isTurboMode ? 1 : 0);
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", unlockAllEnemies ? 1 : 0);
 		PlayerPrefs.SetInt("dev_pay_any_numeral", payAnyNumeral ? 1 : 0);
@@ -123,11 +122,6 @@ public class PersistenceMgr : MonoBehaviour {
 
 			yield return StartCoroutine(The.One.battleTransitionMgr.LoadBattle());
 			BattleMgr battleMgr = The.One.battleMgr;
-
-			battleMgr.CommanderBlue.Reset();
-			battleMgr.CommanderBlue.maxHp = The.One.xpMgr.levelInfo.startingHealth;
-			battleMgr.CommanderYellow.Reset();
-			battleMgr.CommanderYellow.maxHp = The.One.csvMgr.GetCommanderInfo(The.One.gameMgr.opposingCommander).hp;
 
 			battleMgr.turnMgr.RestoreState(reader);
 			battleMgr.cardPileMgr.RestoreState(reader);

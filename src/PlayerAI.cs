@@ -17,17 +17,12 @@ public class PlayerAI : MonoBehaviour {
 	public CommanderInfo commanderInfo { get; set; }
 
 	public void Reset() {
-		StopAllCoroutines();
 		commanderInfo = The.One.csvMgr.GetCommanderInfo(The.One.gameMgr.opposingCommander);
 	}
 
-	public int MetaBudgetForTurn(int turn) {
-		int index = Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1;
-		return commanderInfo.meta[index];
-	}
-
 	public IEnumerator TakeTurn() {
-		int metaLeft = MetaBudgetForTurn(The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam]);
+		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
+		int metaLeft = commanderInfo.meta[Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1];
 
 		// None holds the cards with no priority in the CSV, so it goes last
 		List<AI.HandPriority> priorities = new List<AI.HandPriority>();
@@ -52,8 +47,8 @@ public class PlayerAI : MonoBehaviour {
 					continue;
 				}
 
-				LaneID laneID = LaneID.LENGTH;
-				if (!ChooseLane(combatCard.card, ref laneID)) {
+				LaneID laneID;
+				if (!ChooseLane(combatCard.card, out laneID)) {
 					continue;
 				}
 
@@ -67,7 +62,7 @@ public class PlayerAI : MonoBehaviour {
 	/// False when the card has nowhere to go this turn. Instant and All Lanes tactics and PHALANX
 	/// troops need no lane (LENGTH).
 	/// </summary>
-	private bool ChooseLane(Card card, ref LaneID laneID) {
+	private bool ChooseLane(Card card, out LaneID laneID) {
 		laneID = LaneID.LENGTH;
 		Battlefield battlefield = The.One.battleMgr.battlefield;
 

@@ -17,16 +17,16 @@ public static class SceneSetup {
 		"MASTER KILLER", "JUGGERNAUT", "UNDER SIEGE", "SURGEON", "SHOCK AND AWE", "COLLECTOR",
 		"EPIC COLLECTOR"
 	};
-	
+
 	public static The LoadFirstScene() {
 		GameObject root = new GameObject("The");
 		root.SetActive(false);
 		The the = root.AddComponent<The>();
-		
+
 		// the size the scene's camera keeps when MainCamera finds none for the screen
 		the.mainCamera.theCamera.orthographicSize = 160;
 		the.logMgr.maxLogFileRows = 1000;
-		
+
 		the.combatCardPool.prefabPath = "Prefabs/CombatCard";
 		the.combatCardYellowPool.prefabPath = "Prefabs/CombatCardYellow";
 		the.cardSkullPool.prefabPath = "Prefabs/CardSkull";
@@ -37,7 +37,7 @@ public static class SceneSetup {
 		the.bombEffectPool.prefabPath = "Prefabs/BombEffect";
 		the.tutorialArrowStraightPool.prefabPath = "Prefabs/TutorialArrowStraight";
 		the.tutorialArrowAngledPool.prefabPath = "Prefabs/TutorialArrowAngled";
-		
+
 		SetUpMainMenu(the.mainMenu);
 		SetUpBattleConfirm(the.battleConfirm);
 		SetUpVS(the.vs);
@@ -46,11 +46,11 @@ public static class SceneSetup {
 		the.story.storySprite.width = 480;
 		Bind(the.story.overlayButton, the.story, "SkipStory");
 		Bind(the.ending.skipButton, the.ending, "SkipButtonTapped");
-		
+
 		root.SetActive(true);
 		return the;
 	}
-	
+
 	/// <summary>
 	/// Commander markers on the star map, indexed by EnemyCommander: a discovered one is the button
 	/// for its handler, an undiscovered one a locked marker that the unlock box can sit on. Both sit
@@ -75,7 +75,7 @@ public static class SceneSetup {
 		Bind(mainMenu.storeButton, mainMenu, "StoreTapped");
 		Bind(mainMenu.optionsButton, mainMenu, "OptionsTapped");
 	}
-	
+
 	/// <summary>
 	/// One portrait per EnemyCommander and the 19 medal icons.
 	/// </summary>
@@ -96,7 +96,7 @@ public static class SceneSetup {
 		Bind(battleConfirm.deck3Button, battleConfirm, "Deck3Tapped");
 		Bind(battleConfirm.cardCollectionOverlayButton, battleConfirm, "CloseCardsPopup");
 	}
-	
+
 	/// <summary>
 	/// The opponent's name and avatar on the yellow door, one per EnemyCommander.
 	/// </summary>
@@ -110,7 +110,7 @@ public static class SceneSetup {
 			vs.yellowAvatarSprites[i] = Child<PackedSprite>(vs.yellow.transform, name + " avatar");
 		}
 	}
-	
+
 	private static void SetUpOptionsMenu(OptionsMenu optionsMenu) {
 		Bind(optionsMenu.overlayButton, optionsMenu, "OverlayTapped");
 		Bind(optionsMenu.popupOverlayButton, optionsMenu, "PopupCancelTapped");
@@ -131,43 +131,42 @@ public static class SceneSetup {
 		// the tutorial is offered off the battle, beside feedback and rate
 		Bind(Child<UIButton>(optionsMenu.ButtonWrapperOther.transform, "TutorialButton"), optionsMenu, "TutorialButtonTapped");
 	}
-	
+
 	/// <summary>
-	/// Creates the battle, sets it up, activates it and hands it to The.One.
+	/// Creates the battle, sets it up and activates it.
 	/// </summary>
 	public static BattleMgr LoadBattle() {
 		GameObject root = new GameObject("Battle");
 		root.SetActive(false);
 		BattleMgr battleMgr = root.AddComponent<BattleMgr>();
-		
+
 		battleMgr.CommanderBlue.team = Team.BlueTeam;
 		battleMgr.CommanderYellow.team = Team.YellowTeam;
 		battleMgr.cardHand.team = Team.BlueTeam;
 		battleMgr.cardHandYellow.team = Team.YellowTeam;
-		
+
 		SetUpDashboard(battleMgr);
 		SetUpLanes(battleMgr);
 		SetUpHands(battleMgr);
 		SetUpTactics(battleMgr.tactics);
-		
+
 		// the piles the hands discard to are the battle's own
 		Object.Destroy(battleMgr.cardPileMgr.discardPileBlueGO);
 		Object.Destroy(battleMgr.cardPileMgr.discardPileYellowGO);
 		battleMgr.cardPileMgr.discardPileBlueGO = battleMgr.discardPileBlueGO;
 		battleMgr.cardPileMgr.discardPileYellowGO = battleMgr.discardPileYellowGO;
-		
+
 		// the opponent's speech bubble, with its text in it
 		battleMgr.yellowSpriteText.transform.parent = battleMgr.yellowBubbleGO.transform;
 		Bind(battleMgr.yellowBubbleGO.AddComponent<UIButton>(), The.One.speechMgr, "BubbleTapped");
-		
+
 		Object.Destroy(battleMgr.tutorialMgr.gunnyAI.gameObject);
 		battleMgr.tutorialMgr.gunnyAI = battleMgr.AI;
-		
+
 		root.SetActive(true);
-		The.One.battleMgr = battleMgr;
 		return battleMgr;
 	}
-	
+
 	/// <summary>
 	/// One right panel with the bottom panel beside it, whichever field reaches them; the panels'
 	/// fixed sizes are the scene's.
@@ -178,51 +177,51 @@ public static class SceneSetup {
 		Object.Destroy(battleMgr.dashBottom.gameObject);
 		battleMgr.dashRight = dashRight;
 		battleMgr.dashBottom = dashRight.dashboardBottom;
-		
+
 		dashRight.packedSprite.width = 60;
 		dashRight.borderSprite.width = 1;
 		dashRight.dashboardBottom.packedSprite.height = 162;
 		dashRight.dashboardBottom.borderSprite.height = 1;
 	}
-	
+
 	/// <summary>
 	/// 21 zones a lane, indexed by ZoneID, and the lane buttons' lanes.
 	/// </summary>
 	private static void SetUpLanes(BattleMgr battleMgr) {
 		BattleLanes battleLanes = battleMgr.battlefield.battleLanes;
-		battleLanes.zonesLaneA = Zones(battleLanes.laneAGO, "A");
-		battleLanes.zonesLaneB = Zones(battleLanes.laneBGO, "B");
-		battleLanes.zonesLaneC = Zones(battleLanes.laneCGO, "C");
+		battleLanes.zonesLaneA = Zones(battleLanes.laneAGO, LaneID.A);
+		battleLanes.zonesLaneB = Zones(battleLanes.laneBGO, LaneID.B);
+		battleLanes.zonesLaneC = Zones(battleLanes.laneCGO, LaneID.C);
 		battleLanes.laneButtonA.laneID = LaneID.A;
 		battleLanes.laneButtonB.laneID = LaneID.B;
 		battleLanes.laneButtonC.laneID = LaneID.C;
 		Bind(battleLanes.cancelButton, battleMgr.deploymentMgr, "CancelTapped");
-		
+
 		Object.Destroy(battleLanes.dashboardRightSprite.gameObject);
 		Object.Destroy(battleLanes.dashboardBottomSprite.gameObject);
 		battleLanes.dashboardRightSprite = battleMgr.dashRight.packedSprite;
 		battleLanes.dashboardBottomSprite = battleMgr.dashBottom.packedSprite;
 	}
-	
-	private static List<Zone> Zones(GameObject laneGO, string lane) {
+
+	private static List<Zone> Zones(GameObject laneGO, LaneID lane) {
 		List<Zone> zones = new List<Zone>();
 		for (int i = 0; i <= (int)ZoneID.YellowBase; i++) {
 			Zone zone = Child<Zone>(laneGO.transform, "Zone " + lane + " " + (ZoneID)i);
 			// Battlefield.Start links the neighbours before BattleLanes.InitLayout runs
-			zone.LaneID = (LaneID)System.Enum.Parse(typeof(LaneID), lane);
+			zone.LaneID = lane;
 			zone.ZoneID = (ZoneID)i;
 			zones.Add(zone);
 		}
 		return zones;
 	}
-	
+
 	/// <summary>
 	/// The blue hand (CardHandGO) and the calculator sit side by side on the bottom panel. The
 	/// hand has 6 projectors; the calculator 9 projectors, each with its numeral on it.
 	/// </summary>
 	private static void SetUpHands(BattleMgr battleMgr) {
 		Transform bottomPanel = battleMgr.dashBottom.packedSprite.transform;
-		
+
 		battleMgr.CardHandGO.transform.parent = bottomPanel;
 		battleMgr.CardHandGO.transform.localPosition = new Vector3(0, 0, -1);
 		CardHandBlue cardHandBlue = battleMgr.CardHandGO.AddComponent<CardHandBlue>();
@@ -231,7 +230,7 @@ public static class SceneSetup {
 			cardHandBlue.projectors.Add(Child<BTButton>(cardHandBlue.transform, "projector " + i));
 		}
 		battleMgr.cardHand.transform.parent = cardHandBlue.transform;
-		
+
 		CalculatorLogic calcLogic = battleMgr.calcLogic;
 		CardHandNumbers cardHandNumbers = calcLogic.cardHandNumerals;
 		cardHandNumbers.transform.parent = bottomPanel;
@@ -239,14 +238,14 @@ public static class SceneSetup {
 		Object.Destroy(cardHandNumbers.cardHandBlueButton.gameObject);
 		cardHandNumbers.dashboardRight = battleMgr.dashRight;
 		cardHandNumbers.cardHandBlueButton = cardHandBlue.borderButton;
-		
+
 		cardHandNumbers.projectors = new List<BTButton>();
 		cardHandNumbers.numerals = new List<Numeral>();
 		for (int i = 0; i < (int)CalculatorLogic.CardSlot.Length; i++) {
 			string slot = ((CalculatorLogic.CardSlot)i).ToString();
 			BTButton projector = Child<BTButton>(cardHandNumbers.transform, "projector " + slot);
 			cardHandNumbers.projectors.Add(projector);
-			
+
 			// made under the calculator, so calculatorLogic is the battle's one
 			Numeral numeral = Child<Numeral>(calcLogic.transform, "numeral " + slot);
 			numeral.transform.parent = projector.transform;
@@ -259,7 +258,7 @@ public static class SceneSetup {
 			cardHandNumbers.numerals.Add(numeral);
 		}
 	}
-	
+
 	/// <summary>
 	/// Phaser beams are indexed by LaneID; slot 0 stays empty.
 	/// </summary>
@@ -269,7 +268,7 @@ public static class SceneSetup {
 		tactics.phasersYellow1 = Phasers(tactics, "phaserYellow1");
 		tactics.phasersYellow2 = Phasers(tactics, "phaserYellow2");
 	}
-	
+
 	private static BTButton[] Phasers(Tactics tactics, string name) {
 		BTButton[] phasers = new BTButton[(int)LaneID.C + 1];
 		for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
@@ -277,7 +276,7 @@ public static class SceneSetup {
 		}
 		return phasers;
 	}
-	
+
 	/// <summary>
 	/// A new object under parent, at its origin, carrying a T (filled by the engine there).
 	/// </summary>
@@ -287,7 +286,7 @@ public static class SceneSetup {
 		go.transform.localPosition = Vector3.zero;
 		return go.AddComponent<T>();
 	}
-	
+
 	private static void Bind(AutoSpriteControlBase control, MonoBehaviour script, string method) {
 		control.scriptWithMethodToInvoke = script;
 		control.methodToInvoke = method;

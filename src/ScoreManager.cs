@@ -15,11 +15,6 @@ public class ScoreManager : MonoBehaviour {
 	/// </summary>
 	public int TroopsKilledThisTurn { get; set; }
 
-	public void Reset() {
-		_score = 0;
-		TroopsKilledThisTurn = 0;
-	}
-
 	public void AddPoints(float points) {
 		_score += points;
 	}

@@ -47,7 +47,6 @@ public class SoundMgr : MonoBehaviour {
 	private Dictionary<SoundName, int> _themeCounts = new Dictionary<SoundName, int>();
 	
 	private float _musicVolume = 1;
-	private float _fxVolume = 1;
 	
 	public void Awake() {
 		foreach (SoundName soundName in Enum.GetValues(typeof(SoundName))) {
@@ -63,11 +62,11 @@ public class SoundMgr : MonoBehaviour {
 		
 		// Same keys and defaults as OptionsMenu.Refresh.
 		_musicVolume = PlayerPrefs.GetFloat("player1_music_volume", 1);
-		_fxVolume = PlayerPrefs.GetFloat("player1_fx_volume", 1);
+		float fxVolume = PlayerPrefs.GetFloat("player1_fx_volume", 1);
 		themeMainSource.volume = _musicVolume;
 		themeBattleSource.volume = _musicVolume;
-		fxSource.volume = _fxVolume;
-		buttonSource.volume = _fxVolume;
+		fxSource.volume = fxVolume;
+		buttonSource.volume = fxVolume;
 	}
 	
 	public void PlayOneShot(SoundName soundName) {
@@ -96,7 +95,6 @@ public class SoundMgr : MonoBehaviour {
 	}
 	
 	public void SetSoundFXVolume(float volume) {
-		_fxVolume = volume;
 		fxSource.volume = volume;
 		buttonSource.volume = volume;
 		PlayerPrefs.SetFloat("player1_fx_volume", volume);

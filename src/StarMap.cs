@@ -8,26 +8,16 @@ public class StarMap : MonoBehaviour {
 	public GameObject[] destinations;
 	public float destinationSpacing = 120f;
 
-	public bool isVisible { get; set; }
 	public EnemyCommander centeredOn { get; set; }
 
 	/// <summary>
-	/// Markers missing from the scene are made here, one above the other from Fancybot up, so the
-	/// map always spans every opponent. The map itself goes back to its origin.
+	/// The markers are made on the first call, one above the other from Fancybot up, so the map
+	/// spans every opponent. The map itself goes back to its origin.
 	/// </summary>
 	public void InitLayout() {
-		int length = (int)EnemyCommander.ShadowNerd + 1;
-		if (destinations == null || destinations.Length < length) {
-			GameObject[] oldDestinations = destinations;
-			destinations = new GameObject[length];
-			if (oldDestinations != null) {
-				for (int i = 0; i < oldDestinations.Length; i++) {
-					destinations[i] = oldDestinations[i];
-				}
-			}
-		}
-		for (int i = (int)EnemyCommander.Fancybot; i < length; i++) {
-			if (destinations[i] == null) {
+		if (destinations == null) {
+			destinations = new GameObject[(int)EnemyCommander.ShadowNerd + 1];
+			for (int i = (int)EnemyCommander.Fancybot; i < destinations.Length; i++) {
 				destinations[i] = new GameObject(((EnemyCommander)i).ToString() + " destination");
 				destinations[i].transform.parent = transform;
 				// Zig-zags left and right on the way up.
@@ -40,14 +30,13 @@ public class StarMap : MonoBehaviour {
 
 	public void Show() {
 		gameObject.SetActive(true);
-		isVisible = true;
 	}
 
 	/// <summary>
 	/// Scrolls the map vertically so that commander's marker sits at the map's centre line.
 	/// </summary>
 	public void CenterOn(EnemyCommander commander) {
-		if ((int)commander < 0 || (int)commander >= destinations.Length || destinations[(int)commander] == null) {
+		if (destinations[(int)commander] == null) {
 			return;
 		}
 		centeredOn = commander;

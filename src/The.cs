@@ -1,5 +1,4 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// The first scene's root. The.One reaches every manager, screen and pool; the battle is loaded

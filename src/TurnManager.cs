@@ -33,45 +33,22 @@ public class TurnManager : MonoBehaviour {
 	public bool blueDamageDialogThisTurn { get; set; }
 
 	public void Awake() {
-		Reset();
-	}
-
-	/// <summary>
-	/// A battle is created afresh each time; its hands, calculator and score start empty before
-	/// anything is dealt.
-	/// </summary>
-	public void Start() {
-		ResetBattle();
-	}
-
-	public void Reset() {
-		StopAllCoroutines();
-		currentTeam = Team.None;
-		phase = Phase.None;
 		currentTurnCounts = new int[3];
 		turnStartTactics = new Dictionary<Team, List<string>>();
 		turnStartTactics[Team.BlueTeam] = new List<string>();
 		turnStartTactics[Team.YellowTeam] = new List<string>();
-		yellowDamageDialogThisTurn = false;
-		blueDamageDialogThisTurn = false;
 	}
 
 	/// <summary>
-	/// Empties the turn, score, medals, calculator, piles and both hands (which makes the enemy's
-	/// priority buckets), and loads the enemy commander's info.
+	/// A battle is created afresh each time, so only what does not start empty is reset: the
+	/// calculator's tiles and the bonus badges are hidden, the enemy's hand makes its priority
+	/// buckets, and the enemy commander's info is loaded.
 	/// </summary>
-	public void ResetBattle() {
+	public void Start() {
 		BattleMgr battleMgr = The.One.battleMgr;
-		Reset();
-
 		battleMgr.AI.Reset();
-		battleMgr.cardHand.Reset();
 		battleMgr.cardHandYellow.Reset();
-		battleMgr.cardPileMgr.Reset();
-		battleMgr.scoreMgr.Reset();
-		The.One.medalMgr.Reset();
-		battleMgr.deploymentMgr.Reset();
-		battleMgr.calcLogic.Reset();
+		battleMgr.calcLogic.ResetAllNumerals();
 		battleMgr.bonusMgr.HideAllBonuses();
 	}
 
@@ -88,10 +65,6 @@ public class TurnManager : MonoBehaviour {
 			phase = Phase.Deployment;
 			EnablePlayerControls();
 		}
-	}
-
-	public void StartTurn(Team team) {
-		StartCoroutine(BeginTurn(team));
 	}
 
 	/// <summary>
@@ -213,14 +186,14 @@ public class TurnManager : MonoBehaviour {
 		if (The.One.gameMgr.isOnRailsTutorial) {
 			return;
 		}
-		if (The.One.battleMgr.CommanderBlue.currentHp <= 0) {
+		if (isBattleOver) {
 			return;
 		}
 		if (The.One.battleMgr.CommanderYellow.currentHp <= 0) {
 			The.One.gameMgr.StartCoroutine(The.One.gameMgr.GameOverMan());
 			return;
 		}
-		StartTurn(Util.GetOtherTeam(currentTeam));
+		StartCoroutine(BeginTurn(Util.GetOtherTeam(currentTeam)));
 	}
 
 	public bool isBattleOver {

@@ -21,7 +21,6 @@ public class AutoSpriteBase : SpriteRoot {
 			CSpriteFrame[] frames = new CSpriteFrame[count];
 			for (int i = 0; i < count; i++) {
 				frames[i] = new CSpriteFrame();
-				frames[i].index = i;
 			}
 			return frames;
 		}

@@ -1,14 +1,11 @@
 // Stand-in for EZ GUI's AutoSpriteControlBase: the base of the kit's controls (input delegates, methodToInvoke).
-using System.Reflection;
 using UnityEngine;
 
-/// A control takes pointer events in OnInput (the kit's input manager calls it; the stand-in's Tap() does it for a
-/// test or the start), passes them to its input delegates and, on the event whenToInvoke names, calls methodToInvoke
-/// on scriptWithMethodToInvoke.
+/// A control passes pointer events (the kit's input manager sends them; the stand-in's Tap() and Send() do it for a
+/// test or the start) to its input delegates and, on a TAP, calls methodToInvoke on scriptWithMethodToInvoke.
 public class AutoSpriteControlBase : AutoSpriteBase {
 	public MonoBehaviour scriptWithMethodToInvoke;
 	public string methodToInvoke = string.Empty;
-	public POINTER_INFO.INPUT_EVENT whenToInvoke = POINTER_INFO.INPUT_EVENT.TAP;
 	/// Played on each invoke. Optional in the kit, so it is left unset here until the game sets it.
 	[System.NonSerialized]
 	public AudioSource soundOnClick;
@@ -61,48 +58,16 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 		inputDelegate += del;
 	}
 
-	public void RemoveInputDelegate(EZInputDelegate del) {
-		inputDelegate -= del;
-	}
-
-	/// A pointer event on the control. A disabled or hidden control ignores it.
-	public virtual void OnInput(ref POINTER_INFO ptr) {
-		if (!m_controlIsEnabled || IsHidden()) {
-			return;
-		}
-		if (inputDelegate != null) {
-			inputDelegate(ref ptr);
-		}
-		if (m_controlIsEnabled && ptr.evt == whenToInvoke) {
-			Invoked();
-		}
-	}
-
-	/// The control acting on its event, before the method is invoked.
+	/// The control acting on its event: plays soundOnClick and calls methodToInvoke.
 	protected virtual void Invoked() {
 		if (soundOnClick != null) {
 			soundOnClick.PlayOneShot(soundOnClick.clip);
 		}
 		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
-			InvokeMethod(scriptWithMethodToInvoke, methodToInvoke);
-		}
-	}
-
-	/// Calls the named method with no arguments by reflection, as the engine's Invoke does: a missing method or an
-	/// exception it throws is logged.
-	static void InvokeMethod(MonoBehaviour script, string method) {
-		MethodInfo info = null;
-		for (System.Type t = script.GetType(); t != null && info == null; t = t.BaseType) {
-			info = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, System.Type.EmptyTypes, null);
-		}
-		if (info == null) {
-			Debug.LogError("Trying to Invoke method: " + script.GetType().Name + "." + method + " couldn't be called.");
-			return;
-		}
-		try {
-			info.Invoke(script, null);
-		} catch (TargetInvocationException e) {
-			Debug.LogException(e.InnerException);
+			// Called as the engine sends a message: a missing method or an exception it throws is logged.
+			if (!Messages.Send(scriptWithMethodToInvoke, methodToInvoke)) {
+				Debug.LogError("Trying to Invoke method: " + scriptWithMethodToInvoke.GetType().Name + "." + methodToInvoke + " couldn't be called.");
+			}
 		}
 	}
 
@@ -114,9 +79,9 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 	}
 
 	/// Stand-in only: one pointer event on the control, as the kit's input manager sends it (for a hold, a drag or a
-	/// release that Tap() does not cover).
+	/// release that Tap() does not cover). A disabled or hidden control ignores it.
 	public void Send(POINTER_INFO.INPUT_EVENT evt) {
-		if (!gameObject.activeInHierarchy) {
+		if (!gameObject.activeInHierarchy || !m_controlIsEnabled || IsHidden()) {
 			return;
 		}
 		POINTER_INFO ptr = new POINTER_INFO();
@@ -125,7 +90,12 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 		ptr.origPos = transform.position;
 		ptr.activeTime = Time.time;
 		try {
-			OnInput(ref ptr);
+			if (inputDelegate != null) {
+				inputDelegate(ref ptr);
+			}
+			if (m_controlIsEnabled && ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) {
+				Invoked();
+			}
 		} catch (System.Exception e) {
 			Debug.LogException(e);
 		}

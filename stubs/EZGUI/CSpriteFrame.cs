@@ -1,4 +1,3 @@
 // Stand-in for EZ GUI's CSpriteFrame: one frame of a sprite's atlas (the stand-in draws no art).
 public class CSpriteFrame {
-	public int index;
 }

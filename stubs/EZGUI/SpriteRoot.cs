@@ -11,22 +11,21 @@ public class SpriteRoot : MonoBehaviour {
 	protected bool m_hidden;
 
 	/// Sets the size the sprite is drawn at.
-	public virtual void SetSize(float w, float h) {
+	public void SetSize(float w, float h) {
 		width = w;
 		height = h;
 	}
 
 	public void SetOffset(Vector3 o) {
 		offset = o;
-		SetSize(width, height);
 	}
 
-	/// Applies width, height and offset after they were set directly, as the kit does when the camera changes.
+	/// Applies width, height and offset after they were set directly, as the kit does when the camera changes. With
+	/// no drawing, they are already all there is.
 	public void UpdateCamera() {
-		SetSize(width, height);
 	}
 
-	public virtual void Hide(bool tf) {
+	public void Hide(bool tf) {
 		m_hidden = tf;
 	}
 

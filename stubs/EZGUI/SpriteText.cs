@@ -20,10 +20,6 @@ public class SpriteText : MonoBehaviour {
 		maxWidth = width;
 	}
 
-	public void SetColor(Color c) {
-		color = c;
-	}
-
 	/// The height of one line.
 	public float BaseHeight {
 		get { return characterSize; }

@@ -8,10 +8,6 @@ public class UIStateToggleBtn : AutoSpriteControlBase {
 	[SerializeField]
 	int curStateIndex;
 
-	public int StateNum {
-		get { return curStateIndex; }
-	}
-
 	public string StateName {
 		get { return stateNames[curStateIndex]; }
 	}
@@ -29,12 +25,8 @@ public class UIStateToggleBtn : AutoSpriteControlBase {
 		}
 	}
 
-	public void ToggleState() {
-		SetToggleState(curStateIndex + 1);
-	}
-
 	protected override void Invoked() {
-		ToggleState();
+		SetToggleState(curStateIndex + 1);
 		base.Invoked();
 	}
 }

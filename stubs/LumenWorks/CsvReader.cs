@@ -13,12 +13,9 @@ namespace LumenWorks.Framework.IO.Csv {
 		string[] headers;
 		string[] record;
 
-		public CsvReader(TextReader reader, bool hasHeaders) : this(reader, hasHeaders, ',') {
-		}
-
-		public CsvReader(TextReader reader, bool hasHeaders, char delimiter) {
+		public CsvReader(TextReader reader, bool hasHeaders) {
 			CsvConfiguration config = new CsvConfiguration(CultureInfo.InvariantCulture);
-			config.Delimiter = delimiter.ToString();
+			config.Delimiter = ",";
 			config.BadDataFound = null;
 			// LumenWorks' defaults: unquoted values trimmed, lines starting with '#' skipped.
 			config.TrimOptions = TrimOptions.Trim;
@@ -28,20 +25,10 @@ namespace LumenWorks.Framework.IO.Csv {
 			this.hasHeaders = hasHeaders;
 		}
 
-		/// The header names (read with the first record when needed); empty without headers.
+		/// The header names (the first row, read on first use); empty without headers.
 		public string[] GetFieldHeaders() {
 			ReadHeaders();
 			return headers;
-		}
-
-		public int FieldCount {
-			get {
-				ReadHeaders();
-				if (hasHeaders) {
-					return headers.Length;
-				}
-				return record == null ? 0 : record.Length;
-			}
 		}
 
 		public bool ReadNextRecord() {
@@ -62,21 +49,6 @@ namespace LumenWorks.Framework.IO.Csv {
 				}
 				return field < record.Length ? record[field] : string.Empty;
 			}
-		}
-
-		public string this[string field] {
-			get {
-				int index = GetFieldIndex(field);
-				if (index < 0) {
-					throw new ArgumentException("'" + field + "' field header not found.", "field");
-				}
-				return this[index];
-			}
-		}
-
-		/// The index of the named column, or -1.
-		public int GetFieldIndex(string header) {
-			return Array.IndexOf(GetFieldHeaders(), header);
 		}
 
 		void ReadHeaders() {

@@ -5,7 +5,7 @@ public class EtceteraAndroid {
 	/// Stand-in only: one entry a review-page request, true when it asked for the Amazon store.
 	public static List<bool> reviewPageRequests = new List<bool>();
 
-	public static void openReviewPageInPlayStore(bool isAmazonAppStore = false) {
+	public static void openReviewPageInPlayStore(bool isAmazonAppStore) {
 		reviewPageRequests.Add(isAmazonAppStore);
 	}
 }

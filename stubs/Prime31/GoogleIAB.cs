@@ -9,18 +9,14 @@ public class GoogleIAB {
 	/// Asks which of these SKUs the player owns; queryInventorySucceededEvent answers.
 	public static void queryInventory(string[] skus) {
 		List<GooglePurchase> purchases = new List<GooglePurchase>();
-		List<GoogleSkuInfo> skuInfos = new List<GoogleSkuInfo>();
 		foreach (string sku in skus) {
-			GoogleSkuInfo info = new GoogleSkuInfo();
-			info.productId = sku;
-			skuInfos.Add(info);
 			if (ownedSkus.Contains(sku)) {
 				GooglePurchase purchase = new GooglePurchase();
 				purchase.productId = sku;
 				purchases.Add(purchase);
 			}
 		}
-		GoogleIABManager.QueryInventorySucceeded(purchases, skuInfos);
+		GoogleIABManager.QueryInventorySucceeded(purchases, new List<GoogleSkuInfo>());
 	}
 
 	/// Stand-in only, for a test: the store reports this SKU as bought from now on.

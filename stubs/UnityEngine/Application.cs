@@ -6,10 +6,6 @@ using System.IO;
 namespace UnityEngine {
 
 	public static class Application {
-		public delegate void LogCallback(string condition, string stackTrace, LogType type);
-
-		internal static LogCallback logCallback;
-
 		/// Host side (not engine API): every URL OpenURL was asked for.
 		public static List<string> openedURLs = new List<string>();
 
@@ -34,10 +30,6 @@ namespace UnityEngine {
 
 		public static void Quit() {
 			quitRequested = true;
-		}
-
-		public static void RegisterLogCallback(LogCallback handler) {
-			logCallback = handler;
 		}
 
 		internal static void Reset() {

@@ -14,30 +14,7 @@ namespace UnityEngine {
 			this.a = a;
 		}
 
-		public Color(float r, float g, float b) : this(r, g, b, 1f) {
-		}
-
 		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
-
-		public static bool operator ==(Color x, Color y) {
-			return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
-		}
-
-		public static bool operator !=(Color x, Color y) {
-			return !(x == y);
-		}
-
-		public override bool Equals(object other) {
-			return other is Color && this == (Color)other;
-		}
-
-		public override int GetHashCode() {
-			return r.GetHashCode() ^ (g.GetHashCode() << 2) ^ (b.GetHashCode() >> 2) ^ (a.GetHashCode() >> 1);
-		}
-
-		public override string ToString() {
-			return string.Format(System.Globalization.CultureInfo.InvariantCulture, "RGBA({0:F3}, {1:F3}, {2:F3}, {3:F3})", r, g, b, a);
-		}
 	}
 }

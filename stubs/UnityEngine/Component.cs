@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine's Component: a part attached to a GameObject.
-using System;
-
 namespace UnityEngine {
 
 	public class Component : Object {
@@ -23,44 +21,8 @@ namespace UnityEngine {
 			return owner.GetComponent<T>();
 		}
 
-		public Component GetComponent(Type type) {
-			return owner.GetComponent(type);
-		}
-
 		public T GetComponentInChildren<T>() where T : Component {
 			return owner.GetComponentInChildren<T>();
-		}
-
-		public void SendMessage(string methodName) {
-			owner.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value) {
-			owner.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			owner.SendMessage(methodName, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) {
-			owner.SendMessage(methodName, value, options);
-		}
-
-		public void BroadcastMessage(string methodName) {
-			owner.BroadcastMessage(methodName);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter) {
-			owner.BroadcastMessage(methodName, parameter);
-		}
-
-		public void BroadcastMessage(string methodName, SendMessageOptions options) {
-			owner.BroadcastMessage(methodName, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
-			owner.BroadcastMessage(methodName, parameter, options);
 		}
 
 		/// The object became active in the hierarchy (or this was added to an active one).
@@ -71,7 +33,7 @@ namespace UnityEngine {
 		internal virtual void Deactivate() {
 		}
 
-		/// The component or its object is destroyed.
+		/// Its object is destroyed.
 		internal virtual void Destroyed() {
 			destroyed = true;
 		}

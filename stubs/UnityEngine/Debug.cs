@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Debug: log lines go to standard error (and to a callback registered with Application).
+// Stand-in for the Unity engine's Debug: log lines go to standard error.
 using System;
 
 namespace UnityEngine {
@@ -9,31 +9,26 @@ namespace UnityEngine {
 		}
 
 		public static void Log(object message) {
-			Write(LogType.Log, message, null);
+			Write("", message);
 		}
 
 		public static void LogWarning(object message) {
-			Write(LogType.Warning, message, null);
+			Write("Warning: ", message);
 		}
 
 		public static void LogError(object message) {
-			Write(LogType.Error, message, null);
+			Write("Error: ", message);
 		}
 
 		public static void LogException(Exception exception) {
-			Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace);
+			Write("Exception: ", exception.GetType().Name + ": " + exception.Message);
+			if (exception.StackTrace != null) {
+				Console.Error.WriteLine(exception.StackTrace);
+			}
 		}
 
-		static void Write(LogType type, object message, string stackTrace) {
-			string text = message == null ? "Null" : message.ToString();
-			Console.Error.WriteLine(type == LogType.Log ? text : type + ": " + text);
-			if (stackTrace != null) {
-				Console.Error.WriteLine(stackTrace);
-			}
-			Application.LogCallback callback = Application.logCallback;
-			if (callback != null) {
-				callback(text, stackTrace ?? string.Empty, type);
-			}
+		static void Write(string prefix, object message) {
+			Console.Error.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
 		}
 	}
 }

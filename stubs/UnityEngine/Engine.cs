@@ -21,7 +21,7 @@ namespace UnityEngine {
 			}
 			foreach (MonoBehaviour b in current) {
 				if (b.started && Running(b)) {
-					Messages.Send(b, "Update", null);
+					Messages.Send(b, "Update");
 				}
 			}
 			foreach (Coroutine c in coroutines.ToArray()) {
@@ -33,7 +33,7 @@ namespace UnityEngine {
 		}
 
 		static bool Running(MonoBehaviour b) {
-			return !b.destroyed && b.awoken && b.enabledFlag && b.owner.activeInHierarchy;
+			return !b.destroyed && b.awoken && b.owner.activeInHierarchy;
 		}
 
 		/// Runs frames for that many seconds of unscaled time.

@@ -23,10 +23,6 @@ namespace UnityEngine {
 			get { return ownTransform; }
 		}
 
-		public GameObject gameObject {
-			get { return this; }
-		}
-
 		public string tag {
 			get { return ownTag; }
 			set { ownTag = value; }
@@ -118,14 +114,6 @@ namespace UnityEngine {
 			Engine.objects.Remove(this);
 		}
 
-		internal void RemoveComponent(Component component) {
-			if (activeInHierarchy) {
-				component.Deactivate();
-			}
-			component.Destroyed();
-			components.Remove(component);
-		}
-
 		public T AddComponent<T>() where T : Component {
 			return (T)AddComponent(typeof(T));
 		}
@@ -162,18 +150,13 @@ namespace UnityEngine {
 			map[this] = copy;
 			map[ownTransform] = copy.ownTransform;
 			copy.ownTransform.localPosition = ownTransform.localPosition;
-			copy.ownTransform.localRotation = ownTransform.localRotation;
+			copy.ownTransform.localRotationValue = ownTransform.localRotationValue;
 			copy.ownTransform.localScale = ownTransform.localScale;
 			foreach (Component c in components) {
 				if (c is Transform) {
 					continue;
 				}
-				Component cc = copy.AddUnfilled(c.GetType());
-				Behaviour b = c as Behaviour;
-				if (b != null) {
-					((Behaviour)cc).enabledFlag = b.enabledFlag;
-				}
-				map[c] = cc;
+				map[c] = copy.AddUnfilled(c.GetType());
 			}
 			foreach (Transform child in ownTransform.children) {
 				GameObject childCopy = child.gameObject.CopyHierarchy(map);
@@ -218,62 +201,29 @@ namespace UnityEngine {
 			return null;
 		}
 
-		public void SendMessage(string methodName) {
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, object value) {
-			SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options) {
-			SendMessage(methodName, null, options);
-		}
-
-		public void SendMessage(string methodName, object value, SendMessageOptions options) {
-			bool received = Receive(methodName, value);
-			if (!received && options == SendMessageOptions.RequireReceiver) {
-				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-			}
-		}
-
 		public void BroadcastMessage(string methodName) {
-			BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter) {
-			BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
+			BroadcastMessage(methodName, SendMessageOptions.RequireReceiver);
 		}
 
 		public void BroadcastMessage(string methodName, SendMessageOptions options) {
-			BroadcastMessage(methodName, null, options);
-		}
-
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) {
-			bool received = Broadcast(methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver) {
+			if (!Broadcast(methodName) && options == SendMessageOptions.RequireReceiver) {
 				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
 			}
 		}
 
-		bool Broadcast(string methodName, object value) {
-			bool received = Receive(methodName, value);
-			foreach (Transform child in ownTransform.children.ToArray()) {
-				received |= child.gameObject.Broadcast(methodName, value);
-			}
-			return received;
-		}
-
-		// Messages go to every script of an object active in the hierarchy, enabled or not.
-		bool Receive(string methodName, object value) {
+		// The message goes to every script of this object and its children that is active in the hierarchy.
+		bool Broadcast(string methodName) {
 			if (!activeInHierarchy) {
 				return false;
 			}
 			bool received = false;
 			foreach (Component c in components.ToArray()) {
 				if (c is MonoBehaviour && !c.destroyed) {
-					received |= Messages.Send(c, methodName, value);
+					received |= Messages.Send(c, methodName);
 				}
+			}
+			foreach (Transform child in ownTransform.children.ToArray()) {
+				received |= child.gameObject.Broadcast(methodName);
 			}
 			return received;
 		}

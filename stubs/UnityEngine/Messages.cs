@@ -8,66 +8,38 @@ namespace UnityEngine {
 	internal static class Messages {
 		static Dictionary<string, MethodInfo> cache = new Dictionary<string, MethodInfo>();
 
-		public static MethodInfo Find(Type type, string methodName, bool withValue) {
-			string key = type.FullName + ":" + methodName + ":" + withValue;
+		/// The parameterless method of that name declared on the type or the nearest base that has one.
+		static MethodInfo Find(Type type, string methodName) {
+			string key = type.FullName + ":" + methodName;
 			MethodInfo found;
 			if (cache.TryGetValue(key, out found)) {
 				return found;
 			}
 			for (Type t = type; t != null && found == null; t = t.BaseType) {
-				MethodInfo oneParam = null;
-				foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-					if (m.Name != methodName || m.IsGenericMethodDefinition) {
-						continue;
-					}
-					int count = m.GetParameters().Length;
-					if (count == 0 && !withValue) {
-						found = m;
-						break;
-					}
-					if (count == 1) {
-						oneParam = m;
-					}
-				}
-				if (found == null) {
-					found = oneParam;
-				}
-				if (found == null && withValue) {
-					foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
-						if (m.Name == methodName && m.GetParameters().Length == 0) {
-							found = m;
-						}
-					}
-				}
+				found = t.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
 			}
 			cache[key] = found;
 			return found;
 		}
 
 		/// Calls the method if the script has it; true if it did.
-		public static bool Send(Component target, string methodName, object value) {
-			MethodInfo method = Find(target.GetType(), methodName, value != null);
-			if (method == null) {
-				return false;
+		public static bool Send(Component target, string methodName) {
+			MethodInfo method = Find(target.GetType(), methodName);
+			if (method != null) {
+				Invoke(target, method);
 			}
-			Invoke(target, method, value);
-			return true;
+			return method != null;
 		}
 
 		/// Calls the method if the script has it and hands back what it returned.
-		public static object Call(Component target, string methodName, object value) {
-			MethodInfo method = Find(target.GetType(), methodName, value != null);
-			return method == null ? null : Invoke(target, method, value);
+		public static object Call(Component target, string methodName) {
+			MethodInfo method = Find(target.GetType(), methodName);
+			return method == null ? null : Invoke(target, method);
 		}
 
-		static object Invoke(Component target, MethodInfo method, object value) {
-			ParameterInfo[] parameters = method.GetParameters();
-			object[] args = null;
-			if (parameters.Length == 1) {
-				args = new object[] { value ?? (parameters[0].ParameterType.IsValueType ? Activator.CreateInstance(parameters[0].ParameterType) : null) };
-			}
+		static object Invoke(Component target, MethodInfo method) {
 			try {
-				return method.Invoke(target, args);
+				return method.Invoke(target, null);
 			} catch (TargetInvocationException e) {
 				Debug.LogException(e.InnerException ?? e);
 			} catch (Exception e) {

@@ -1,11 +1,10 @@
 // Stand-in for the Unity engine's MonoBehaviour: scripts, their messages (called by reflection) and coroutines.
 using System.Collections;
 using System.Collections.Generic;
-using System.Reflection;
 
 namespace UnityEngine {
 
-	public class MonoBehaviour : Behaviour {
+	public class MonoBehaviour : Component {
 		internal bool awoken;
 		internal bool started;
 		internal bool onEnabled;
@@ -14,33 +13,27 @@ namespace UnityEngine {
 		internal override void Activate() {
 			if (!awoken) {
 				awoken = true;
-				Messages.Send(this, "Awake", null);
+				Messages.Send(this, "Awake");
 			}
-			if (enabledFlag && !onEnabled && !destroyed && owner.activeInHierarchy) {
+			if (!onEnabled && !destroyed && owner.activeInHierarchy) {
 				onEnabled = true;
-				Messages.Send(this, "OnEnable", null);
+				Messages.Send(this, "OnEnable");
 			}
 		}
 
-		// The engine calls OnDisable when the script or its object is turned off; turning off the object also ends its coroutines.
+		// Turning the object off (or destroying it) calls OnDisable and ends the script's coroutines.
 		internal override void Deactivate() {
 			if (onEnabled) {
 				onEnabled = false;
-				Messages.Send(this, "OnDisable", null);
+				Messages.Send(this, "OnDisable");
 			}
-			if (!owner.activeInHierarchy || destroyed) {
-				StopAllCoroutines();
-			}
+			StopAllCoroutines();
 		}
 
 		internal override void Destroyed() {
-			if (onEnabled) {
-				onEnabled = false;
-				Messages.Send(this, "OnDisable", null);
-			}
-			StopAllCoroutines();
+			Deactivate();
 			if (awoken) {
-				Messages.Send(this, "OnDestroy", null);
+				Messages.Send(this, "OnDestroy");
 			}
 			destroyed = true;
 			Engine.behaviours.Remove(this);
@@ -49,7 +42,7 @@ namespace UnityEngine {
 		/// Start runs before the first Update; an IEnumerator Start runs as a coroutine.
 		internal void CallStart() {
 			started = true;
-			object result = Messages.Call(this, "Start", null);
+			object result = Messages.Call(this, "Start");
 			IEnumerator routine = result as IEnumerator;
 			if (routine != null) {
 				StartCoroutine(routine);
@@ -61,16 +54,11 @@ namespace UnityEngine {
 		}
 
 		public Coroutine StartCoroutine(string methodName) {
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value) {
-			MethodInfo method = Messages.Find(GetType(), methodName, value != null);
-			if (method == null) {
+			IEnumerator routine = Messages.Call(this, methodName) as IEnumerator;
+			if (routine == null) {
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
 				return null;
 			}
-			IEnumerator routine = (IEnumerator)method.Invoke(this, method.GetParameters().Length == 1 ? new object[] { value } : null);
 			return StartCoroutine(routine, methodName);
 		}
 

@@ -7,22 +7,12 @@ using System.Reflection;
 namespace UnityEngine {
 
 	public class Object {
-		static int nextId = 1;
-		int instanceId = nextId++;
 		string objectName = string.Empty;
 		internal bool destroyed;
 
 		public virtual string name {
 			get { return objectName; }
 			set { objectName = value; }
-		}
-
-		public int GetInstanceID() {
-			return instanceId;
-		}
-
-		public override string ToString() {
-			return name + " (" + GetType().Name + ")";
 		}
 
 		public override bool Equals(object other) {
@@ -33,7 +23,7 @@ namespace UnityEngine {
 		}
 
 		public override int GetHashCode() {
-			return instanceId;
+			return base.GetHashCode();
 		}
 
 		static bool IsNull(Object o) {
@@ -53,31 +43,18 @@ namespace UnityEngine {
 			return !(a == b);
 		}
 
-		public static implicit operator bool(Object o) {
-			return !IsNull(o);
-		}
-
+		/// The game instantiates only game objects (prefabs and templates).
 		public static Object Instantiate(Object original) {
 			if (IsNull(original)) {
 				throw new ArgumentException("The Object you want to instantiate is null.");
 			}
-			GameObject go = original as GameObject;
-			Component component = original as Component;
-			if (go == null && component != null) {
-				go = component.gameObject;
-			}
-			if (go == null) {
-				return original;
-			}
+			GameObject go = (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy = go.CopyHierarchy(map);
 			copy.name = go.name + "(Clone)";
 			Remap(map);
 			if (go.activeSelf || go.isTemplate) {
 				copy.SetActive(true);
-			}
-			if (component != null) {
-				return map.ContainsKey(component) ? map[component] : copy.transform;
 			}
 			return copy;
 		}
@@ -120,34 +97,11 @@ namespace UnityEngine {
 			return value;
 		}
 
-		public static void Destroy(Object obj) {
-			if (IsNull(obj)) {
-				return;
+		/// The game destroys only game objects.
+		public static void Destroy(GameObject obj) {
+			if ((object)obj != null) {
+				obj.DestroyGameObject();
 			}
-			GameObject go = obj as GameObject;
-			if (go != null) {
-				go.DestroyGameObject();
-				return;
-			}
-			Component component = obj as Component;
-			if (component != null) {
-				if (component is Transform) {
-					Debug.LogError("Can't destroy Transform component of '" + component.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
-					return;
-				}
-				component.gameObject.RemoveComponent(component);
-				return;
-			}
-			obj.destroyed = true;
-		}
-
-		public static Object FindObjectOfType(Type type) {
-			Object[] found = FindObjectsOfType(type);
-			return found.Length > 0 ? found[0] : null;
-		}
-
-		public static T FindObjectOfType<T>() where T : Object {
-			return (T)FindObjectOfType(typeof(T));
 		}
 
 		public static Object[] FindObjectsOfType(Type type) {
@@ -155,9 +109,6 @@ namespace UnityEngine {
 			foreach (GameObject go in Engine.objects) {
 				if (!go.activeInHierarchy) {
 					continue;
-				}
-				if (type.IsAssignableFrom(typeof(GameObject))) {
-					found.Add(go);
 				}
 				foreach (Component c in go.components) {
 					if (type.IsInstanceOfType(c)) {
@@ -167,6 +118,5 @@ namespace UnityEngine {
 			}
 			return found.ToArray();
 		}
-
 	}
 }

@@ -8,7 +8,6 @@ namespace UnityEngine {
 
 	public static class PlayerPrefs {
 		static Dictionary<string, string[]> values;
-		static string loadedFrom;
 
 		static string FilePath {
 			get { return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json"); }
@@ -17,9 +16,8 @@ namespace UnityEngine {
 		// Each value is kept as { type, text }; a key read as another type gives the default, as in the engine.
 		static Dictionary<string, string[]> Values {
 			get {
-				string file = FilePath;
-				if (values == null || loadedFrom != file) {
-					loadedFrom = file;
+				if (values == null) {
+					string file = FilePath;
 					values = File.Exists(file)
 						? JsonSerializer.Deserialize<Dictionary<string, string[]>>(File.ReadAllText(file))
 						: new Dictionary<string, string[]>();
@@ -75,7 +73,6 @@ namespace UnityEngine {
 
 		internal static void Reset() {
 			values = null;
-			loadedFrom = null;
 		}
 	}
 }

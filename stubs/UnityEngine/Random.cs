@@ -18,10 +18,9 @@ namespace UnityEngine {
 			return max <= min ? min : generator.Next(min, max);
 		}
 
-		/// Both ends inclusive.
+		/// From min up to max.
 		public static float Range(float min, float max) {
 			return min + (max - min) * (float)generator.NextDouble();
 		}
-
 	}
 }

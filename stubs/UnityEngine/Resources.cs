@@ -37,8 +37,8 @@ namespace UnityEngine {
 			return asset;
 		}
 
-		public static AsyncOperation UnloadUnusedAssets() {
-			return new AsyncOperation();
+		/// Nothing is held here that could be unloaded.
+		public static void UnloadUnusedAssets() {
 		}
 
 		// Lines: "Type" (a component on the root), "child/Type" or "a/b/Type" (on a child of that name, made on first

@@ -15,7 +15,7 @@ namespace UnityEngine {
 				return fields;
 			}
 			fields = new List<FieldInfo>();
-			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType) {
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType) {
 				foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (field.IsInitOnly || field.IsDefined(typeof(NonSerializedAttribute), false) || typeof(Delegate).IsAssignableFrom(field.FieldType)) {
 						continue;
@@ -30,10 +30,9 @@ namespace UnityEngine {
 		}
 
 		/// Fills each unset GameObject or component field as the editor would have: the nearest such component on the
-		/// object or an ancestor, else the child named after the field, ignoring case (given that component if it lacks it), else a
-		/// deeper object of that name carrying that component, else a
-		/// new child of that name carrying one. New children are returned inactive, to be activated after the
-		/// component's own Awake.
+		/// object or an ancestor, else the child named after the field, ignoring case (given that component if it lacks it),
+		/// else a deeper object of that name carrying that component, else a new child of that name carrying one. New
+		/// children are returned inactive, to be activated after the component's own Awake.
 		public static void Fill(Component component, List<GameObject> newChildren) {
 			foreach (FieldInfo field in SerializedFields(component.GetType())) {
 				Type type = field.FieldType;
@@ -41,7 +40,7 @@ namespace UnityEngine {
 					continue;
 				}
 				bool isGameObject = type == typeof(GameObject);
-				if (!isGameObject && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(Behaviour) || type == typeof(MonoBehaviour))) {
+				if (!isGameObject && (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || type == typeof(Component) || type == typeof(MonoBehaviour))) {
 					continue;
 				}
 				Component found = null;
@@ -49,7 +48,7 @@ namespace UnityEngine {
 					found = t.gameObject.GetComponent(type);
 				}
 				if (found == null) {
-					Transform named = component.transform.Find(field.Name);
+					Transform named = null;
 					foreach (Transform c in component.transform) {
 						if (named == null && string.Equals(c.name, field.Name, StringComparison.OrdinalIgnoreCase)) {
 							named = c;

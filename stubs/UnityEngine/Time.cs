@@ -4,7 +4,6 @@ namespace UnityEngine {
 	public static class Time {
 		internal const float step = 1f / 60f;
 		internal static double timeD;
-		internal static double realtimeD;
 		static float delta = step;
 		static float scale = 1f;
 		static int frames;
@@ -22,10 +21,6 @@ namespace UnityEngine {
 			set { scale = value; }
 		}
 
-		public static float realtimeSinceStartup {
-			get { return (float)realtimeD; }
-		}
-
 		public static int frameCount {
 			get { return frames; }
 		}
@@ -34,12 +29,10 @@ namespace UnityEngine {
 			frames++;
 			delta = step * scale;
 			timeD += delta;
-			realtimeD += step;
 		}
 
 		internal static void Reset() {
 			timeD = 0;
-			realtimeD = 0;
 			delta = step;
 			scale = 1f;
 			frames = 0;

@@ -8,7 +8,7 @@ namespace UnityEngine {
 		Transform parentTransform;
 		internal List<Transform> children = new List<Transform>();
 		Vector3 localPositionValue = Vector3.zero;
-		Quaternion localRotationValue = Quaternion.identity;
+		internal Quaternion localRotationValue = Quaternion.identity;
 		Vector3 localScaleValue = Vector3.one;
 
 		internal Transform() {
@@ -20,12 +20,6 @@ namespace UnityEngine {
 			set {
 				if (value == parentTransform) {
 					return;
-				}
-				for (Transform t = value; t != null; t = t.parentTransform) {
-					if (t == this) {
-						Debug.LogError("Can't make '" + name + "' a child of its own descendant.");
-						return;
-					}
 				}
 				Vector3 worldPosition = position;
 				Quaternion worldRotation = rotation;
@@ -57,11 +51,6 @@ namespace UnityEngine {
 		public Vector3 localPosition {
 			get { return localPositionValue; }
 			set { localPositionValue = value; }
-		}
-
-		public Quaternion localRotation {
-			get { return localRotationValue; }
-			set { localRotationValue = value; }
 		}
 
 		public Vector3 localScale {
@@ -115,23 +104,14 @@ namespace UnityEngine {
 			return children[index];
 		}
 
-		/// A child by name, or by a path of names split with '/'.
+		/// A child by name.
 		public Transform Find(string name) {
-			Transform current = this;
-			foreach (string part in name.Split('/')) {
-				Transform next = null;
-				foreach (Transform child in current.children) {
-					if (child.name == part) {
-						next = child;
-						break;
-					}
+			foreach (Transform child in children) {
+				if (child.name == name) {
+					return child;
 				}
-				if (next == null) {
-					return null;
-				}
-				current = next;
 			}
-			return current;
+			return null;
 		}
 
 		public Transform FindChild(string name) {

@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine's Vector3.
-using System;
-
 namespace UnityEngine {
 
 	public struct Vector3 {
@@ -14,12 +12,6 @@ namespace UnityEngine {
 			this.z = z;
 		}
 
-		public Vector3(float x, float y) {
-			this.x = x;
-			this.y = y;
-			this.z = 0f;
-		}
-
 		public static Vector3 zero { get { return new Vector3(0f, 0f, 0f); } }
 		public static Vector3 one { get { return new Vector3(1f, 1f, 1f); } }
 		public static Vector3 up { get { return new Vector3(0f, 1f, 0f); } }
@@ -31,28 +23,6 @@ namespace UnityEngine {
 
 		public static Vector3 operator -(Vector3 a, Vector3 b) {
 			return new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
-		}
-
-		/// Equal when closer than 1e-5, as in the engine.
-		public static bool operator ==(Vector3 a, Vector3 b) {
-			Vector3 d = a - b;
-			return d.x * d.x + d.y * d.y + d.z * d.z < 9.99999944E-11f;
-		}
-
-		public static bool operator !=(Vector3 a, Vector3 b) {
-			return !(a == b);
-		}
-
-		public override bool Equals(object other) {
-			if (!(other is Vector3)) {
-				return false;
-			}
-			Vector3 v = (Vector3)other;
-			return x.Equals(v.x) && y.Equals(v.y) && z.Equals(v.z);
-		}
-
-		public override int GetHashCode() {
-			return x.GetHashCode() ^ (y.GetHashCode() << 2) ^ (z.GetHashCode() >> 2);
 		}
 
 		public override string ToString() {

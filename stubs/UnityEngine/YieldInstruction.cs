@@ -1,6 +1,0 @@
-// Stand-in for the Unity engine's YieldInstruction: the base of what a coroutine can wait on.
-namespace UnityEngine {
-
-	public class YieldInstruction {
-	}
-}
