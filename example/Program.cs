@@ -1,9 +1,8 @@
 // The engine's part of the game: sets the data folder, loads the first scene, runs frames, and turns
-// each line of standard input into a tap, as the engine and a player would.
+// each line of standard input into what a player's finger or the back key does to a control on screen.
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using UnityEngine;
 
 public static class Program {
@@ -39,7 +38,7 @@ public static class Program {
 				}
 				continue;
 			}
-			if (!Tap(line)) {
+			if (!Act(line)) {
 				Console.WriteLine("? " + line);
 			}
 			RunAndPrint(0.5f);
@@ -47,57 +46,73 @@ public static class Program {
 	}
 
 	/// <summary>
-	/// "Type.Method" invokes that public handler on the active component of that type; anything
-	/// else is the name of an active object whose UIButton is tapped.
+	/// One line of what a player does: "list", "tap X", "double X", "hold X seconds", "toggle X",
+	/// "drag X value", "type X text" or "key Escape"; X names a control on screen by its name or
+	/// its path of names.
 	/// </summary>
-	private static bool Tap(string what) {
-		int dot = what.LastIndexOf('.');
-		if (dot > 0) {
-			Type type = FindType(what.Substring(0, dot));
-			if (type != null) {
-				MethodInfo method = type.GetMethod(what.Substring(dot + 1), BindingFlags.Public | BindingFlags.Instance, null, Type.EmptyTypes, null);
-				Component component = FindActive(type);
-				if (method == null || component == null) {
-					return false;
-				}
-				try {
-					method.Invoke(component, null);
-				} catch (TargetInvocationException e) {
-					Debug.LogException(e.InnerException);
-				}
-				return true;
+	private static bool Act(string line) {
+		if (line == "list") {
+			foreach (KeyValuePair<string, AutoSpriteControlBase> shown in Finger.OnScreen()) {
+				Console.WriteLine("  " + shown.Key + Label(shown.Value));
 			}
+			return true;
 		}
-		GameObject go = GameObject.Find(what);
-		if (go == null) {
+		int space = line.IndexOf(' ');
+		if (space < 0) {
 			return false;
 		}
-		UIButton button = go.GetComponent<UIButton>();
-		if (button == null) {
+		string verb = line.Substring(0, space);
+		string rest = line.Substring(space + 1).Trim();
+		if (verb == "key") {
+			KeyCode key;
+			if (!Enum.TryParse(rest, out key)) {
+				return false;
+			}
+			Input.Press(key);
+			return true;
+		}
+		if (verb == "tap" || verb == "toggle") {
+			return Finger.Tap(rest);
+		}
+		if (verb == "double") {
+			return Finger.DoubleTap(rest);
+		}
+		// the control, then one more word: the seconds, the value or the text
+		int last = verb == "type" ? rest.IndexOf(' ') : rest.LastIndexOf(' ');
+		if (last < 0) {
 			return false;
 		}
-		button.Tap();
-		return true;
+		string control = rest.Substring(0, last);
+		string argument = rest.Substring(last + 1);
+		if (verb == "type") {
+			return Finger.Type(control, argument);
+		}
+		float number;
+		if (!float.TryParse(argument, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out number)) {
+			return false;
+		}
+		if (verb == "hold") {
+			return Finger.Hold(control, number);
+		}
+		return verb == "drag" && Finger.Drag(control, number);
 	}
 
-	private static Type FindType(string name) {
-		foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies()) {
-			Type type = assembly.GetType(name);
-			if (type != null && typeof(Component).IsAssignableFrom(type)) {
-				return type;
+	/// <summary>
+	/// The control's own text, else the texts beside it (a card's name and numbers).
+	/// </summary>
+	private static string Label(AutoSpriteControlBase control) {
+		List<string> texts = new List<string>();
+		if (!string.IsNullOrEmpty(control.Text)) {
+			texts.Add(control.Text);
+		} else if (control.transform.parent != null) {
+			foreach (Transform child in control.transform.parent) {
+				SpriteText label = child.GetComponent<SpriteText>();
+				if (label != null && child.gameObject.activeInHierarchy && label.Text.Length > 0) {
+					texts.Add(label.Text);
+				}
 			}
 		}
-		return null;
-	}
-
-	private static Component FindActive(Type type) {
-		foreach (UnityEngine.Object found in UnityEngine.Object.FindObjectsOfType(type)) {
-			Component component = found as Component;
-			if (component != null && component.gameObject.activeInHierarchy) {
-				return component;
-			}
-		}
-		return null;
+		return texts.Count == 0 ? string.Empty : "  \"" + string.Join(" ", texts.ToArray()).Replace("\n", " / ") + "\"";
 	}
 
 	/// <summary>

@@ -195,6 +195,7 @@ public class DeckEditor : MonoBehaviour {
 
 	private CombatCardListItem AddRow(GameObject listGO, string cardName, int copies, float x) {
 		GameObject rowGO = The.One.cardListItemPool.Pop();
+		rowGO.name = cardName;
 		rowGO.transform.parent = listGO.transform;
 		rowGO.transform.localPosition = new Vector3(x, 0, 0);
 		CombatCardListItem item = rowGO.GetComponent<CombatCardListItem>();

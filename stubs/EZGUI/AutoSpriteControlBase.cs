@@ -71,23 +71,22 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 		}
 	}
 
-	/// Stand-in only: a finger pressed and lifted on the control at once, as the kit's input manager reports it:
-	/// PRESS, then TAP. Only a control active in the scene gets it; an exception from a delegate is logged.
+	/// Stand-in only (see Finger): a finger pressed and lifted on the control at once: PRESS, then TAP.
 	public void Tap() {
-		Send(POINTER_INFO.INPUT_EVENT.PRESS);
-		Send(POINTER_INFO.INPUT_EVENT.TAP);
+		Send(POINTER_INFO.INPUT_EVENT.PRESS, Vector3.zero);
+		Send(POINTER_INFO.INPUT_EVENT.TAP, Vector3.zero);
 	}
 
-	/// Stand-in only: one pointer event on the control, as the kit's input manager sends it (for a hold, a drag or a
-	/// release that Tap() does not cover). A disabled or hidden control ignores it.
-	public void Send(POINTER_INFO.INPUT_EVENT evt) {
+	/// Stand-in only (see Finger): one pointer event on the control, the finger moved that far from where it was
+	/// pressed. A disabled or hidden control ignores it; a drag on a control of a scroll list's item scrolls the list.
+	internal void Send(POINTER_INFO.INPUT_EVENT evt, Vector3 moved) {
 		if (!gameObject.activeInHierarchy || !m_controlIsEnabled || IsHidden()) {
 			return;
 		}
 		POINTER_INFO ptr = new POINTER_INFO();
 		ptr.evt = evt;
-		ptr.devicePos = transform.position;
 		ptr.origPos = transform.position;
+		ptr.devicePos = transform.position + moved;
 		ptr.activeTime = Time.time;
 		try {
 			if (inputDelegate != null) {
@@ -95,6 +94,9 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 			}
 			if (m_controlIsEnabled && ptr.evt == POINTER_INFO.INPUT_EVENT.TAP) {
 				Invoked();
+			}
+			if (evt == POINTER_INFO.INPUT_EVENT.DRAG) {
+				UIScrollList.Scroll(gameObject, moved.x);
 			}
 		} catch (System.Exception e) {
 			Debug.LogException(e);

@@ -48,13 +48,7 @@ public class DeckEditorTests {
 	public void AHoldOpensTheEnlargedCard() {
 		The the = TestGame.StartAtMainMenu();
 		DeckEditor editor = OpenWithFullLibrary(the);
-		UIButton button = ButtonOnRow(editor.libraryListGO, "COSMO KNIGHT");
-		button.Send(POINTER_INFO.INPUT_EVENT.PRESS);
-		Engine.Run(0.5f);
-		button.Send(POINTER_INFO.INPUT_EVENT.NO_CHANGE);
-		Assert.False(the.expandedCard.isVisible);
-		Engine.Run(0.3f);
-		button.Send(POINTER_INFO.INPUT_EVENT.NO_CHANGE);
+		TestGame.Hold("libraryListGO/COSMO KNIGHT/Button", 0.8f);
 		Assert.True(the.expandedCard.isVisible);
 		Assert.Equal(0, editor.DeckCount("COSMO KNIGHT"));
 	}

@@ -30,10 +30,8 @@ public class OptionsTests {
 
 		options.TurboModeToggleBtn.Tap();
 		Assert.True(options.TurboFlame.gameObject.activeSelf);
-		options.MusicVolumeSlider.Value = 0.3f;
-		options.MusicVolumeSlider.Send(POINTER_INFO.INPUT_EVENT.RELEASE);
-		options.SoundFXVolumeSlider.Value = 0.4f;
-		options.SoundFXVolumeSlider.Send(POINTER_INFO.INPUT_EVENT.RELEASE);
+		TestGame.Drag("MusicVolumeSlider", 0.3f);
+		TestGame.Drag("SoundFXVolumeSlider", 0.4f);
 		Assert.Equal(0.3f, the.soundMgr.themeBattleSource.volume);
 		Assert.Equal(0.4f, the.soundMgr.buttonSource.volume);
 

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using UnityEngine;
+using Xunit;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
@@ -41,5 +42,41 @@ public static class TestGame {
 		Engine.RunUntil(() => the.mainMenu.state == MainMenu.State.Visible, 30f);
 		// The menu's labels are filled a few frames after it shows.
 		Engine.Run(0.5f);
+	}
+
+	/// <summary>
+	/// A tap on the control on screen with that name or path of names (see Finger), then a frame;
+	/// the test fails when no such control is on screen.
+	/// </summary>
+	public static void Tap(string control) {
+		Assert.True(Finger.Tap(control), "not on screen: " + control);
+		Engine.Frame();
+	}
+
+	public static void DoubleTap(string control) {
+		Assert.True(Finger.DoubleTap(control), "not on screen: " + control);
+		Engine.Frame();
+	}
+
+	public static void Hold(string control, float seconds) {
+		Assert.True(Finger.Hold(control, seconds), "not on screen: " + control);
+		Engine.Frame();
+	}
+
+	public static void Drag(string control, float amount) {
+		Assert.True(Finger.Drag(control, amount), "not on screen: " + control);
+		Engine.Frame();
+	}
+
+	public static void Type(string control, string text) {
+		Assert.True(Finger.Type(control, text), "not on screen: " + control);
+	}
+
+	/// <summary>
+	/// The back key, pressed for the next frame.
+	/// </summary>
+	public static void Key(KeyCode key) {
+		Input.Press(key);
+		Engine.Frame();
 	}
 }
