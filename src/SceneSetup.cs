@@ -92,9 +92,11 @@ public static class SceneSetup {
 		Bind(battleConfirm.retreatButton, battleConfirm, "RetreatTapped");
 		Bind(battleConfirm.medalsButton, battleConfirm, "MedalsTapped");
 		Bind(battleConfirm.cardsButton, battleConfirm, "CardsTapped");
+		Bind(Child<UIButton>(battleConfirm.transform, "deck1Button"), battleConfirm, "Deck1Tapped");
 		Bind(battleConfirm.deck2Button, battleConfirm, "Deck2Tapped");
 		Bind(battleConfirm.deck3Button, battleConfirm, "Deck3Tapped");
 		Bind(battleConfirm.cardCollectionOverlayButton, battleConfirm, "CloseCardsPopup");
+		Bind(Child<UIButton>(battleConfirm.medalLegendPopupGO.transform, "medalLegendOverlayButton"), battleConfirm, "CloseMedalsPopup");
 	}
 
 	/// <summary>

@@ -45,6 +45,22 @@ public static class TestGame {
 	}
 
 	/// <summary>
+	/// From the main menu, through the controls: the opponent's marker, deck 1, then frames until
+	/// the player's first turn can be played.
+	/// </summary>
+	public static BattleMgr IntoBattle(The the, string commander) {
+		Tap(commander);
+		Tap("deck1Button");
+		Assert.True(Engine.RunUntil(() => the.battleMgrExists && PlayerCanPlay(the.battleMgr), 30f));
+		return the.battleMgr;
+	}
+
+	public static bool PlayerCanPlay(BattleMgr battle) {
+		return battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
+			&& battle.dashboard.fightButton.controlIsEnabled && battle.calcLogic.spawningNumerals == 0;
+	}
+
+	/// <summary>
 	/// A tap on the control on screen with that name or path of names (see Finger), then a frame;
 	/// the test fails when no such control is on screen.
 	/// </summary>
