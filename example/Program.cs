@@ -98,7 +98,8 @@ public static class Program {
 	}
 
 	/// <summary>
-	/// The control's own text, else the texts beside it (a card's name and numbers).
+	/// The control's own text, else the texts beside it (a card's name and numbers) and the digits
+	/// drawn there (a card's cost: one placeholder sprite a digit, named after it).
 	/// </summary>
 	private static string Label(AutoSpriteControlBase control) {
 		List<string> texts = new List<string>();
@@ -111,8 +112,24 @@ public static class Program {
 					texts.Add(label.Text);
 				}
 			}
+			string digits = Digits(control.transform.parent);
+			if (digits.Length > 0) {
+				texts.Insert(0, "(" + digits + ")");
+			}
 		}
 		return texts.Count == 0 ? string.Empty : "  \"" + string.Join(" ", texts.ToArray()).Replace("\n", " / ") + "\"";
+	}
+
+	private static string Digits(Transform parent) {
+		string digits = string.Empty;
+		foreach (Transform child in parent) {
+			string name = child.name.Replace("(Clone)", "");
+			if (child.gameObject.activeInHierarchy && (name == "neg" || (name.Length == 1 && char.IsDigit(name[0])))) {
+				digits += name == "neg" ? "-" : name;
+			}
+			digits += Digits(child);
+		}
+		return digits;
 	}
 
 	/// <summary>

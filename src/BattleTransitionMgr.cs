@@ -12,15 +12,11 @@ public class BattleTransitionMgr : MonoBehaviour {
 	/// </summary>
 	public string deckNameToLoad { get; set; }
 
-	public bool isTransitioning { get; set; }
-
 	public void Awake() {
 		deckNameToLoad = "player1_deck1";
 	}
 
 	public IEnumerator TransitionIntoBattle() {
-		isTransitioning = true;
-
 		// Whatever screen started the battle goes away behind the doors.
 		The.One.battleConfirm.state = BattleConfirm.State.Hidden;
 		Util.MoveOffScreen(The.One.battleConfirm);
@@ -56,8 +52,6 @@ public class BattleTransitionMgr : MonoBehaviour {
 
 		yield return StartCoroutine(The.One.vs.OpenDoors());
 		The.One.soundMgr.RestartLoopedTheme(SoundMgr.SoundName.ThemeBattle);
-
-		isTransitioning = false;
 
 		if (The.One.gameMgr.isTutorial) {
 			// The tutorial deals its own scripted cards and numerals.

@@ -8,8 +8,6 @@ using System.Collections.Generic;
 /// the library; a hold of 0.7 s opens the enlarged card (both handled by CombatCard).
 /// </summary>
 public class DeckEditor : MonoBehaviour {
-	public enum State { Hidden, Visible };
-
 	public GameObject deckListGO;
 	public GameObject libraryListGO;
 	public GameObject numeralListGO;
@@ -20,7 +18,6 @@ public class DeckEditor : MonoBehaviour {
 	public UIButton deck2Button;
 	public UIButton deck3Button;
 
-	public State state { get; set; }
 	public int deckNumber { get; set; }
 	public string deckName { get { return "player1_deck" + deckNumber; } }
 	public List<string> deck { get; set; }
@@ -32,7 +29,6 @@ public class DeckEditor : MonoBehaviour {
 	private List<NumeralCardListItem> _numeralRows = new List<NumeralCardListItem>();
 
 	public void Awake() {
-		state = State.Hidden;
 		deckNumber = 1;
 		backButton.scriptWithMethodToInvoke = this;
 		backButton.methodToInvoke = "BackTapped";
@@ -43,12 +39,6 @@ public class DeckEditor : MonoBehaviour {
 		deck3Button.scriptWithMethodToInvoke = this;
 		deck3Button.methodToInvoke = "Deck3Tapped";
 		Util.MoveOffScreen(this);
-	}
-
-	public void Update() {
-		if (state == State.Visible && Input.GetKeyDown(KeyCode.Escape) && !The.One.expandedCard.isVisible) {
-			BackTapped();
-		}
 	}
 
 	public void InitLayout() {
@@ -71,14 +61,12 @@ public class DeckEditor : MonoBehaviour {
 
 	public void Show() {
 		InitLayout();
-		state = State.Visible;
 		Util.CenterOnScreen(this);
 		Load();
 		Redraw();
 	}
 
 	public void Hide() {
-		state = State.Hidden;
 		ClearRows();
 		Util.MoveOffScreen(this);
 	}
@@ -183,14 +171,6 @@ public class DeckEditor : MonoBehaviour {
 
 		deckLabel.Text = "DECK " + deckNumber + ": " + deck.Count + " CARDS";
 		libraryLabel.Text = "LIBRARY: " + library.Count + " CARDS";
-	}
-
-	public int DeckCount(string cardName) {
-		return _deckRows.ContainsKey(cardName) ? _deckRows[cardName].qty : 0;
-	}
-
-	public int LibraryCount(string cardName) {
-		return _libraryRows.ContainsKey(cardName) ? _libraryRows[cardName].qty : 0;
 	}
 
 	private CombatCardListItem AddRow(GameObject listGO, string cardName, int copies, float x) {

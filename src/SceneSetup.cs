@@ -42,10 +42,22 @@ public static class SceneSetup {
 		SetUpBattleConfirm(the.battleConfirm);
 		SetUpVS(the.vs);
 		SetUpOptionsMenu(the.optionsMenu);
+		// the deck editor's card rows scroll
+		the.deckEditor.deckListGO.AddComponent<UIScrollList>();
+		the.deckEditor.libraryListGO.AddComponent<UIScrollList>();
 		// the story panel's art is a screen wide; it slides out by that width
 		the.story.storySprite.width = 480;
 		Bind(the.story.overlayButton, the.story, "SkipStory");
 		Bind(the.ending.skipButton, the.ending, "SkipButtonTapped");
+
+		// the screens not yet shown start where their own Hide leaves them
+		the.mainMenu.Hide();
+		the.optionsMenu.Hide();
+		the.expandedCard.Hide();
+		the.tapToContinue.Hide();
+		Util.MoveOffScreen(the.battleConfirm);
+		the.battleConfirm.medalLegendPopupGO.SetActive(false);
+		the.battleConfirm.cardCollectionPopupGO.SetActive(false);
 
 		root.SetActive(true);
 		return the;
@@ -95,6 +107,7 @@ public static class SceneSetup {
 		Bind(Child<UIButton>(battleConfirm.transform, "deck1Button"), battleConfirm, "Deck1Tapped");
 		Bind(battleConfirm.deck2Button, battleConfirm, "Deck2Tapped");
 		Bind(battleConfirm.deck3Button, battleConfirm, "Deck3Tapped");
+		Under(battleConfirm.cardCollectionPopupGO, battleConfirm.cardCollectionOverlayButton);
 		Bind(battleConfirm.cardCollectionOverlayButton, battleConfirm, "CloseCardsPopup");
 		Bind(Child<UIButton>(battleConfirm.medalLegendPopupGO.transform, "medalLegendOverlayButton"), battleConfirm, "CloseMedalsPopup");
 	}
@@ -113,7 +126,26 @@ public static class SceneSetup {
 		}
 	}
 
+	/// <summary>
+	/// Every control sits in the container the code moves to show and hide it: the whole options
+	/// on the overlay, the normal and the dev page, their button sets for a battle and off it, and
+	/// the popups on the popup overlay.
+	/// </summary>
 	private static void SetUpOptionsMenu(OptionsMenu optionsMenu) {
+		Under(optionsMenu.overlayButton, optionsMenu.NormalOptionsGO.transform, optionsMenu.DevOptionsGO.transform, optionsMenu.popupOverlayButton);
+		Under(optionsMenu.NormalOptionsGO, optionsMenu.TurboModeToggleBtn, optionsMenu.TurboFlame, optionsMenu.MusicVolumeSlider,
+			optionsMenu.SoundFXVolumeSlider, optionsMenu.DevOptionsButton, optionsMenu.ButtonWrapperBattle.transform, optionsMenu.ButtonWrapperOther.transform);
+		Under(optionsMenu.ButtonWrapperBattle, optionsMenu.RestartButton, optionsMenu.QuitButton, optionsMenu.DrawAgainButton,
+			optionsMenu.FeedbackButtonBattle, optionsMenu.RateButtonBattle);
+		Under(optionsMenu.ButtonWrapperOther, optionsMenu.CreditsButton, optionsMenu.FeedbackButtonOther, optionsMenu.RateButtonOther);
+		Under(optionsMenu.DevOptionsGO, optionsMenu.UnlockAllEnemiesToggleBtn, optionsMenu.PayAnyNumeralToggleBtn, optionsMenu.PacifistCommandersToggleBtn,
+			optionsMenu.XPTextField, optionsMenu.ButtonWrapperBattleDev.transform, optionsMenu.ButtonWrapperOtherDev.transform);
+		Under(optionsMenu.popupOverlayButton, optionsMenu.restartMenuGO.transform, optionsMenu.quitMenuGO.transform, optionsMenu.rateMenuGO.transform,
+			optionsMenu.FillLibraryDialogGO.transform, optionsMenu.NukeLibraryDialogGO.transform);
+		Under(optionsMenu.restartMenuGO, optionsMenu.PopupRestartOKButton, optionsMenu.PopupRestartCancelButton);
+		Under(optionsMenu.quitMenuGO, optionsMenu.PopupQuitOKButton, optionsMenu.PopupQuitCancelButton);
+		Under(optionsMenu.rateMenuGO, optionsMenu.PopupRateOKButton, optionsMenu.PopupRateCancelButton);
+
 		Bind(optionsMenu.overlayButton, optionsMenu, "OverlayTapped");
 		Bind(optionsMenu.popupOverlayButton, optionsMenu, "PopupCancelTapped");
 		Bind(optionsMenu.TurboModeToggleBtn, optionsMenu, "TurboModeToggleTapped");
@@ -132,6 +164,13 @@ public static class SceneSetup {
 		Bind(optionsMenu.PopupRestartCancelButton, optionsMenu, "PopupCancelTapped");
 		// the tutorial is offered off the battle, beside feedback and rate
 		Bind(Child<UIButton>(optionsMenu.ButtonWrapperOther.transform, "TutorialButton"), optionsMenu, "TutorialButtonTapped");
+		Bind(Child<UIButton>(optionsMenu.DevOptionsGO.transform, "BackToNormalOptionsButton"), optionsMenu, "BackToNormalOptionsButtonTapped");
+		// Victory Now ends a battle, so it is offered with the battle's buttons
+		Bind(Child<UIButton>(optionsMenu.ButtonWrapperBattleDev.transform, "VictoryNowButton"), optionsMenu, "VictoryNowButtonTapped");
+		Bind(Child<UIButton>(optionsMenu.ButtonWrapperOtherDev.transform, "FillLibraryButton"), optionsMenu, "FillLibraryButtonTapped");
+		Bind(Child<UIButton>(optionsMenu.ButtonWrapperOtherDev.transform, "NukeLibraryButton"), optionsMenu, "NukeLibraryButtonTapped");
+		Bind(Child<UIButton>(optionsMenu.FillLibraryDialogGO.transform, "FillLibraryOkButton"), optionsMenu, "FillLibraryOkTapped");
+		Bind(Child<UIButton>(optionsMenu.NukeLibraryDialogGO.transform, "NukeLibraryOkButton"), optionsMenu, "NukeLibraryOkTapped");
 	}
 
 	/// <summary>
@@ -157,9 +196,12 @@ public static class SceneSetup {
 		Object.Destroy(battleMgr.cardPileMgr.discardPileYellowGO);
 		battleMgr.cardPileMgr.discardPileBlueGO = battleMgr.discardPileBlueGO;
 		battleMgr.cardPileMgr.discardPileYellowGO = battleMgr.discardPileYellowGO;
+		Util.MoveOffScreen(battleMgr.discardPileBlueGO);
+		Util.MoveOffScreen(battleMgr.discardPileYellowGO);
 
-		// the opponent's speech bubble, with its text in it
+		// the opponent's speech bubble, with its text in it, shown with the first line
 		battleMgr.yellowSpriteText.transform.parent = battleMgr.yellowBubbleGO.transform;
+		battleMgr.yellowBubbleGO.SetActive(false);
 		Bind(battleMgr.yellowBubbleGO.AddComponent<UIButton>(), The.One.speechMgr, "BubbleTapped");
 
 		Object.Destroy(battleMgr.tutorialMgr.gunnyAI.gameObject);
@@ -287,6 +329,20 @@ public static class SceneSetup {
 		go.transform.parent = parent;
 		go.transform.localPosition = Vector3.zero;
 		return go.AddComponent<T>();
+	}
+
+	/// <summary>
+	/// Puts each part under the container, at its origin.
+	/// </summary>
+	private static void Under(Component container, params Component[] parts) {
+		foreach (Component part in parts) {
+			part.transform.parent = container.transform;
+			part.transform.localPosition = Vector3.zero;
+		}
+	}
+
+	private static void Under(GameObject container, params Component[] parts) {
+		Under(container.transform, parts);
 	}
 
 	private static void Bind(AutoSpriteControlBase control, MonoBehaviour script, string method) {

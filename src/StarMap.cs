@@ -6,9 +6,10 @@ using UnityEngine;
 /// </summary>
 public class StarMap : MonoBehaviour {
 	public GameObject[] destinations;
-	public float destinationSpacing = 120f;
-
-	public EnemyCommander centeredOn { get; set; }
+	/// <summary>
+	/// Close enough that every marker stays in view whichever one the map is centred on.
+	/// </summary>
+	public float destinationSpacing = 20f;
 
 	/// <summary>
 	/// The markers are made on the first call, one above the other from Fancybot up, so the map
@@ -39,7 +40,6 @@ public class StarMap : MonoBehaviour {
 		if (destinations[(int)commander] == null) {
 			return;
 		}
-		centeredOn = commander;
 		transform.localPosition = new Vector3(transform.localPosition.x,
 			-destinations[(int)commander].transform.localPosition.y,
 			transform.localPosition.z);

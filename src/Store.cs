@@ -1,14 +1,11 @@
 using UnityEngine;
 using System;
-using System.Collections.Generic;
 
 /// <summary>
 /// Lists the add-on packs by SKU and whether each is owned. Ownership comes from the store, through
 /// persistenceMgr.ownedSkus; nothing here grants a pack.
 /// </summary>
 public class Store : MonoBehaviour {
-	public enum State { Hidden, Visible };
-
 	public static readonly string[] skus = { "traxxfalcons", "andoroidjunior", "blobxzone", "captdefensor", "longbowpanzer" };
 	public static readonly string[] packNames = { "TRAXX FALCONS", "ANDOROID JUNIOR", "BLOB XZONE", "CAPT DEFENSOR", "LONGBOW PANZER" };
 
@@ -16,21 +13,10 @@ public class Store : MonoBehaviour {
 	public SpriteText packsLabel;
 	public UIButton backButton;
 
-	public State state { get; set; }
-	public Dictionary<string, bool> owned { get; set; }
-
 	public void Awake() {
-		state = State.Hidden;
-		owned = new Dictionary<string, bool>();
 		backButton.scriptWithMethodToInvoke = this;
 		backButton.methodToInvoke = "BackTapped";
 		Util.MoveOffScreen(this);
-	}
-
-	public void Update() {
-		if (state == State.Visible && Input.GetKeyDown(KeyCode.Escape)) {
-			BackTapped();
-		}
 	}
 
 	public void Show() {
@@ -39,19 +25,17 @@ public class Store : MonoBehaviour {
 		titleLabel.Text = "STORE";
 		packsLabel.Text = string.Empty;
 		for (int i = 0; i < skus.Length; i++) {
-			owned[skus[i]] = The.One.persistenceMgr.ownedSkus.Contains(skus[i]);
-			packsLabel.Text += packNames[i] + ": " + (owned[skus[i]] ? "OWNED" : "NOT OWNED") + Environment.NewLine;
+			bool owned = The.One.persistenceMgr.ownedSkus.Contains(skus[i]);
+			packsLabel.Text += packNames[i] + ": " + (owned ? "OWNED" : "NOT OWNED") + Environment.NewLine;
 		}
 		backButton.transform.localPosition = new Vector3(
 			-The.One.mainCamera.screenHalfWidthMagnified + 20,
 			The.One.mainCamera.screenHalfHeightMagnified - 20,
 			-1);
 		Util.CenterOnScreen(this);
-		state = State.Visible;
 	}
 
 	public void Hide() {
-		state = State.Hidden;
 		Util.MoveOffScreen(this);
 	}
 

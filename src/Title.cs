@@ -3,14 +3,13 @@ using System.Collections;
 
 /// <summary>
 /// Title screen shown after the story. Its intro plays with the main theme, then it holds until a
-/// tap or a few seconds have passed, and hands over to the main menu, which unloads it.
+/// tap, and hands over to the main menu, which unloads it.
 /// </summary>
 public class Title : MonoBehaviour {
 	public PackedSprite titleSprite;
 	public SpriteText tapLabel;
 	public UIButton overlayButton;
 
-	public const float holdTime = 3f;
 	private bool _isTapped;
 
 	/// <summary>
@@ -38,9 +37,7 @@ public class Title : MonoBehaviour {
 			yield return null;
 		}
 		tapLabel.Text = "TAP TO START";
-		float shownTime = 0f;
-		while (shownTime < holdTime && !_isTapped) {
-			shownTime += Time.deltaTime;
+		while (!_isTapped) {
 			yield return null;
 		}
 		The.One.mainMenu.Show();

@@ -71,8 +71,13 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 		}
 	}
 
+	/// Stand-in only (see Finger): whether a finger on the control does anything.
+	internal bool TakesInput() {
+		return inputDelegate != null || !string.IsNullOrEmpty(methodToInvoke) || this is UISlider || this is UITextField;
+	}
+
 	/// Stand-in only (see Finger): a finger pressed and lifted on the control at once: PRESS, then TAP.
-	public void Tap() {
+	internal void Tap() {
 		Send(POINTER_INFO.INPUT_EVENT.PRESS, Vector3.zero);
 		Send(POINTER_INFO.INPUT_EVENT.TAP, Vector3.zero);
 	}

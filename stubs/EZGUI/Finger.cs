@@ -7,12 +7,15 @@ public static class Finger {
 	/// Two presses this far apart make a double tap.
 	const float doubleTapGap = 0.1f;
 
-	/// The controls on screen, each under the shortest path of names ("parent/child") that picks it out.
+	/// The controls on screen that answer a finger, each under the shortest path of names ("parent/child") that picks
+	/// it out.
 	public static List<KeyValuePair<string, AutoSpriteControlBase>> OnScreen() {
 		List<AutoSpriteControlBase> controls = Visible();
 		List<KeyValuePair<string, AutoSpriteControlBase>> named = new List<KeyValuePair<string, AutoSpriteControlBase>>();
 		foreach (AutoSpriteControlBase control in controls) {
-			named.Add(new KeyValuePair<string, AutoSpriteControlBase>(PathOf(control, controls), control));
+			if (control.TakesInput()) {
+				named.Add(new KeyValuePair<string, AutoSpriteControlBase>(PathOf(control, controls), control));
+			}
 		}
 		return named;
 	}

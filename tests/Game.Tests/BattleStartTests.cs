@@ -16,37 +16,29 @@ public class BattleStartTests {
 		return found;
 	}
 
-	static BattleMgr RunIntoBattle(The the) {
-		Engine.RunUntil(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning &&
-			the.battleMgr.turnMgr.phase == TurnManager.Phase.Deployment && the.battleMgr.calcLogic.spawningNumerals == 0, 20f);
-		Engine.Run(0.5f);
-		return the.battleMgr;
-	}
-
 	[Fact]
 	public void ConfirmationShowsTheOpponentItsSavedMedalsAndOnlyEditedDecks() {
 		The the = TestGame.StartAtMainMenu();
 		BattleConfirm confirm = the.battleConfirm;
-		the.mainMenu.FancybotTapped();
-		Assert.Equal(BattleConfirm.State.Visible, confirm.state);
+		TestGame.Tap("Fancybot");
 		Assert.Equal(EnemyCommander.Fancybot, the.gameMgr.opposingCommander);
 		Assert.False(confirm.deck2Button.controlIsEnabled || confirm.deck3Button.controlIsEnabled);
 		Assert.DoesNotContain(confirm.medalIconSprites, m => m.gameObject.activeSelf);
 
-		confirm.RetreatTapped();
+		TestGame.Tap("retreatButton");
 		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		Assert.Equal(EnemyCommander.None, the.gameMgr.opposingCommander);
-		Assert.Equal(EnemyCommander.Fancybot, the.gameMgr.lastCommanderFought);
+		Assert.Null(Finger.Find("deck1Button"));
 
 		// Medals are read from the prefs on launch; decks count once the editor saved them.
 		PlayerPrefs.SetString("player1_medals_Stardog", "HOPLITE,COLLECTOR");
+		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
 		the.deckMgr.SaveDeck(new List<string> { "SMC GRUNT" }, "player1_deck2", 3);
 		PlayerPrefs.Save();
 		the = TestGame.Restart();
 		TestGame.RunToMainMenu(the);
 		confirm = the.battleConfirm;
-		the.mainMenu.StardogTapped();
-		Assert.Equal(EnemyCommander.Stardog, the.gameMgr.lastCommanderFought);
+		TestGame.Tap("Stardog");
 		Assert.Equal(new[] { (int)EnemyCommander.Stardog },
 			Enumerable.Range(0, confirm.enemySpriteGOs.Length).Where(i => confirm.enemySpriteGOs[i] != null && confirm.enemySpriteGOs[i].activeSelf));
 		Assert.Equal(new[] { 1, 17 },
@@ -56,21 +48,23 @@ public class BattleStartTests {
 	}
 
 	[Fact]
-	public void PopupsOpenAndCloseAndEscapeBacksOutOneLevel() {
+	public void PopupsOpenAndCloseByTheirControlsAndEscapeBacksOutOneLevel() {
 		The the = TestGame.StartAtMainMenu();
 		the.deckMgr.SaveLibrary(new List<string> { "FANCY DRONE", "FANCY DRONE" });
 		BattleConfirm confirm = the.battleConfirm;
-		the.mainMenu.FancybotTapped();
+		TestGame.Tap("Fancybot");
 
-		confirm.MedalsTapped();
+		TestGame.Tap("medalsButton");
 		Assert.True(confirm.medalLegendPopupGO.activeSelf);
-		Input.Press(KeyCode.Escape);
-		Engine.Frame();
+		TestGame.Tap("medalLegendOverlayButton");
+		Assert.False(confirm.medalLegendPopupGO.activeSelf);
+		TestGame.Tap("medalsButton");
+		TestGame.Key(KeyCode.Escape);
 		Assert.False(confirm.medalLegendPopupGO.activeSelf);
 		Assert.Equal(BattleConfirm.State.Visible, confirm.state);
 
 		// The opponent's cards, a row per rarity (commons over two), with the copies owned.
-		confirm.CardsTapped();
+		TestGame.Tap("cardsButton");
 		List<CardCatalogListItem> items = InChildren<CardCatalogListItem>(confirm.cardCollectionPopupGO.transform);
 		Assert.Equal(the.csvMgr.GetCardsByOwner("FANCYBOT").Count, items.Count);
 		Dictionary<CardRarity, float[]> rows = new Dictionary<CardRarity, float[]> {
@@ -83,15 +77,14 @@ public class BattleStartTests {
 		int commons = items.Count(i => i.card.rarity == CardRarity.Common);
 		Assert.Equal((commons + 1) / 2, items.Count(i => i.transform.localPosition.y == 59f));
 
-		confirm.CloseCardsPopup();
+		TestGame.Tap("cardCollectionOverlayButton");
 		Assert.False(confirm.cardCollectionPopupGO.activeSelf);
 		Assert.All(items, i => Assert.False(i.gameObject.activeSelf || i.transform.parent == confirm.cardCollectionPopupGO.transform));
-		confirm.CardsTapped();
+		TestGame.Tap("cardsButton");
 		Assert.Equal(items.Count, InChildren<CardCatalogListItem>(confirm.cardCollectionPopupGO.transform).Count);
-		confirm.CloseCardsPopup();
+		TestGame.Key(KeyCode.Escape);
 
-		Input.Press(KeyCode.Escape);
-		Engine.Frame();
+		TestGame.Key(KeyCode.Escape);
 		Assert.Equal(BattleConfirm.State.Hidden, confirm.state);
 		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		Assert.False(the.battleMgrExists);
@@ -101,8 +94,8 @@ public class BattleStartTests {
 	public void Deck1StartsTheBattleBehindTheDoorsWithBothSidesDealt() {
 		The the = TestGame.StartAtMainMenu();
 		the.soundMgr.themeBattleSource.clip = new AudioClip();
-		the.mainMenu.FancybotTapped();
-		the.battleConfirm.Deck1Tapped();
+		TestGame.Tap("Fancybot");
+		TestGame.Tap("deck1Button");
 
 		Engine.RunUntil(() => the.vs.vsSprite.gameObject.activeSelf, 5f);
 		Assert.Equal(Vector3.zero, the.vs.transform.position);
@@ -110,12 +103,14 @@ public class BattleStartTests {
 		Assert.True(the.vs.yellowAvatarSprites[(int)EnemyCommander.Fancybot].gameObject.activeSelf);
 		Assert.False(the.vs.yellowNameSprites[(int)EnemyCommander.Stardog].gameObject.activeSelf);
 
-		BattleMgr battle = RunIntoBattle(the);
+		Assert.True(Engine.RunUntil(() => the.battleMgrExists && TestGame.PlayerCanPlay(the.battleMgr), 30f));
+		BattleMgr battle = the.battleMgr;
 		Assert.NotEqual(Vector3.zero, the.vs.transform.position);
 		Assert.True(the.soundMgr.themeBattleSource.isPlaying);
-		Assert.Equal(Team.BlueTeam, battle.turnMgr.currentTeam);
 		Assert.Equal(0, battle.scoreMgr.currentScore);
 		Assert.Equal(battle.battle.avatarFrameYellow.transform, battle.CommanderYellow.avatar.transform.parent.parent);
+		// The opponent's bubble shows with its first line, not before.
+		Assert.False(battle.yellowBubbleGO.activeSelf);
 
 		XPLevel level = the.xpMgr.levelInfo;
 		Assert.Equal(level.startingHealth, battle.CommanderBlue.maxHp);
@@ -134,27 +129,25 @@ public class BattleStartTests {
 	}
 
 	[Fact]
-	public void UnloadLeavesNoBattleAndTheNextStartsAfreshFromTheChosenDeck() {
+	public void BackFromTheDebriefUnloadsTheBattleAndTheNextStartsAfreshFromTheChosenDeck() {
 		The the = TestGame.StartAtMainMenu();
-		the.mainMenu.FancybotTapped();
-		the.battleConfirm.Deck1Tapped();
-		BattleMgr first = RunIntoBattle(the);
+		BattleMgr first = TestGame.IntoBattle(the, "Fancybot");
 		first.scoreMgr.AddPoints(50);
-		the.UnloadBattle();
-		Engine.Frame();
+		the.cardListItemPool.Add(the.cardListItemPool.Pop());
+		first.CommanderYellow.currentHp = 0;
+		first.turnMgr.EndCombatPhase();
+		Assert.True(Engine.RunUntil(() => Finger.Find("continueButton") != null, 20f));
+		TestGame.Tap("continueButton");
 		Assert.False(the.battleMgrExists);
 		Assert.True(first == null);
-
-		the.mainMenu.Show();
-		the.mainMenu.FancybotTapped();
-		the.battleConfirm.RetreatTapped();
-		Engine.Run(1f);
-		Assert.False(the.battleMgrExists);
+		Assert.Null(Finger.Find("continueButton"));
+		Assert.Equal(0, the.cardListItemPool.transform.childCount);
 
 		the.deckMgr.SaveDeck(new List<string> { "SMC GRUNT", "SMC GRUNT", "SMC SCOUT", "SMC SCOUT", "SMC SCOUT", "SMC SCOUT" }, "player1_deck2", 3);
-		the.mainMenu.FancybotTapped();
-		the.battleConfirm.Deck2Tapped();
-		BattleMgr second = RunIntoBattle(the);
+		TestGame.Tap("Fancybot");
+		TestGame.Tap("deck2Button");
+		Assert.True(Engine.RunUntil(() => the.battleMgrExists && TestGame.PlayerCanPlay(the.battleMgr), 30f));
+		BattleMgr second = the.battleMgr;
 		Assert.Equal(1, second.turnMgr.currentTurnCounts[(int)Team.BlueTeam]);
 		Assert.Equal(0, second.scoreMgr.currentScore);
 		List<CombatCard> hand = InChildren<CombatCard>(second.cardHand.transform);

@@ -20,10 +20,14 @@ public class BootTests {
 		Assert.Equal(Vector3.zero, new Vector3(title.transform.position.x, title.transform.position.y, 0));
 
 		Engine.RunUntil(() => title.tapLabel.Text == "TAP TO START", 10f);
+		// The title holds until it is tapped; nothing of the menu answers before it shows.
+		Engine.Run(10f);
 		Assert.Equal(MainMenu.State.Hidden, the.mainMenu.state);
+		Assert.Null(Finger.Find("Fancybot"));
+		Assert.Null(Finger.Find("optionsButton"));
 
 		// A tap on the title opens the main menu, which unloads the title.
-		title.overlayButton.Tap();
+		TestGame.Tap("title/overlayButton");
 		Engine.Run(0.5f);
 		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		Assert.True(the.title == null);

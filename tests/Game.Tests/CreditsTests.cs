@@ -6,10 +6,9 @@ public class CreditsTests {
 	public void TheCreditsAloneScrollToTheirEndAndReturnToTheMainMenuOrSkipAtOnce() {
 		The the = TestGame.StartAtMainMenu();
 		Credits credits = the.ending;
-		the.mainMenu.optionsButton.Tap();
+		TestGame.Tap("optionsButton");
 		Engine.Run(0.2f);
-		the.optionsMenu.CreditsButton.Tap();
-		Engine.Frame();
+		TestGame.Tap("CreditsButton");
 		Assert.Equal(MainMenu.State.Hidden, the.mainMenu.state);
 		Assert.True(credits.isScrolling);
 		Assert.Contains("PROGRAMMED BY:", credits.creditsLabel.Text);
@@ -24,35 +23,33 @@ public class CreditsTests {
 		Assert.False(credits.gameObject.activeSelf);
 		Assert.Equal(0, PlayerPrefs.GetInt("credits", 0));
 
-		the.mainMenu.optionsButton.Tap();
+		TestGame.Tap("optionsButton");
 		Engine.Run(0.2f);
-		the.optionsMenu.ViewCreditsButtonTapped();
+		TestGame.Tap("CreditsButton");
 		Engine.Run(0.5f);
-		credits.skipButton.Tap();
+		TestGame.Tap("skipButton");
 		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		Assert.False(credits.gameObject.activeSelf);
 	}
 
 	[Fact]
 	public void TheFirstWinAgainstHateBitPlaysTheEndingOnceThenTheDebrief() {
-		The the = TestGame.StartAtMainMenu();
-		Credits credits = the.ending;
+		The the = TestGame.Start();
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
-		the.persistenceMgr.LoadPrefs();
-		the.mainMenu.Show();
-		Engine.Run(0.5f);
+		PlayerPrefs.Save();
+		the = TestGame.Restart();
+		TestGame.RunToMainMenu(the);
+		Credits credits = the.ending;
 
 		for (int win = 1; win <= 2; win++) {
-			the.mainMenu.discoveredCommanderGOs[(int)EnemyCommander.HateBit].GetComponent<UIButton>().Tap();
-			the.battleConfirm.Deck1Tapped();
-			Engine.RunUntil(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning && the.battleMgr.dashboard.fightButton.controlIsEnabled, 30f);
+			TestGame.IntoBattle(the, "HateBit");
 			the.battleMgr.CommanderYellow.currentHp = 0;
 			the.battleMgr.turnMgr.EndCombatPhase();
 			Engine.Run(0.5f);
 
 			if (win == 1) {
 				Assert.True(credits.gameObject.activeSelf);
-				Assert.Equal(Debrief.State.Hidden, the.debrief.state);
+				Assert.Null(Finger.Find("continueButton"));
 				// The message is typed a letter at a time after two seconds.
 				Engine.Run(3f);
 				Assert.InRange(credits.creditsLabel.Text.Length, 1, 14);
@@ -62,15 +59,13 @@ public class CreditsTests {
 				Assert.Contains("GALAXY IS RESCUED.", credits.creditsLabel.Text);
 				Assert.True(credits.rainbowSprite.color.a >= 1f);
 				Assert.Equal(0, PlayerPrefs.GetInt("credits", 0));
-				Engine.RunUntil(() => the.debrief.state == Debrief.State.Visible, 30f);
+				Engine.RunUntil(() => Finger.Find("continueButton") != null, 30f);
 				Assert.Equal(1, PlayerPrefs.GetInt("credits", 0));
 			} else {
 				Assert.False(credits.gameObject.activeSelf);
 			}
-			Assert.Equal(Debrief.State.Visible, the.debrief.state);
 			Assert.Equal("VICTORY!", the.debrief.titleLabel.Text);
-			the.debrief.ContinueTapped();
-			Engine.Run(0.5f);
+			TestGame.Tap("continueButton");
 			Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		}
 	}

@@ -1,88 +1,82 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
 public class DeckEditorTests {
+	/// Three copies of every card that is not an add-on's, then the editor from the main menu.
 	static DeckEditor OpenWithFullLibrary(The the) {
-		the.optionsMenu.FillLibraryOkTapped();
-		the.mainMenu.deckEditorButton.Tap();
-		Engine.Run(0.2f);
+		// COSMO KNIGHT first, so its row is on screen
+		List<string> library = new List<string> { "COSMO KNIGHT", "COSMO KNIGHT", "COSMO KNIGHT" };
+		foreach (string cardName in the.csvMgr.GetAllEligibleCardNames(true)) {
+			library.AddRange(new[] { cardName, cardName, cardName });
+		}
+		the.deckMgr.SaveLibrary(library);
+		TestGame.Tap("deckEditorButton");
 		return the.deckEditor;
 	}
 
-	/// The button of the card drawn on the row of that name (the one the list's container holds), or
-	/// null while the row is off screen.
-	static UIButton ButtonOnRow(GameObject listGO, string cardName) {
-		foreach (Object found in Object.FindObjectsOfType(typeof(CombatCard))) {
-			CombatCard card = (CombatCard)found;
-			Transform row = card.transform.parent;
-			if (card.deckEditor && row != null && row.parent == listGO.transform && card.card.cardName == cardName) {
-				return card.transform.FindChild("Button").GetComponent<UIButton>();
-			}
-		}
-		return null;
+	static int Copies(The the, string deckName, string cardName) {
+		return the.deckMgr.LoadDeck(deckName).Count(n => n == cardName);
 	}
 
 	[Fact]
 	public void ATapMovesOneCopyBetweenLibraryAndDeckAndSavesIt() {
 		The the = TestGame.StartAtMainMenu();
 		DeckEditor editor = OpenWithFullLibrary(the);
-		Assert.Equal(DeckEditor.State.Visible, editor.state);
-		Assert.Equal(2, editor.DeckCount("ARTILLERY BARRAGE!"));
-		Assert.Equal(1, editor.LibraryCount("ARTILLERY BARRAGE!"));
+		Assert.StartsWith("DECK 1: 20 CARDS", editor.deckLabel.Text);
 		// Only rows on screen draw their card.
-		Assert.Null(ButtonOnRow(editor.deckListGO, "MAN UP!"));
+		Assert.Null(Finger.Find("deckListGO/MAN UP!/Button"));
 
-		ButtonOnRow(editor.libraryListGO, "COSMO KNIGHT").Tap();
-		Assert.Equal(1, editor.DeckCount("COSMO KNIGHT"));
-		Assert.Equal(2, editor.LibraryCount("COSMO KNIGHT"));
+		TestGame.Tap("libraryListGO/COSMO KNIGHT/Button");
+		Assert.Equal("DECK 1: 21 CARDS", editor.deckLabel.Text);
 		Assert.Equal("COSMO KNIGHT", the.deckMgr.LoadDeck("player1_deck1")[20]);
-		Engine.Frame();
 
-		ButtonOnRow(editor.deckListGO, "SMC GRUNT").Tap();
-		Assert.Equal(2, editor.DeckCount("SMC GRUNT"));
-		Assert.Equal(2, DeckMgr.Count(the.deckMgr.LoadDeck("player1_deck1"))["SMC GRUNT"]);
+		Engine.Run(0.5f);
+		TestGame.Tap("deckListGO/SMC GRUNT/Button");
+		Assert.Equal(2, Copies(the, "player1_deck1", "SMC GRUNT"));
+		Assert.Equal("DECK 1: 20 CARDS", editor.deckLabel.Text);
 	}
 
 	[Fact]
 	public void AHoldOpensTheEnlargedCard() {
 		The the = TestGame.StartAtMainMenu();
-		DeckEditor editor = OpenWithFullLibrary(the);
+		OpenWithFullLibrary(the);
 		TestGame.Hold("libraryListGO/COSMO KNIGHT/Button", 0.8f);
 		Assert.True(the.expandedCard.isVisible);
-		Assert.Equal(0, editor.DeckCount("COSMO KNIGHT"));
+		Assert.Equal(0, Copies(the, "player1_deck1", "COSMO KNIGHT"));
+	}
+
+	[Fact]
+	public void TheLibraryRowScrollsToItsLastCard() {
+		The the = TestGame.StartAtMainMenu();
+		List<string> starter = the.csvMgr.GetDeck("STARTER DECK");
+		List<string> library = the.csvMgr.GetAllEligibleCardNames(true).Where(n => !starter.Contains(n)).Take(20).ToList();
+		the.deckMgr.SaveLibrary(library);
+		TestGame.Tap("deckEditorButton");
+		string last = "libraryListGO/" + library[19] + "/Button";
+		Assert.Null(Finger.Find(last));
+
+		TestGame.Drag("libraryListGO/" + library[0] + "/Button", -2000f);
+		Assert.Null(Finger.Find("libraryListGO/" + library[0] + "/Button"));
+		TestGame.Tap(last);
+		Assert.Equal(1, Copies(the, "player1_deck1", library[19]));
 	}
 
 	[Fact]
 	public void AnEditedDeckTwoIsEnabledInBattleConfirm() {
 		The the = TestGame.StartAtMainMenu();
-		the.mainMenu.FancybotTapped();
+		TestGame.Tap("Fancybot");
 		Assert.False(the.battleConfirm.deck2Button.controlIsEnabled);
-		the.battleConfirm.RetreatTapped();
+		TestGame.Tap("retreatButton");
 
-		DeckEditor editor = OpenWithFullLibrary(the);
-		editor.deck2Button.Tap();
-		Engine.Frame();
-		ButtonOnRow(editor.libraryListGO, "COSMO KNIGHT").Tap();
-		editor.backButton.Tap();
-		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
-		the.mainMenu.FancybotTapped();
+		OpenWithFullLibrary(the);
+		TestGame.Tap("deckEditor/deck2Button");
+		TestGame.Tap("libraryListGO/COSMO KNIGHT/Button");
+		TestGame.Tap("deckEditor/backButton");
+		TestGame.Tap("Fancybot");
 		Assert.True(the.battleConfirm.deck2Button.controlIsEnabled);
 		Assert.False(the.battleConfirm.deck3Button.controlIsEnabled);
-	}
-
-	[Fact]
-	public void StoreShowsEveryPackNotOwnedAndBackReturnsToTheMenu() {
-		The the = TestGame.StartAtMainMenu();
-		the.mainMenu.storeButton.Tap();
-		foreach (string sku in Store.skus) {
-			Assert.False(the.store.owned[sku]);
-		}
-		Assert.Equal(5, the.store.packsLabel.Text.Split("NOT OWNED").Length - 1);
-		the.store.backButton.Tap();
-		Assert.Equal(Store.State.Hidden, the.store.state);
-		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
-		Assert.Empty(the.persistenceMgr.ownedSkus);
 	}
 
 	[Fact]

@@ -2,49 +2,56 @@ using UnityEngine;
 using Xunit;
 
 public class OptionsTests {
-	static OptionsMenu Open(The the) {
-		the.optionsMenu.Show();
-		Engine.Run(0.2f);
-		return the.optionsMenu;
-	}
-
-	/// A battle against Fancybot, run on to the enemy's turn.
+	/// A battle against Fancybot, run on to the enemy's turn by the player's FIGHT.
 	static The StartBattleToEnemyTurn() {
 		The the = TestGame.StartAtMainMenu();
-		the.mainMenu.FancybotTapped();
-		the.battleConfirm.StartBattle();
-		Engine.RunUntil(() => the.battleMgrExists && the.battleMgr.turnMgr.phase == TurnManager.Phase.Deployment, 30f);
-		TurnManager turnMgr = the.battleMgr.turnMgr;
-		turnMgr.StartCoroutine(turnMgr.BeginAdvancementPhase());
-		Engine.RunUntil(() => turnMgr.currentTeam == Team.YellowTeam, 30f);
+		TestGame.IntoBattle(the, "Fancybot");
+		ToEnemyTurn(the.battleMgr);
 		return the;
+	}
+
+	/// The enemy is given a troop and the means to pay it, so its turn lasts while it deploys.
+	static void ToEnemyTurn(BattleMgr battle) {
+		for (int i = 0; i < battle.AI.commanderInfo.meta.Length; i++) {
+			battle.AI.commanderInfo.meta[i] = 10;
+		}
+		battle.cardHandYellow.DealCard("TIN SOLDIER");
+		TestGame.Tap("fightButton");
+		Assert.True(Engine.RunUntil(() => battle.turnMgr.currentTeam == Team.YellowTeam, 30f));
+	}
+
+	static void OpenOptions(string button) {
+		TestGame.Tap(button);
+		Engine.Run(0.2f);
 	}
 
 	[Fact]
 	public void ChangedControlsAreSavedByTheOverlayAndSurviveARelaunch() {
 		The the = TestGame.StartAtMainMenu();
-		the.mainMenu.optionsButton.Tap();
-		Engine.Run(0.2f);
+		OpenOptions("optionsButton");
 		OptionsMenu options = the.optionsMenu;
 		Assert.Equal(0f, Time.timeScale);
 
-		options.TurboModeToggleBtn.Tap();
+		TestGame.Tap("TurboModeToggleBtn");
 		Assert.True(options.TurboFlame.gameObject.activeSelf);
 		TestGame.Drag("MusicVolumeSlider", 0.3f);
 		TestGame.Drag("SoundFXVolumeSlider", 0.4f);
 		Assert.Equal(0.3f, the.soundMgr.themeBattleSource.volume);
 		Assert.Equal(0.4f, the.soundMgr.buttonSource.volume);
 
-		options.DevOptionsButton.Tap();
-		options.PacifistCommandersToggleBtn.Tap();
-		options.XPTextField.Text = "1234";
-		options.BackToNormalOptionsButtonTapped();
-		options.overlayButton.Tap();
+		TestGame.Tap("DevOptionsButton");
+		TestGame.Tap("PacifistCommandersToggleBtn");
+		TestGame.Type("XPTextField", "1234");
+		TestGame.Tap("BackToNormalOptionsButton");
+		Assert.Null(Finger.Find("XPTextField"));
+		TestGame.Tap("optionsMenu/overlayButton");
 		Assert.Equal(1f, Time.timeScale);
 		Assert.True(the.persistenceMgr.isTurboMode);
 
 		the = TestGame.Restart();
-		options = Open(the);
+		TestGame.RunToMainMenu(the);
+		OpenOptions("optionsButton");
+		options = the.optionsMenu;
 		Assert.Equal("Checked", options.TurboModeToggleBtn.StateName);
 		Assert.Equal("Checked", options.PacifistCommandersToggleBtn.StateName);
 		Assert.Equal("Unchecked", options.UnlockAllEnemiesToggleBtn.StateName);
@@ -57,93 +64,111 @@ public class OptionsTests {
 	[Fact]
 	public void XPTextThatIsNotAWholeNumberStoresNothing() {
 		The the = TestGame.StartAtMainMenu();
-		OptionsMenu options = Open(the);
-		options.TurboModeToggleBtn.Tap();
-		options.XPTextField.Text = "12x";
-		options.overlayButton.Tap();
+		OpenOptions("optionsButton");
+		TestGame.Tap("TurboModeToggleBtn");
+		TestGame.Tap("DevOptionsButton");
+		TestGame.Type("XPTextField", "12x");
+		TestGame.Tap("optionsMenu/overlayButton");
 
 		Assert.Equal(0, PlayerPrefs.GetInt("player1_xp", 0));
 		Assert.Equal(0, PlayerPrefs.GetInt("player1_turbo_mode", 0));
 		the = TestGame.Restart();
-		Assert.Equal("0", Open(the).XPTextField.Text);
+		TestGame.RunToMainMenu(the);
+		OpenOptions("optionsButton");
+		Assert.Equal("0", the.optionsMenu.XPTextField.Text);
 	}
 
 	[Fact]
-	public void FillThenNukeTheLibrary() {
+	public void TheDevPageFillsAndNukesTheLibraryAndHidesWithItsControls() {
 		The the = TestGame.StartAtMainMenu();
-		OptionsMenu options = Open(the);
-		options.FillLibraryButtonTapped();
-		options.PopupCancelTapped();
-		Assert.NotEqual(Vector3.zero, options.FillLibraryDialogGO.transform.localPosition);
+		OpenOptions("optionsButton");
+		TestGame.Tap("DevOptionsButton");
+		Assert.Null(Finger.Find("VictoryNowButton"));
+		TestGame.Tap("FillLibraryButton");
+		TestGame.Tap("popupOverlayButton");
+		Assert.Null(Finger.Find("FillLibraryOkButton"));
 
-		options.FillLibraryOkTapped();
+		TestGame.Tap("FillLibraryButton");
+		TestGame.Tap("FillLibraryOkButton");
 		Assert.Equal(3, DeckMgr.Count(the.deckMgr.LoadLibrary())["COSMO KNIGHT"]);
 		Assert.Equal(8 * the.csvMgr.numbers.Count, the.deckMgr.LoadLibraryNumerals().Count);
 
-		options.NukeLibraryOkTapped();
+		TestGame.Tap("NukeLibraryButton");
+		TestGame.Tap("NukeLibraryOkButton");
 		Assert.Equal(the.csvMgr.GetDeck("STARTER DECK"), the.deckMgr.LoadLibrary());
 		Assert.Equal(the.csvMgr.GetDeck("STARTER NUMERALS"), the.deckMgr.LoadLibraryNumerals());
 		Assert.True(the.deckMgr.IsDeckEdited("player1_deck3"));
 		Assert.Equal(the.csvMgr.GetDeck("STARTER DECK"), the.deckMgr.LoadDeck("player1_deck3"));
+
+		TestGame.Tap("BackToNormalOptionsButton");
+		Assert.Null(Finger.Find("FillLibraryButton"));
+		Assert.Null(Finger.Find("NukeLibraryButton"));
+		Assert.NotNull(Finger.Find("DevOptionsButton"));
 	}
 
 	[Fact]
-	public void MenuButtonsReachTheirJobs() {
+	public void FeedbackAndRateReachTheirPages() {
 		The the = TestGame.StartAtMainMenu();
-		OptionsMenu options = Open(the);
-		options.FeedbackButtonOther.Tap();
+		OpenOptions("optionsButton");
+		TestGame.Tap("FeedbackButtonOther");
 		Assert.StartsWith("mailto:", Application.openedURLs[Application.openedURLs.Count - 1]);
 		int requests = EtceteraAndroid.reviewPageRequests.Count;
-		options.RateButtonOther.Tap();
+		OpenOptions("optionsButton");
+		TestGame.Tap("RateButtonOther");
 		Assert.Equal(requests + 1, EtceteraAndroid.reviewPageRequests.Count);
-
-		Open(the).CreditsButton.Tap();
-		Engine.Run(1f);
-		Assert.True(the.ending.gameObject.activeSelf);
 		Assert.Equal(1f, Time.timeScale);
-
-		the = TestGame.StartAtMainMenu();
-		Open(the).TutorialButtonTapped();
-		Engine.RunUntil(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning, 30f);
-		Assert.True(the.gameMgr.isTutorial);
-		Assert.Equal(EnemyCommander.SgtSlam, the.gameMgr.opposingCommander);
 	}
 
 	[Fact]
 	public void OnTheEnemysTurnDrawAgainRestartAndVictoryNowWork() {
 		The the = StartBattleToEnemyTurn();
-		OptionsMenu options = Open(the);
-		Assert.Equal(Vector3.zero, options.ButtonWrapperBattle.transform.localPosition);
+		OpenOptions("optionButton");
+		Assert.Null(Finger.Find("CreditsButton"));
 		int drawPile = the.battleMgr.cardPileMgr.drawPiles[Team.BlueTeam].Count;
-		options.DrawAgainButton.Tap();
+		TestGame.Tap("DrawAgainButton");
 		Engine.Run(3f);
 		Assert.False(the.battleMgr.cardHand.IsEmpty());
 		Assert.True(the.battleMgr.cardPileMgr.drawPiles[Team.BlueTeam].Count < drawPile);
 
+		// A restart drops the saved battle and starts the same opponent afresh.
 		BattleMgr oldBattle = the.battleMgr;
-		Open(the).RestartButton.Tap();
-		options.PopupRestartOKButton.Tap();
-		Engine.RunUntil(() => the.battleMgrExists && the.battleMgr != oldBattle && !the.battleTransitionMgr.isTransitioning, 30f);
+		the.persistenceMgr.SaveGameInProgress();
+		OpenOptions("optionButton");
+		TestGame.Tap("RestartButton");
+		TestGame.Tap("PopupRestartOKButton");
+		Assert.False(ES2.Exists("asg.txt"));
+		Assert.True(Engine.RunUntil(() => the.battleMgrExists && the.battleMgr != oldBattle && TestGame.PlayerCanPlay(the.battleMgr), 30f));
 		Assert.True(oldBattle == null);
 		Assert.Equal(EnemyCommander.Fancybot, the.gameMgr.opposingCommander);
 		Assert.Equal(1f, Time.timeScale);
 
-		Open(the).DevOptionsButton.Tap();
-		options.VictoryNowButtonTapped();
-		Engine.Run(3f);
-		Assert.True(the.debrief != null && the.debrief.isVictory);
+		ToEnemyTurn(the.battleMgr);
+		OpenOptions("optionButton");
+		TestGame.Tap("DevOptionsButton");
+		Assert.Null(Finger.Find("FillLibraryButton"));
+		TestGame.Tap("VictoryNowButton");
+		Assert.True(Engine.RunUntil(() => Finger.Find("continueButton") != null, 10f));
+		Assert.Equal("VICTORY!", the.debrief.titleLabel.Text);
 	}
 
 	[Fact]
-	public void QuitFromABattleLandsOnTheMainMenuWithNoBattle() {
+	public void QuitFromABattleLandsOnTheMainMenuWithNothingToResume() {
 		The the = StartBattleToEnemyTurn();
-		OptionsMenu options = Open(the);
-		options.QuitButton.Tap();
-		options.PopupQuitOKButton.Tap();
+		OpenOptions("optionButton");
+		TestGame.Tap("QuitButton");
+		TestGame.Tap("PopupQuitCancelButton");
+		Assert.Null(Finger.Find("PopupQuitOKButton"));
+		TestGame.Tap("QuitButton");
+		TestGame.Tap("PopupQuitOKButton");
 		Engine.Run(2f);
 		Assert.False(the.battleMgrExists);
 		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		Assert.Equal(1f, Time.timeScale);
-		Assert.Equal(Screen.height, -options.overlayButton.transform.localPosition.y);
+		Assert.Null(Finger.Find("TurboModeToggleBtn"));
+
+		the = TestGame.Restart();
+		Engine.Run(1f);
+		Assert.NotNull(the.story);
+		Assert.False(the.battleMgrExists);
 	}
 }

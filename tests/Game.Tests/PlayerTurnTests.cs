@@ -16,11 +16,8 @@ public class PlayerTurnTests {
 	/// </summary>
 	private void StartBattle() {
 		the = TestGame.StartAtMainMenu();
-		the.mainMenu.FancybotTapped();
-		Engine.Run(1f);
-		the.battleConfirm.Deck1Tapped();
-		Assert.True(Engine.RunUntil(() => the.battleMgrExists && Hand().Count == 5 && Hand().All(c => c.tapEnabled), 30f));
-		b = the.battleMgr;
+		b = TestGame.IntoBattle(the, "Fancybot");
+		Assert.True(Engine.RunUntil(() => Hand().Count == 5 && Hand().All(c => c.tapEnabled), 30f));
 	}
 
 	private List<CombatCard> Hand() {
@@ -50,7 +47,7 @@ public class PlayerTurnTests {
 	/// </summary>
 	private void TapCard(CombatCard card) {
 		Engine.Run(0.6f);
-		card.button.Tap();
+		TestGame.Tap(card.transform.parent.name + "/Button");
 	}
 
 	private void Deal(CalculatorLogic.CardSlot slot, int value) {
@@ -66,21 +63,20 @@ public class PlayerTurnTests {
 		Deal(CalculatorLogic.CardSlot.BottomRight, 10);
 
 		// the tutorial's sum: 3 x 4 - 10 makes the grunt's 2
-		nums[6].buttonNormal.Tap();
-		b.dashboard.multiplyButton.Tap();
-		nums[7].buttonNormal.Tap();
-		b.dashboard.subtractButton.Tap();
-		nums[8].buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(6));
+		TestGame.Tap("multiplyButton");
+		TestGame.Tap(TestGame.Tile(7));
+		TestGame.Tap("subtractButton");
+		TestGame.Tap(TestGame.Tile(8));
 		Assert.Equal(2, b.calcLogic.selectedNumeral.numeral);
 		TapCard(grunt);
 
-		// the lane is being chosen: the card shows, and its overlay does not close it
-		Assert.True(b.deploymentMgr.laneButtonB.gameObject.activeSelf);
+		// the lane is being chosen: the card shows, and a tap on it does not close it
 		Assert.True(the.expandedCard.isVisible);
-		the.expandedCard.overlayButton.Tap();
+		TestGame.Tap("backgroundButton");
 		Assert.True(the.expandedCard.isVisible);
 
-		b.deploymentMgr.laneButtonB.buttonScript.Tap();
+		TestGame.Tap("laneButtonB/buttonScript");
 		Engine.Run(4f);
 		TroopSprite troop = b.battlefield.battleLanes.zoneDict[LaneID.B][ZoneID.BlueTube].Occupant;
 		Assert.Equal("SMC GRUNT", troop.card.cardName);
@@ -102,7 +98,7 @@ public class PlayerTurnTests {
 		CombatCard card = hand[0];
 		Numeral numeral = nums.First(n => n.numeral != card.card.cost);
 		int[] before = nums.Select(n => n.numeral).ToArray();
-		numeral.buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(nums.IndexOf(numeral)));
 		TapCard(card);
 		Assert.Null(b.deploymentMgr.nextCardToDeploy);
 		Assert.False(the.expandedCard.isVisible);
@@ -111,9 +107,9 @@ public class PlayerTurnTests {
 		Assert.Empty(b.cardPileMgr.discardPiles[Team.BlueTeam]);
 
 		// a second press within half a second opens the card, and its overlay closes it
-		card.button.Tap();
+		TestGame.Tap(card.transform.parent.name + "/Button");
 		Assert.True(the.expandedCard.isVisible);
-		the.expandedCard.overlayButton.Tap();
+		TestGame.Tap("expandedCard/overlayButton");
 		Assert.False(the.expandedCard.isVisible);
 	}
 
@@ -121,26 +117,26 @@ public class PlayerTurnTests {
 	public void ClearRestoresTheDealtNumbersAfterAnOverload() {
 		StartBattle();
 		int[] dealt = nums.Select(n => n.numeral).ToArray();
-		nums[0].buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(0));
 		Assert.Same(nums[0], b.calcLogic.selectedNumeral);
 		Assert.True(nums[0].buttonNormalSelected.gameObject.activeSelf);
-		nums[0].buttonNormalSelected.Tap();
+		TestGame.Tap(TestGame.Tile(0));
 		Assert.Null(b.calcLogic.selectedNumeral);
 
 		Deal(CalculatorLogic.CardSlot.BottomLeft, 15);
 		Deal(CalculatorLogic.CardSlot.BottomCenter, 14);
-		nums[6].buttonNormal.Tap();
-		b.dashboard.multiplyButton.Tap();
-		nums[7].buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(6));
+		TestGame.Tap("multiplyButton");
+		TestGame.Tap(TestGame.Tile(7));
 		// 210 is past 199: the tile overloads and takes no taps
 		Assert.Null(b.calcLogic.selectedNumeral);
 		Assert.True(nums[6].overloadSprite.gameObject.activeSelf);
 		Assert.False(nums[6].tapEnabled);
 
-		nums[0].buttonNormal.Tap();
-		b.dashboard.addButton.Tap();
-		nums[1].buttonNormal.Tap();
-		b.dashboard.clearButton.Tap();
+		TestGame.Tap(TestGame.Tile(0));
+		TestGame.Tap("addButton");
+		TestGame.Tap(TestGame.Tile(1));
+		TestGame.Tap("clearButton");
 		Assert.Equal(new int[] { dealt[0], dealt[1], dealt[2], dealt[3], dealt[4], dealt[5], 15, 14, -9999 }, nums.Select(n => n.numeral).ToArray());
 		Assert.Equal(8, b.calcLogic.NumeralCount());
 		Assert.Null(b.calcLogic.selectedNumeral);
@@ -151,10 +147,10 @@ public class PlayerTurnTests {
 	public void AnInstantTacticPaidWithTheLastNumberIsACalculord() {
 		StartBattle();
 		CombatCard tactic = Give("ENTRENCH!");
-		nums[0].buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(0));
 		for (int i = 1; i < 6; i++) {
-			b.dashboard.addButton.Tap();
-			nums[i].buttonNormal.Tap();
+			TestGame.Tap("addButton");
+			TestGame.Tap(TestGame.Tile(i));
 		}
 		Assert.Equal(1, b.calcLogic.NumeralCount());
 
@@ -171,7 +167,7 @@ public class PlayerTurnTests {
 		Engine.Run(2f);
 		Assert.Equal(the.xpMgr.levelInfo.maxCalcSizeCalculord, b.calcLogic.NumeralCount());
 		Assert.True(nums[0].buttonCalculord.gameObject.activeSelf);
-		nums[0].buttonCalculord.Tap();
+		TestGame.Tap(TestGame.Tile(0));
 		Assert.True(nums[0].buttonCalculordSelected.gameObject.activeSelf);
 		Assert.True(Hand().All(c => c.tapEnabled) && b.dashboard.fightButton.controlIsEnabled);
 	}
@@ -180,7 +176,7 @@ public class PlayerTurnTests {
 	public void PhalanxAndTacticianDeployThenFightMarches() {
 		StartBattle();
 		the.persistenceMgr.payAnyNumeral = true;
-		nums[0].buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(0));
 		TapCard(Give("HATE LEGION"));
 		Engine.Run(6f);
 		foreach (LaneID lane in new LaneID[] { LaneID.A, LaneID.B, LaneID.C }) {
@@ -189,22 +185,21 @@ public class PlayerTurnTests {
 		Assert.False(nums[0].gameObject.activeSelf);
 
 		// TACTICIAN 3 gives a 3 back into the first empty slot once the troop is down
-		nums[1].buttonNormal.Tap();
+		TestGame.Tap(TestGame.Tile(1));
 		TapCard(Give("STRATEGIST"));
-		b.deploymentMgr.laneButtonA.buttonScript.Tap();
+		TestGame.Tap("laneButtonA/buttonScript");
 		Engine.Run(6f);
 		Assert.Equal(3, nums[0].numeral);
 		Assert.True(nums[0].gameObject.activeSelf);
 
 		// a double tap on a troop inspects it
 		TroopSprite troop = b.battlefield.battleLanes.zoneDict[LaneID.B][ZoneID.BlueTube].Occupant;
-		troop.button.Tap();
-		troop.button.Tap();
+		TestGame.DoubleTap(troop.name + "/button");
 		Assert.True(the.expandedCard.isVisible);
-		the.expandedCard.overlayButton.Tap();
+		TestGame.Tap("expandedCard/overlayButton");
 		Assert.False(the.expandedCard.isVisible);
 
-		b.dashboard.fightButton.Tap();
+		TestGame.Tap("fightButton");
 		Assert.Equal(TurnManager.Phase.Advancement, b.turnMgr.phase);
 		Assert.False(b.dashboard.fightButton.controlIsEnabled);
 		Engine.Run(2f);

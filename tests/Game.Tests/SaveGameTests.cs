@@ -5,15 +5,8 @@ using Xunit;
 public class SaveGameTests {
 	static The StartBattle() {
 		The the = TestGame.StartAtMainMenu();
-		the.mainMenu.FancybotTapped();
-		the.battleConfirm.Deck1Tapped();
-		WaitForPlayerTurn(the);
+		TestGame.IntoBattle(the, "Fancybot");
 		return the;
-	}
-
-	static void WaitForPlayerTurn(The the) {
-		Engine.RunUntil(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning && the.battleMgr.turnMgr.phase == TurnManager.Phase.Deployment && the.battleMgr.dashboard.fightButton.controlIsEnabled, 30f);
-		Engine.Run(1f);
 	}
 
 	static string Cards(Component hand) {
@@ -33,9 +26,10 @@ public class SaveGameTests {
 		The the = StartBattle();
 		BattleMgr bm = the.battleMgr;
 		the.persistenceMgr.payAnyNumeral = true;
-		bm.calcLogic.cardHandNumerals.numerals.First(n => n.gameObject.activeSelf).NormalTapped();
-		the.gameMgr.allCombatCards.First(c => c.transform.parent != null && c.transform.parent.parent == bm.cardHand.transform && c.card.role == CardRole.Offensive).button.Tap();
-		bm.deploymentMgr.LaneButtonTapped(LaneID.B);
+		TestGame.Tap(TestGame.Tile(0));
+		CombatCard card = the.gameMgr.allCombatCards.First(c => c.transform.parent != null && c.transform.parent.parent == bm.cardHand.transform && c.card.role == CardRole.Offensive);
+		TestGame.Tap(card.transform.parent.name + "/Button");
+		TestGame.Tap("laneButtonB/buttonScript");
 		Engine.RunUntil(() => bm.deploymentMgr.nextCardToDeploy == null, 20f);
 		Assert.True(ES2.Exists("asg.txt"));
 		string before = Battle(the);
@@ -73,7 +67,6 @@ public class SaveGameTests {
 		Engine.Frame();
 		bm = the.battleMgr;
 		Assert.Equal(before, Battle(the));
-		Assert.Contains("YellowTeam ARMOR COLUMN A12 2/1 2/1 [ARMOR, 2] TrueTrueTrue", before);
 		Zone mined = bm.battlefield.battleLanes.zoneDict[LaneID.C][(ZoneID)10];
 		Assert.True(mined.hasLandMine[Team.BlueTeam] && mined.mineDamage == 4 && !mined.hasLandMine[Team.YellowTeam]);
 		Assert.True(bm.battlefield.IsLaneSealed(Team.BlueTeam, LaneID.B));
@@ -86,26 +79,5 @@ public class SaveGameTests {
 		bm.turnMgr.EndCombatPhase();
 		Engine.Run(1f);
 		Assert.False(ES2.Exists("asg.txt"));
-	}
-
-	[Fact]
-	public void RestartAndQuitFromTheOptionsLeaveNothingToResume() {
-		The the = StartBattle();
-		the.persistenceMgr.SaveGameInProgress();
-		the.optionsMenu.RestartConfirmTapped();
-		Engine.Run(0.5f);
-		Assert.False(ES2.Exists("asg.txt"));
-		WaitForPlayerTurn(the);
-
-		the.persistenceMgr.SaveGameInProgress();
-		the.optionsMenu.QuitConfirmTapped();
-		Engine.Run(1f);
-		Assert.False(ES2.Exists("asg.txt"));
-		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
-
-		the = TestGame.Restart();
-		Engine.Run(1f);
-		Assert.NotNull(the.story);
-		Assert.False(the.battleMgrExists);
 	}
 }

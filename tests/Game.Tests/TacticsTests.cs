@@ -6,11 +6,7 @@ using Xunit;
 public class TacticsTests {
 	private static The Battle() {
 		The the = TestGame.StartAtMainMenu();
-		the.gameMgr.opposingCommander = EnemyCommander.Fancybot;
-		the.battleTransitionMgr.StartCoroutine(the.battleTransitionMgr.TransitionIntoBattle());
-		Engine.RunUntil(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning &&
-			the.battleMgr.turnMgr.phase == TurnManager.Phase.Deployment, 60f);
-		Engine.Run(2f);
+		TestGame.IntoBattle(the, "Fancybot");
 		return the;
 	}
 
@@ -56,10 +52,9 @@ public class TacticsTests {
 		GameObject cardGO = battle.cardPileMgr.DrawSpecific(Team.BlueTeam, "ARTILLERY BARRAGE!");
 		battle.cardHand.DealCard(cardGO, CardHand.CardSlot.TopLeft, false);
 		battle.cardHand.EnableAllCards();
-		battle.calcLogic.cardHandNumerals.numerals.First(n => n.gameObject.activeInHierarchy).buttonNormal.Tap();
-		cardGO.GetComponent<CombatCard>().button.Tap();
-		Assert.True(battle.battlefield.battleLanes.laneButtonB.gameObject.activeSelf);
-		battle.battlefield.battleLanes.laneButtonB.buttonScript.Tap();
+		TestGame.Tap(TestGame.Tile(0));
+		TestGame.Tap(TestGame.Card(CardHand.CardSlot.TopLeft));
+		TestGame.Tap("laneButtonB/buttonScript");
 		Engine.RunUntil(() => battle.deploymentMgr.nextCardToDeploy == null, 30f);
 
 		// 3 to the ground troop in lane B only; the bomb waves over its 21 zones are done.

@@ -38,8 +38,12 @@ public static class TestGame {
 		return the;
 	}
 
+	/// <summary>
+	/// Runs the story and the title's intro, then taps the title.
+	/// </summary>
 	public static void RunToMainMenu(The the) {
-		Engine.RunUntil(() => the.mainMenu.state == MainMenu.State.Visible, 30f);
+		Assert.True(Engine.RunUntil(() => the.title != null && the.title.tapLabel.Text.Length > 0, 30f));
+		Tap("title/overlayButton");
 		// The menu's labels are filled a few frames after it shows.
 		Engine.Run(0.5f);
 	}
@@ -58,6 +62,27 @@ public static class TestGame {
 	public static bool PlayerCanPlay(BattleMgr battle) {
 		return battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
 			&& battle.dashboard.fightButton.controlIsEnabled && battle.calcLogic.spawningNumerals == 0;
+	}
+
+	/// <summary>
+	/// The number tile in that calculator slot (0 top left to 8 bottom right), in whichever of its
+	/// looks is on screen.
+	/// </summary>
+	public static string Tile(int slot) {
+		string tile = "numeral " + (CalculatorLogic.CardSlot)slot + "/";
+		foreach (string look in new[] { "buttonNormal", "buttonNormalSelected", "buttonCalculord", "buttonCalculordSelected" }) {
+			if (Finger.Find(tile + look) != null) {
+				return tile + look;
+			}
+		}
+		return tile + "buttonNormal";
+	}
+
+	/// <summary>
+	/// The card in that slot of the player's hand.
+	/// </summary>
+	public static string Card(CardHand.CardSlot slot) {
+		return "Card Slot " + slot + "/Button";
 	}
 
 	/// <summary>

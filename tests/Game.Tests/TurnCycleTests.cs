@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -8,20 +9,11 @@ public class TurnCycleTests {
 	/// meta budget for every turn.
 	/// </summary>
 	static BattleMgr EnterBattle(The the, int enemyMeta) {
-		the.mainMenu.FancybotTapped();
-		Engine.Run(0.5f);
-		the.battleConfirm.Deck1Tapped();
-		BattleMgr battle = null;
-		Engine.RunUntil(() => the.battleMgrExists && (battle = the.battleMgr).turnMgr.currentTurnCounts[1] == 1 && PlayerTurn(battle), 30f);
+		BattleMgr battle = TestGame.IntoBattle(the, "Fancybot");
 		for (int i = 0; i < battle.AI.commanderInfo.meta.Length; i++) {
 			battle.AI.commanderInfo.meta[i] = enemyMeta;
 		}
 		return battle;
-	}
-
-	static bool PlayerTurn(BattleMgr battle) {
-		return battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
-			&& battle.dashboard.fightButton.controlIsEnabled;
 	}
 
 	static List<CombatCard> Hand(The the) {
@@ -36,11 +28,10 @@ public class TurnCycleTests {
 		BattleMgr battle = the.battleMgr;
 		the.persistenceMgr.payAnyNumeral = true;
 		CombatCard card = Hand(the).Find(c => c.card.role != CardRole.Tactic && !c.card.HasAbility("PHALANX"));
-		System.Array.Find(battle.calcLogic.cardHandNumerals.numerals.ToArray(), n => n.gameObject.activeInHierarchy).buttonNormal.Tap();
-		card.button.Tap();
-		Engine.Run(0.2f);
-		battle.deploymentMgr.laneButtonB.buttonScript.Tap();
-		Engine.RunUntil(() => PlayerTurn(battle), 20f);
+		TestGame.Tap(TestGame.Tile(0));
+		TestGame.Tap(card.transform.parent.name + "/Button");
+		TestGame.Tap("laneButtonB/buttonScript");
+		Engine.RunUntil(() => TestGame.PlayerCanPlay(battle), 20f);
 		return the.gameMgr.allTroopSprites.Find(t => t.team == Team.BlueTeam);
 	}
 
@@ -48,8 +39,8 @@ public class TurnCycleTests {
 		for (int i = 0; i < fights && !done(); i++) {
 			BattleMgr battle = the.battleMgr;
 			int turn = battle.turnMgr.currentTurnCounts[1];
-			battle.dashboard.FightTapped();
-			Engine.RunUntil(() => done() || !the.battleMgrExists || (battle.turnMgr.currentTurnCounts[1] > turn && PlayerTurn(battle)), 90f);
+			TestGame.Tap("fightButton");
+			Engine.RunUntil(() => done() || !the.battleMgrExists || (battle.turnMgr.currentTurnCounts[1] > turn && TestGame.PlayerCanPlay(battle)), 90f);
 		}
 	}
 
@@ -110,22 +101,24 @@ public class TurnCycleTests {
 		BattleMgr battle = EnterBattle(the, 0);
 		battle.CommanderYellow.currentHp = 1;
 		PlayTroop(the);
-		FightUntil(the, () => the.debrief.state == Debrief.State.Visible, 8);
+		FightUntil(the, () => Finger.Find("continueButton") != null, 8);
 
+		// The results show the score, the XP it earns at this level, the medals and the new card.
 		Debrief debrief = the.debrief;
-		Assert.True(debrief.isVictory);
 		Assert.Equal("VICTORY!", debrief.titleLabel.Text);
-		Assert.True(debrief.xpAwarded > 0);
-		Assert.Equal(Mathf.RoundToInt(debrief.scoreThisBattle * the.xpMgr.levelInfo.multiplier[EnemyCommander.Fancybot]), debrief.xpAwarded);
-		Assert.Equal(xp + debrief.xpAwarded, the.persistenceMgr.xp);
-		Assert.NotEmpty(debrief.medalsAwarded);
-		Assert.Equal(string.Join(",", debrief.medalsAwarded), PlayerPrefs.GetString("player1_medals_Fancybot", ""));
-		Assert.Contains(debrief.rewardCards[0], the.deckMgr.LoadLibrary());
+		string[] results = debrief.resultsLabel.Text.Split(System.Environment.NewLine);
+		int xpAwarded = int.Parse(results[1].Substring("XP: +".Length));
+		Assert.True(xpAwarded > 0);
+		Assert.Equal(Mathf.RoundToInt(int.Parse(results[0].Substring("SCORE: ".Length)) * the.csvMgr.GetLevel(2).multiplier[EnemyCommander.Fancybot]), xpAwarded);
+		Assert.Equal(xp + xpAwarded, the.persistenceMgr.xp);
+		string medals = results.First(l => l.StartsWith("MEDALS: ")).Substring("MEDALS: ".Length);
+		Assert.Equal(medals.Replace(", ", ","), PlayerPrefs.GetString("player1_medals_Fancybot", ""));
+		Assert.Contains(results.First(l => l.StartsWith("NEW CARD: ")).Substring("NEW CARD: ".Length), the.deckMgr.LoadLibrary());
 		Assert.Equal(3, PlayerPrefs.GetInt("max_commander", 2));
 		Assert.False(ES2.Exists("asg.txt"));
 
-		debrief.continueButton.Tap();
-		TestGame.RunToMainMenu(the);
+		TestGame.Tap("continueButton");
+		Engine.Run(0.5f);
 		Assert.False(the.battleMgrExists);
 		Assert.Contains("LVL: 3", the.mainMenu.playerXPLabel.Text);
 		Assert.True(the.mainMenu.discoveredCommanderGOs[3].activeSelf);
@@ -137,16 +130,14 @@ public class TurnCycleTests {
 		BattleMgr battle = EnterBattle(the, 10);
 		battle.CommanderBlue.currentHp = 1;
 		battle.cardHandYellow.DealCard("TIN SOLDIER");
-		FightUntil(the, () => the.debrief.state == Debrief.State.Visible, 8);
+		FightUntil(the, () => Finger.Find("continueButton") != null, 8);
 
-		Assert.False(the.debrief.isVictory);
 		Assert.Equal("DEFEAT", the.debrief.titleLabel.Text);
 		Assert.Equal(0, the.persistenceMgr.xp);
 		Assert.Equal(2, PlayerPrefs.GetInt("max_commander", 2));
 		Assert.Equal("", PlayerPrefs.GetString("player1_medals_Fancybot", ""));
 
-		the.debrief.continueButton.Tap();
-		TestGame.RunToMainMenu(the);
+		TestGame.Tap("continueButton");
 		Assert.False(the.battleMgrExists);
 		Assert.Equal(EnemyCommander.None, the.gameMgr.opposingCommander);
 	}

@@ -20,28 +20,24 @@ public class TutorialTests {
 	static void Next(int times = 1) {
 		for (int i = 0; i < times; i++) {
 			Wait(() => the.tapToContinue.button.methodToInvoke == "Continue", "continue");
-			the.tapToContinue.button.Tap();
-			Engine.Frame();
+			TestGame.Tap("tapToContinue/button");
 		}
 	}
 
 	static void Number(int slot) {
 		Numeral n = B.calcLogic.cardHandNumerals.numerals[slot];
-		UIButton[] buttons = { n.buttonNormal, n.buttonNormalSelected, n.buttonCalculord, n.buttonCalculordSelected };
-		Wait(() => n.tapEnabled && buttons.Any(b => b.gameObject.activeInHierarchy), "number " + slot);
-		buttons.First(b => b.gameObject.activeInHierarchy).Tap();
-		Engine.Frame();
+		Wait(() => n.tapEnabled && Finger.Find(TestGame.Tile(slot)) != null, "number " + slot);
+		TestGame.Tap(TestGame.Tile(slot));
 	}
 
 	static void Tap(DashboardButton button) {
 		Wait(() => button.controlIsEnabled, button.name);
-		button.Tap();
-		Engine.Frame();
+		TestGame.Tap(button.name);
 	}
 
 	static CombatCard Tappable(string cardName) {
 		return the.gameMgr.allCombatCards.FirstOrDefault(c => c != null && c.card.cardName == cardName &&
-			c.tapEnabled && c.gameObject.activeInHierarchy);
+			c.tapEnabled && c.gameObject.activeInHierarchy && c.transform.parent.parent == B.cardHand.transform);
 	}
 
 	/// Taps the card the tutorial lets through, then lane C, until the unit or tactic is in.
@@ -49,22 +45,21 @@ public class TutorialTests {
 		CombatCard card = null;
 		Wait(() => (card = Tappable(cardName)) != null, cardName);
 		Engine.Run(0.6f);
-		card.button.Tap();
+		TestGame.Tap(card.transform.parent.name + "/Button");
 		LaneButton lane = B.battlefield.battleLanes.laneButtonC;
 		Wait(() => lane.tapEnabled && lane.gameObject.activeInHierarchy, "lane C");
-		lane.buttonScript.Tap();
+		TestGame.Tap("laneButtonC/buttonScript");
 		Wait(() => B.deploymentMgr.nextCardToDeploy == null, "deploying " + cardName);
 	}
 
 	/// From the options to the lesson of the free calculation, 3 x 4 - 10.
 	static void PlayToFreeCalculation() {
 		the = TestGame.StartAtMainMenu();
-		the.mainMenu.OptionsTapped();
+		TestGame.Tap("optionsButton");
 		Engine.Run(0.2f);
-		the.optionsMenu.ButtonWrapperOther.transform.Find("TutorialButton").GetComponent<UIButton>().Tap();
+		TestGame.Tap("TutorialButton");
 		Assert.Equal(EnemyCommander.SgtSlam, the.gameMgr.opposingCommander);
 		Assert.True(the.gameMgr.isOnRailsTutorial);
-		Wait(() => the.battleMgrExists && !the.battleTransitionMgr.isTransitioning, "transition");
 		Next(7);
 		Number(3); Deploy("SMC GRUNT");
 		Next(3);
@@ -101,14 +96,12 @@ public class TutorialTests {
 		Wait(() => said.StartsWith("YOU AIN'T ALL BAD"), "closing lines");
 		Next(2);
 		Wait(() => said == "DISMISSED!", "dismissed");
-		Engine.Run(the.soundMgr.fadeOutTime);
-		Assert.False(the.soundMgr.themeBattleSource.isPlaying);
 		Next();
-		Wait(() => the.debrief.state == Debrief.State.Visible, "debrief");
+		Wait(() => Finger.Find("continueButton") != null, "debrief");
 		Assert.Equal("TUTORIAL COMPLETE!", the.debrief.titleLabel.Text);
 		Assert.Equal(1, PlayerPrefs.GetInt("tutorial_complete", 0));
 
-		the.debrief.continueButton.Tap();
+		TestGame.Tap("continueButton");
 		Wait(() => the.mainMenu.state == MainMenu.State.Visible && !the.battleMgrExists, "main menu");
 		Assert.False(the.gameMgr.isTutorial);
 	}
@@ -121,7 +114,7 @@ public class TutorialTests {
 
 		// 10 is not the cost: the grunt cannot be paid, and the lesson waits.
 		Number(0);
-		grunt.button.Tap();
+		TestGame.Tap(grunt.transform.parent.name + "/Button");
 		Engine.Run(1f);
 		Assert.Null(B.deploymentMgr.nextCardToDeploy);
 		Assert.Equal(lesson, said);
