@@ -132,6 +132,11 @@ public static class SceneSetup {
 		Bind(optionsMenu.PopupRestartCancelButton, optionsMenu, "PopupCancelTapped");
 		// the tutorial is offered off the battle, beside feedback and rate
 		Bind(Child<UIButton>(optionsMenu.ButtonWrapperOther.transform, "TutorialButton"), optionsMenu, "TutorialButtonTapped");
+		// the dev page's controls sit on it, so they leave the screen with it
+		foreach (Component devControl in new Component[] { optionsMenu.UnlockAllEnemiesToggleBtn, optionsMenu.PayAnyNumeralToggleBtn,
+				optionsMenu.PacifistCommandersToggleBtn, optionsMenu.XPTextField }) {
+			devControl.transform.parent = optionsMenu.DevOptionsGO.transform;
+		}
 	}
 
 	/// <summary>

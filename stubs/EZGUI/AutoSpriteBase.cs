@@ -1,8 +1,9 @@
 // Stand-in for EZ GUI's AutoSpriteBase: a sprite with named animations.
 using UnityEngine;
 
-/// With no art, every anim asked for by name or index exists and plays for its frames at its frame rate (0.5 s
-/// unless set), which IsAnimating() reports.
+/// With no art, a sprite has the anims its placeholder names (see Resources) and those the game plays or shows on it,
+/// each added blank when first played; an anim plays for its frames at its frame rate (0.5 s unless set), which
+/// IsAnimating() reports.
 public class AutoSpriteBase : SpriteRoot {
 	public UVAnimation[] animations = new UVAnimation[0];
 
@@ -26,15 +27,23 @@ public class AutoSpriteBase : SpriteRoot {
 		}
 	}
 
-	/// The anim of that name, added to the sprite's anims when first asked for.
+	/// The anim of that name, or null when the sprite has none.
 	public UVAnimation GetAnim(string name) {
 		for (int i = 0; i < animations.Length; i++) {
 			if (animations[i].name == name) {
 				return animations[i];
 			}
 		}
-		UVAnimation anim = AddAnim();
-		anim.name = name;
+		return null;
+	}
+
+	/// The anim of that name, added when the sprite has none.
+	internal UVAnimation AnimNamed(string name) {
+		UVAnimation anim = GetAnim(name);
+		if (anim == null) {
+			anim = AddAnim();
+			anim.name = name;
+		}
 		return anim;
 	}
 
@@ -55,7 +64,7 @@ public class AutoSpriteBase : SpriteRoot {
 	}
 
 	public void PlayAnim(string name) {
-		PlayAnim(GetAnim(name).index);
+		PlayAnim(AnimNamed(name).index);
 	}
 
 	public void PlayAnim(int index) {
@@ -75,7 +84,7 @@ public class AutoSpriteBase : SpriteRoot {
 
 	/// Shows a still frame of that anim: the anim is current and not playing.
 	public void SetFrame(string anim, int frame) {
-		curAnimIndex = GetAnim(anim).index;
+		curAnimIndex = AnimNamed(anim).index;
 		animating = false;
 	}
 

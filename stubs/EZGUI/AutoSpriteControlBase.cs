@@ -32,7 +32,7 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 				if (string.IsNullOrEmpty(value)) {
 					return;
 				}
-				GameObject go = new GameObject("control_text");
+				GameObject go = new GameObject("label");
 				go.transform.parent = transform;
 				go.transform.localPosition = Vector3.zero;
 				spriteText = go.AddComponent<SpriteText>();
@@ -43,7 +43,7 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 
 	void FindSpriteText() {
 		if (spriteText == null) {
-			Transform child = transform.FindChild("control_text");
+			Transform child = transform.FindChild("label");
 			if (child != null) {
 				spriteText = child.GetComponent<SpriteText>();
 			}
@@ -66,7 +66,7 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 		if (scriptWithMethodToInvoke != null && !string.IsNullOrEmpty(methodToInvoke)) {
 			// Called as the engine sends a message: a missing method or an exception it throws is logged.
 			if (!Messages.Send(scriptWithMethodToInvoke, methodToInvoke)) {
-				Debug.LogError("Trying to Invoke method: " + scriptWithMethodToInvoke.GetType().Name + "." + methodToInvoke + " couldn't be called.");
+				Debug.LogError(name + " calls " + methodToInvoke + ", which " + scriptWithMethodToInvoke.GetType().Name + " does not have.");
 			}
 		}
 	}

@@ -29,7 +29,7 @@ public class SpriteRoot : MonoBehaviour {
 		m_hidden = tf;
 	}
 
-	public bool IsHidden() {
+	internal bool IsHidden() {
 		return m_hidden;
 	}
 

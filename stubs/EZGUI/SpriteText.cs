@@ -6,9 +6,11 @@ using UnityEngine;
 /// characterSize high) and wrapped between words at maxWidth.
 public class SpriteText : MonoBehaviour {
 	public string text = string.Empty;
-	public float characterSize = 16f;
+	[SerializeField]
+	internal float characterSize = 16f;
 	/// The width lines wrap at; 0 for no wrapping.
-	public float maxWidth;
+	[SerializeField]
+	internal float maxWidth;
 	public Color color = Color.white;
 
 	public string Text {

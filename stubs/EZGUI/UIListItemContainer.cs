@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using UnityEngine;
 
 public class UIListItemContainer : MonoBehaviour {
-	public List<GameObject> children = new List<GameObject>();
+	[SerializeField]
+	internal List<GameObject> children = new List<GameObject>();
 
 	public void AddChild(GameObject go) {
 		if (!children.Contains(go)) {

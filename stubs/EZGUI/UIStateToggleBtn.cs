@@ -3,7 +3,8 @@ using UnityEngine;
 
 public class UIStateToggleBtn : AutoSpriteControlBase {
 	/// The states' names, as the scene names them.
-	public string[] stateNames = new string[] { "Unchecked", "Checked" };
+	[SerializeField]
+	internal string[] stateNames = new string[] { "Unchecked", "Checked" };
 
 	[SerializeField]
 	int curStateIndex;
@@ -12,7 +13,7 @@ public class UIStateToggleBtn : AutoSpriteControlBase {
 		get { return stateNames[curStateIndex]; }
 	}
 
-	public void SetToggleState(int s) {
+	internal void SetToggleState(int s) {
 		curStateIndex = s % stateNames.Length;
 	}
 

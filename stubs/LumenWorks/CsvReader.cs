@@ -17,10 +17,6 @@ namespace LumenWorks.Framework.IO.Csv {
 			CsvConfiguration config = new CsvConfiguration(CultureInfo.InvariantCulture);
 			config.Delimiter = ",";
 			config.BadDataFound = null;
-			// LumenWorks' defaults: unquoted values trimmed, lines starting with '#' skipped.
-			config.TrimOptions = TrimOptions.Trim;
-			config.AllowComments = true;
-			config.Comment = '#';
 			parser = new CsvParser(reader, config);
 			this.hasHeaders = hasHeaders;
 		}

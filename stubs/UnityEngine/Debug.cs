@@ -4,8 +4,16 @@ using System;
 namespace UnityEngine {
 
 	public static class Debug {
+		static bool debugBuild;
+
+		/// False, as in the build that players run (no dev options on screen).
 		public static bool isDebugBuild {
-			get { return true; }
+			get { return debugBuild; }
+		}
+
+		/// Stand-in only, for a test: runs as a development build until Engine.Reset.
+		public static void SetDebugBuild(bool value) {
+			debugBuild = value;
 		}
 
 		public static void Log(object message) {

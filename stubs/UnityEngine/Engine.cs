@@ -56,7 +56,7 @@ namespace UnityEngine {
 			return done();
 		}
 
-		/// Destroys every object and resets time, input, screen, random, resources, prefs and the application records.
+		/// Destroys every object and resets time, input, screen, random, resources, prefs, the application records and the build (not a development one).
 		public static void Reset() {
 			foreach (GameObject go in objects.ToArray()) {
 				if (go.transform.parent == null) {
@@ -76,6 +76,7 @@ namespace UnityEngine {
 			Resources.Reset();
 			PlayerPrefs.Reset();
 			Application.Reset();
+			Debug.SetDebugBuild(false);
 		}
 	}
 }

@@ -23,7 +23,7 @@ namespace UnityEngine {
 			get { return ownTransform; }
 		}
 
-		public string tag {
+		internal string tag {
 			get { return ownTag; }
 			set { ownTag = value; }
 		}
@@ -118,7 +118,7 @@ namespace UnityEngine {
 			return (T)AddComponent(typeof(T));
 		}
 
-		public Component AddComponent(Type type) {
+		internal Component AddComponent(Type type) {
 			Component component = AddUnfilled(type);
 			List<GameObject> newChildren = new List<GameObject>();
 			Serialization.Fill(component, newChildren);
@@ -170,7 +170,7 @@ namespace UnityEngine {
 			return (T)GetComponent(typeof(T));
 		}
 
-		public Component GetComponent(Type type) {
+		internal Component GetComponent(Type type) {
 			foreach (Component c in components) {
 				if (type.IsInstanceOfType(c)) {
 					return c;
@@ -184,7 +184,7 @@ namespace UnityEngine {
 			return (T)GetComponentInChildren(typeof(T));
 		}
 
-		public Component GetComponentInChildren(Type type) {
+		internal Component GetComponentInChildren(Type type) {
 			if (!activeInHierarchy) {
 				return null;
 			}
@@ -207,7 +207,7 @@ namespace UnityEngine {
 
 		public void BroadcastMessage(string methodName, SendMessageOptions options) {
 			if (!Broadcast(methodName) && options == SendMessageOptions.RequireReceiver) {
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
+				Debug.LogError("No script on " + name + " or below it has " + methodName + ".");
 			}
 		}
 

@@ -37,11 +37,11 @@ namespace UnityEngine {
 			return a < b ? a : b;
 		}
 
-		public static float Max(float a, float b) {
+		internal static float Max(float a, float b) {
 			return a > b ? a : b;
 		}
 
-		public static float Clamp01(float value) {
+		internal static float Clamp01(float value) {
 			return value < 0f ? 0f : (value > 1f ? 1f : value);
 		}
 

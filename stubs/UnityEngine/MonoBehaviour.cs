@@ -56,7 +56,7 @@ namespace UnityEngine {
 		public Coroutine StartCoroutine(string methodName) {
 			IEnumerator routine = Messages.Call(this, methodName) as IEnumerator;
 			if (routine == null) {
-				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
+				Debug.LogError(GetType().Name + " has no coroutine named " + methodName + ": nothing started.");
 				return null;
 			}
 			return StartCoroutine(routine, methodName);
@@ -64,7 +64,7 @@ namespace UnityEngine {
 
 		Coroutine StartCoroutine(IEnumerator routine, string methodName) {
 			if (!owner.activeInHierarchy || destroyed) {
-				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
+				Debug.LogError(name + " is off or gone, so its coroutine was not started.");
 				return null;
 			}
 			Coroutine coroutine = new Coroutine(this, routine, methodName);

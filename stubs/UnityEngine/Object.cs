@@ -46,7 +46,7 @@ namespace UnityEngine {
 		/// The game instantiates only game objects (prefabs and templates).
 		public static Object Instantiate(Object original) {
 			if (IsNull(original)) {
-				throw new ArgumentException("The Object you want to instantiate is null.");
+				throw new ArgumentException("Instantiate needs an object to copy.");
 			}
 			GameObject go = (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();

@@ -42,12 +42,14 @@ namespace UnityEngine {
 		}
 
 		// Lines: "Type" (a component on the root), "child/Type" or "a/b/Type" (on a child of that name, made on first
-		// mention; children are built before the root's own components), "tag=NAME" (the root's tag), "#..." (a note).
+		// mention; children are built before the root's own components), "tag=NAME" (the root's tag), "anims=A, B" or
+		// "child/anims=A, B" (anims of the sprite there, named as the game plays them; repeatable), "#..." (a note).
 		static GameObject LoadPrefab(string name, string file) {
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
 			go.isTemplate = true;
 			List<string> rootTypes = new List<string>();
+			List<KeyValuePair<GameObject, string>> anims = new List<KeyValuePair<GameObject, string>>();
 			foreach (string line in File.ReadAllLines(file)) {
 				string entry = line.Trim();
 				if (entry.Length == 0 || entry.StartsWith("#")) {
@@ -55,6 +57,10 @@ namespace UnityEngine {
 				}
 				if (entry.StartsWith("tag=")) {
 					go.tag = entry.Substring(4).Trim();
+					continue;
+				}
+				if (entry.StartsWith("anims=")) {
+					anims.Add(new KeyValuePair<GameObject, string>(go, entry.Substring(6)));
 					continue;
 				}
 				int slash = entry.LastIndexOf('/');
@@ -71,10 +77,21 @@ namespace UnityEngine {
 					}
 					parent = child;
 				}
-				AddPrefabComponent(parent.gameObject, entry.Substring(slash + 1).Trim(), name);
+				string last = entry.Substring(slash + 1).Trim();
+				if (last.StartsWith("anims=")) {
+					anims.Add(new KeyValuePair<GameObject, string>(parent.gameObject, last.Substring(6)));
+					continue;
+				}
+				AddPrefabComponent(parent.gameObject, last, name);
 			}
 			foreach (string typeName in rootTypes) {
 				AddPrefabComponent(go, typeName, name);
+			}
+			foreach (KeyValuePair<GameObject, string> pair in anims) {
+				AutoSpriteBase sprite = pair.Key.GetComponent<AutoSpriteBase>();
+				foreach (string anim in pair.Value.Split(',')) {
+					sprite.AnimNamed(anim.Trim());
+				}
 			}
 			return go;
 		}

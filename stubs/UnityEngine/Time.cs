@@ -21,7 +21,7 @@ namespace UnityEngine {
 			set { scale = value; }
 		}
 
-		public static int frameCount {
+		internal static int frameCount {
 			get { return frames; }
 		}
 

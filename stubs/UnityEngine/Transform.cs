@@ -68,7 +68,7 @@ namespace UnityEngine {
 			set { localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
 		}
 
-		public Vector3 lossyScale {
+		internal Vector3 lossyScale {
 			get {
 				Vector3 scale = localScaleValue;
 				if (parentTransform != null) {
@@ -79,13 +79,13 @@ namespace UnityEngine {
 			}
 		}
 
-		public Vector3 TransformPoint(Vector3 point) {
+		internal Vector3 TransformPoint(Vector3 point) {
 			Vector3 scaled = new Vector3(point.x * localScaleValue.x, point.y * localScaleValue.y, point.z * localScaleValue.z);
 			Vector3 inParent = localRotationValue * scaled + localPositionValue;
 			return parentTransform == null ? inParent : parentTransform.TransformPoint(inParent);
 		}
 
-		public Vector3 InverseTransformPoint(Vector3 point) {
+		internal Vector3 InverseTransformPoint(Vector3 point) {
 			Vector3 inParent = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
 			Vector3 unrotated = Quaternion.Inverse(localRotationValue) * (inParent - localPositionValue);
 			return new Vector3(Divide(unrotated.x, localScaleValue.x), Divide(unrotated.y, localScaleValue.y), Divide(unrotated.z, localScaleValue.z));

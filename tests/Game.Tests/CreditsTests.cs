@@ -37,6 +37,7 @@ public class CreditsTests {
 	public void TheFirstWinAgainstHateBitPlaysTheEndingOnceThenTheDebrief() {
 		The the = TestGame.StartAtMainMenu();
 		Credits credits = the.ending;
+		Debug.SetDebugBuild(true);
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
 		the.persistenceMgr.LoadPrefs();
 		the.mainMenu.Show();

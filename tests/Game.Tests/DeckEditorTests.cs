@@ -4,6 +4,7 @@ using Xunit;
 
 public class DeckEditorTests {
 	static DeckEditor OpenWithFullLibrary(The the) {
+		Debug.SetDebugBuild(true);
 		the.optionsMenu.FillLibraryOkTapped();
 		the.mainMenu.deckEditorButton.Tap();
 		Engine.Run(0.2f);

@@ -51,6 +51,7 @@ public class MainMenuTests {
 		// At the last level there is no next target, and the dev toggle shows every commander.
 		the.xpMgr.AddXP(the.csvMgr.GetLevel(20).xp);
 		the.xpMgr.RefreshLevelInfo();
+		Debug.SetDebugBuild(true);
 		the.persistenceMgr.unlockAllEnemies = true;
 		menu.Show();
 		Engine.Run(0.5f);
@@ -63,6 +64,7 @@ public class MainMenuTests {
 	public void EachCommanderTapOpensItsConfirmationAndRetreatCentresOnIt() {
 		The the = TestGame.StartAtMainMenu();
 		MainMenu menu = the.mainMenu;
+		Debug.SetDebugBuild(true);
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
 		the.persistenceMgr.LoadPrefs();
 		menu.Show();

@@ -23,6 +23,7 @@ public class OptionsTests {
 	[Fact]
 	public void ChangedControlsAreSavedByTheOverlayAndSurviveARelaunch() {
 		The the = TestGame.StartAtMainMenu();
+		Debug.SetDebugBuild(true);
 		the.mainMenu.optionsButton.Tap();
 		Engine.Run(0.2f);
 		OptionsMenu options = the.optionsMenu;
@@ -57,6 +58,7 @@ public class OptionsTests {
 	[Fact]
 	public void XPTextThatIsNotAWholeNumberStoresNothing() {
 		The the = TestGame.StartAtMainMenu();
+		Debug.SetDebugBuild(true);
 		OptionsMenu options = Open(the);
 		options.TurboModeToggleBtn.Tap();
 		options.XPTextField.Text = "12x";
@@ -71,6 +73,7 @@ public class OptionsTests {
 	[Fact]
 	public void FillThenNukeTheLibrary() {
 		The the = TestGame.StartAtMainMenu();
+		Debug.SetDebugBuild(true);
 		OptionsMenu options = Open(the);
 		options.FillLibraryButtonTapped();
 		options.PopupCancelTapped();
@@ -128,6 +131,7 @@ public class OptionsTests {
 		Assert.Equal(EnemyCommander.Fancybot, the.gameMgr.opposingCommander);
 		Assert.Equal(1f, Time.timeScale);
 
+		Debug.SetDebugBuild(true);
 		Open(the).DevOptionsButton.Tap();
 		options.VictoryNowButtonTapped();
 		Engine.Run(3f);

@@ -159,6 +159,7 @@ public class PlayerTurnTests {
 		Assert.Equal(1, b.calcLogic.NumeralCount());
 
 		// the sum is not its cost, so only the pay-any-number toggle lets it be played
+		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		TapCard(tactic);
 		Engine.Run(1f);
@@ -179,6 +180,7 @@ public class PlayerTurnTests {
 	[Fact]
 	public void PhalanxAndTacticianDeployThenFightMarches() {
 		StartBattle();
+		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		nums[0].buttonNormal.Tap();
 		TapCard(Give("HATE LEGION"));

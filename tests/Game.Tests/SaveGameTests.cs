@@ -32,6 +32,7 @@ public class SaveGameTests {
 	public void ADeployIsSavedAndTheNextStartResumesTheBattle() {
 		The the = StartBattle();
 		BattleMgr bm = the.battleMgr;
+		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		bm.calcLogic.cardHandNumerals.numerals.First(n => n.gameObject.activeSelf).NormalTapped();
 		the.gameMgr.allCombatCards.First(c => c.transform.parent != null && c.transform.parent.parent == bm.cardHand.transform && c.card.role == CardRole.Offensive).button.Tap();

@@ -34,6 +34,7 @@ public class TurnCycleTests {
 	/// </summary>
 	static TroopSprite PlayTroop(The the) {
 		BattleMgr battle = the.battleMgr;
+		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		CombatCard card = Hand(the).Find(c => c.card.role != CardRole.Tactic && !c.card.HasAbility("PHALANX"));
 		System.Array.Find(battle.calcLogic.cardHandNumerals.numerals.ToArray(), n => n.gameObject.activeInHierarchy).buttonNormal.Tap();
