@@ -28,6 +28,7 @@ public class OptionsTests {
 	[Fact]
 	public void ChangedControlsAreSavedByTheOverlayAndSurviveARelaunch() {
 		The the = TestGame.StartAtMainMenu();
+		Debug.SetDebugBuild(true);
 		OpenOptions("optionsButton");
 		OptionsMenu options = the.optionsMenu;
 		Assert.Equal(0f, Time.timeScale);
@@ -64,6 +65,7 @@ public class OptionsTests {
 	[Fact]
 	public void XPTextThatIsNotAWholeNumberStoresNothing() {
 		The the = TestGame.StartAtMainMenu();
+		Debug.SetDebugBuild(true);
 		OpenOptions("optionsButton");
 		TestGame.Tap("TurboModeToggleBtn");
 		TestGame.Tap("DevOptionsButton");
@@ -81,6 +83,7 @@ public class OptionsTests {
 	[Fact]
 	public void TheDevPageFillsAndNukesTheLibraryAndHidesWithItsControls() {
 		The the = TestGame.StartAtMainMenu();
+		Debug.SetDebugBuild(true);
 		OpenOptions("optionsButton");
 		TestGame.Tap("DevOptionsButton");
 		Assert.Null(Finger.Find("VictoryNowButton"));
@@ -143,6 +146,7 @@ public class OptionsTests {
 		Assert.Equal(1f, Time.timeScale);
 
 		ToEnemyTurn(the.battleMgr);
+		Debug.SetDebugBuild(true);
 		OpenOptions("optionButton");
 		TestGame.Tap("DevOptionsButton");
 		Assert.Null(Finger.Find("FillLibraryButton"));
