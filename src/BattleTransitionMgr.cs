@@ -26,6 +26,7 @@ public class BattleTransitionMgr : MonoBehaviour {
 		Util.MoveOffScreen(The.One.battleConfirm);
 		The.One.mainMenu.Hide();
 		The.One.optionsMenu.Hide();
+		The.One.UnloadTitle();
 
 		The.One.soundMgr.FadeOutTheme(SoundMgr.SoundName.ThemeMain);
 		yield return StartCoroutine(The.One.vs.CloseDoors());

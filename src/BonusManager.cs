@@ -2,8 +2,9 @@ using UnityEngine;
 using System.Collections;
 
 /// <summary>
-/// The Calculord bonus badges, which sit on the calculator (CardHandNumbers). A badge shows for a
-/// moment when the bonus is earned; a new turn hides them all.
+/// The Calculord bonus badges, which sit on the calculator (CardHandNumbers), and the Star Nerd one
+/// on the hand (CardHandBlue). A badge shows for a moment when the bonus is earned; a new turn
+/// hides them all.
 /// </summary>
 public class BonusManager : MonoBehaviour {
 	private const float SHOW_TIME = 2f;
@@ -14,6 +15,10 @@ public class BonusManager : MonoBehaviour {
 
 	public UIButton doubleCalculordBonusButton {
 		get { return The.One.battleMgr.calcLogic.cardHandNumerals.doubleCalculordBonusButton; }
+	}
+
+	public UIButton starNerdBonusButton {
+		get { return The.One.battleMgr.CardHandGO.GetComponent<CardHandBlue>().starNerdBonusButton; }
 	}
 
 	public void ShowBonus(UIButton bonusButton) {
@@ -30,5 +35,6 @@ public class BonusManager : MonoBehaviour {
 		StopAllCoroutines();
 		calculordBonusButton.gameObject.SetActive(false);
 		doubleCalculordBonusButton.gameObject.SetActive(false);
+		starNerdBonusButton.gameObject.SetActive(false);
 	}
 }

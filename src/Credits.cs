@@ -107,6 +107,8 @@ public class Credits : MonoBehaviour {
 		
 		if(ending) {
 			_isEnding = true;
+			// credits alone hide it, so the ending shows it again
+			hateBitSprite.gameObject.SetActive(true);
 
 			yield return new WaitForSeconds(2);
 			string ss = "CONGRATULATION!" + System.Environment.NewLine + System.Environment.NewLine;

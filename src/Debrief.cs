@@ -67,9 +67,9 @@ public class Debrief : MonoBehaviour {
 
 		AwardRewards(commander);
 
-		// Beating a commander opens the one after it.
-		if (PlayerPrefs.GetInt("max_commander", 2) < (int)commander + 1) {
-			PlayerPrefs.SetInt("max_commander", (int)commander + 1);
+		// The highest commander beaten is stored; the menu opens the one after it.
+		if (PlayerPrefs.GetInt("max_commander", 2) < (int)commander) {
+			PlayerPrefs.SetInt("max_commander", (int)commander);
 			PlayerPrefs.Save();
 		}
 

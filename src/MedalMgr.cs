@@ -247,6 +247,21 @@ public class MedalMgr : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// At the end of each player turn: a turn with no Calculord loses TRUE CALCULORD, and a turn
+    /// that empties the hand is the Star Nerd bonus, without which EPIC STAR NERD is lost.
+    /// </summary>
+    public void PlayerTurnEndedEventHandler() {
+        if (!The.One.battleMgr.calcLogic.isCalculord) {
+            isTrueCalculord = false;
+        }
+        if (cardsUsedThisTurn > 0 && The.One.battleMgr.cardHand.IsEmpty()) {
+            The.One.battleMgr.bonusMgr.ShowBonus(The.One.battleMgr.bonusMgr.starNerdBonusButton);
+        } else {
+            isEpicStarNerd = false;
+        }
+    }
+
     public void FinishedDeployingTroopSpriteEventHandler(TroopSprite troopSprite) {
         // Invader is set when any lane has all zones 1 to 19 held by non-Yellow troops. Once set,
         // it is not checked again.

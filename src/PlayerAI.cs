@@ -21,6 +21,10 @@ public class PlayerAI : MonoBehaviour {
 	}
 
 	public IEnumerator TakeTurn() {
+		// The dev option PACIFIST COMMANDERS: the enemy plays no cards.
+		if (The.One.persistenceMgr.pacifistCommanders) {
+			yield break;
+		}
 		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
 		int metaLeft = commanderInfo.meta[Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1];
 

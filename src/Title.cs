@@ -3,7 +3,8 @@ using System.Collections;
 
 /// <summary>
 /// Title screen shown after the story. Its intro plays with the main theme, then it holds until a
-/// tap or a few seconds have passed, and hands over to the main menu, which unloads it.
+/// tap or a few seconds have passed, and hands over to the main menu, which unloads it, or on a
+/// first start (the tutorial never finished) to the tutorial, whose transition unloads it.
 /// </summary>
 public class Title : MonoBehaviour {
 	public PackedSprite titleSprite;
@@ -43,7 +44,13 @@ public class Title : MonoBehaviour {
 			shownTime += Time.deltaTime;
 			yield return null;
 		}
-		The.One.mainMenu.Show();
+		if (PlayerPrefs.GetInt("tutorial_complete", 0) == 0) {
+			// A first start goes into the tutorial, as the options' tutorial button starts it.
+			The.One.gameMgr.opposingCommander = EnemyCommander.SgtSlam;
+			The.One.battleTransitionMgr.StartCoroutine(The.One.battleTransitionMgr.TransitionIntoBattle());
+		} else {
+			The.One.mainMenu.Show();
+		}
 	}
 
 	public void TitleTapped() {

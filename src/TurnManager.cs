@@ -149,14 +149,18 @@ public class TurnManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// The end of deployment (the fight button, or the enemy done): the current team's troops march.
-	/// Battlefield.AdvanceTroops then calls BeginPushingPhase, except in the on-rails tutorial.
+	/// The end of deployment (the fight button, or the enemy done): the player's turn is judged for
+	/// the medals, and the current team's troops march. Battlefield.AdvanceTroops then calls
+	/// BeginPushingPhase, except in the on-rails tutorial.
 	/// </summary>
 	public IEnumerator BeginAdvancementPhase() {
 		phase = Phase.Advancement;
 		if (!The.One.gameMgr.isOnRailsTutorial) {
 			The.One.battleMgr.deploymentMgr.HideLaneButtons();
 			DisablePlayerControls();
+			if (currentTeam == Team.BlueTeam) {
+				The.One.medalMgr.PlayerTurnEndedEventHandler();
+			}
 		}
 		yield return The.One.battleMgr.battlefield.StartCoroutine(The.One.battleMgr.battlefield.AdvanceTroops());
 	}

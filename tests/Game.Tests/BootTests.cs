@@ -4,7 +4,7 @@ using Xunit;
 public class BootTests {
 	[Fact]
 	public void StartPlaysTheStoryThenShowsTheTitleThenTheMainMenu() {
-		The the = TestGame.Start();
+		The the = TestGame.Start(true);
 		Story story = the.story;
 		Title title = the.title;
 

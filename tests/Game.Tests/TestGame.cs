@@ -12,9 +12,17 @@ using Xunit;
 public static class TestGame {
 	public static string dataDir { get; private set; }
 
-	public static The Start() {
+	/// <summary>
+	/// A returning player's prefs hold the finished tutorial, so the title leads to the main menu.
+	/// </summary>
+	public static The Start(bool tutorialComplete = false) {
 		dataDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(dataDir);
+		if (tutorialComplete) {
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			Engine.Reset();
+			PlayerPrefs.SetInt("tutorial_complete", 1);
+		}
 		return Restart();
 	}
 
@@ -30,10 +38,10 @@ public static class TestGame {
 	}
 
 	/// <summary>
-	/// Starts the game and lets the story and the title hand over to the main menu.
+	/// Starts the game as a returning player and lets the story and the title hand over to the main menu.
 	/// </summary>
 	public static The StartAtMainMenu() {
-		The the = Start();
+		The the = Start(true);
 		RunToMainMenu(the);
 		return the;
 	}

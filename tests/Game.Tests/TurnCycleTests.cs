@@ -103,7 +103,7 @@ public class TurnCycleTests {
 	[Fact]
 	public void AWonBattleAwardsXPMedalsRewardsAndTheNextCommander() {
 		The the = TestGame.StartAtMainMenu();
-		// One point short of level 3, where Stardog is found once Fancybot falls.
+		// One point short of level 3, where Stardog is found.
 		the.xpMgr.AddXP(the.csvMgr.GetLevel(3).xp - 1);
 		the.xpMgr.RefreshLevelInfo();
 		int xp = the.persistenceMgr.xp;
@@ -121,7 +121,7 @@ public class TurnCycleTests {
 		Assert.NotEmpty(debrief.medalsAwarded);
 		Assert.Equal(string.Join(",", debrief.medalsAwarded), PlayerPrefs.GetString("player1_medals_Fancybot", ""));
 		Assert.Contains(debrief.rewardCards[0], the.deckMgr.LoadLibrary());
-		Assert.Equal(3, PlayerPrefs.GetInt("max_commander", 2));
+		Assert.Equal(2, PlayerPrefs.GetInt("max_commander", 2));
 		Assert.False(ES2.Exists("asg.txt"));
 
 		debrief.continueButton.Tap();
