@@ -34,7 +34,7 @@ public class CreditsTests {
 
 	[Fact]
 	public void TheFirstWinAgainstHateBitPlaysTheEndingOnceThenTheDebrief() {
-		The the = TestGame.Start();
+		The the = TestGame.Start(true);
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
 		PlayerPrefs.Save();
 		the = TestGame.Restart();

@@ -60,7 +60,7 @@ public class MainMenuTests {
 
 	[Fact]
 	public void EachCommanderTapOpensItsConfirmationAndRetreatCentresOnIt() {
-		The the = TestGame.Start();
+		The the = TestGame.Start(true);
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
 		PlayerPrefs.Save();
 		the = TestGame.Restart();

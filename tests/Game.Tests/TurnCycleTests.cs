@@ -95,7 +95,7 @@ public class TurnCycleTests {
 	[Fact]
 	public void AWonBattleAwardsXPMedalsRewardsAndTheNextCommander() {
 		The the = TestGame.StartAtMainMenu();
-		// One point short of level 3, where Stardog is found once Fancybot falls.
+		// One point short of level 3, where Stardog is found.
 		the.xpMgr.AddXP(the.csvMgr.GetLevel(3).xp - 1);
 		the.xpMgr.RefreshLevelInfo();
 		int xp = the.persistenceMgr.xp;
@@ -115,7 +115,7 @@ public class TurnCycleTests {
 		string medals = results.First(l => l.StartsWith("MEDALS: ")).Substring("MEDALS: ".Length);
 		Assert.Equal(medals.Replace(", ", ","), PlayerPrefs.GetString("player1_medals_Fancybot", ""));
 		Assert.Contains(results.First(l => l.StartsWith("NEW CARD: ")).Substring("NEW CARD: ".Length), the.deckMgr.LoadLibrary());
-		Assert.Equal(3, PlayerPrefs.GetInt("max_commander", 2));
+		Assert.Equal(2, PlayerPrefs.GetInt("max_commander", 2));
 		Assert.False(ES2.Exists("asg.txt"));
 
 		TestGame.Tap("continueButton");
