@@ -92,13 +92,8 @@ public class CalculatorLogic : MonoBehaviour {
 			}
 
 			int r = Random.Range(0, library.Count);
-			int value = 0;
-			if (int.TryParse(library[r], out value)) {
-				StartCoroutine(DealCard((CardSlot)slot, value, true));
-				slot++;
-			} else {
-				Debug.LogWarning("not a numeral in the library: " + library[r]);
-			}
+			StartCoroutine(DealCard((CardSlot)slot, int.Parse(library[r]), true));
+			slot++;
 			library.RemoveAt(r);
 		}
 	}

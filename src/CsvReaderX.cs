@@ -54,15 +54,11 @@ public class CsvReaderX {
 	}
 
 	/// <summary>
-	/// Rows come back in file order. A missing file gives an empty list.
+	/// Rows come back in file order.
 	/// </summary>
 	private static List<ICsv> GetCsvArray<T>(string file) where T : ICsv, new() {
 		string path = Application.persistentDataPath + file;
 		List<ICsv> rows = new List<ICsv>();
-		if (!File.Exists(path)) {
-			Debug.LogWarning("csv file not found: " + path);
-			return rows;
-		}
 
 		// The log files stay open for writing while they are read.
 		using (StreamReader streamReader = new StreamReader(new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))) {

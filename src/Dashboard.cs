@@ -2,8 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The battle's buttons: the calculator's C, +, - and x, FIGHT and options. Each button's tap
-/// comes to its handler here through DashboardButton.Tapped; a disabled button's handler does
-/// nothing.
+/// comes to its handler here through DashboardButton.Tapped.
 /// </summary>
 public class Dashboard : MonoBehaviour {
 	public DashboardButton clearButton;
@@ -47,9 +46,6 @@ public class Dashboard : MonoBehaviour {
 	/// turn manager, which is stopped when the battle ends.
 	/// </summary>
 	public void FightTapped() {
-		if (!fightButton.controlIsEnabled) {
-			return;
-		}
 		if (The.One.gameMgr.isTutorial) {
 			The.One.battleMgr.tutorialMgr.FightButtonTappedEventHandler();
 		}
@@ -59,9 +55,6 @@ public class Dashboard : MonoBehaviour {
 	}
 	
 	public void OptionTapped() {
-		if (!optionButton.controlIsEnabled) {
-			return;
-		}
 		The.One.optionsMenu.Show();
 	}
 	
@@ -69,9 +62,6 @@ public class Dashboard : MonoBehaviour {
 	/// C puts every number back to its dealt value.
 	/// </summary>
 	public void ClearTapped() {
-		if (!clearButton.controlIsEnabled) {
-			return;
-		}
 		The.One.battleMgr.calcLogic.ClearTapped();
 		if (The.One.gameMgr.isTutorial) {
 			The.One.battleMgr.tutorialMgr.ClearTappedEventHandler();
@@ -94,9 +84,6 @@ public class Dashboard : MonoBehaviour {
 	/// +, - or x: the calculator applies it between the selected number and the next one tapped.
 	/// </summary>
 	private void MathButtonTapped(DashboardButton button, CalculatorLogic.Operator op) {
-		if (!button.controlIsEnabled) {
-			return;
-		}
 		The.One.battleMgr.calcLogic.OperatorTapped(op);
 		if (The.One.gameMgr.isTutorial) {
 			The.One.battleMgr.tutorialMgr.MathButtonTappedEventHandler(button);

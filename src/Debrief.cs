@@ -9,26 +9,11 @@ using System.Collections.Generic;
 /// either way. The continue tap goes back to the main menu.
 /// </summary>
 public class Debrief : MonoBehaviour {
-	public enum State { Hidden, Visible };
-
 	public SpriteText titleLabel;
 	public SpriteText resultsLabel;
 	public UIButton continueButton;
 
-	public State state { get; set; }
-	public bool isVictory { get; set; }
-	public int scoreThisBattle { get; set; }
-	public int xpAwarded { get; set; }
-	public bool leveledUp { get; set; }
-	public List<string> medalsAwarded { get; set; }
-	public List<string> rewardCards { get; set; }
-	public List<string> rewardNumerals { get; set; }
-
 	public void Awake() {
-		state = State.Hidden;
-		medalsAwarded = new List<string>();
-		rewardCards = new List<string>();
-		rewardNumerals = new List<string>();
 		continueButton.scriptWithMethodToInvoke = this;
 		continueButton.methodToInvoke = "ContinueTapped";
 		Util.MoveOffScreen(this);
@@ -39,8 +24,6 @@ public class Debrief : MonoBehaviour {
 	/// this (Credits deactivates itself).
 	/// </summary>
 	public IEnumerator Victory() {
-		Clear();
-		isVictory = true;
 		EnemyCommander commander = The.One.gameMgr.opposingCommander;
 
 		if (The.One.gameMgr.isTutorial) {
@@ -48,6 +31,8 @@ public class Debrief : MonoBehaviour {
 			yield break;
 		}
 
+		int scoreThisBattle = 0;
+		List<string> medalsAwarded = new List<string>();
 		if (The.One.battleMgrExists) {
 			scoreThisBattle = The.One.battleMgr.scoreMgr.currentScore;
 			The.One.medalMgr.AwardMedals();
@@ -60,12 +45,14 @@ public class Debrief : MonoBehaviour {
 		if (The.One.xpMgr.levelInfo.multiplier.ContainsKey(commander)) {
 			multiplier = The.One.xpMgr.levelInfo.multiplier[commander];
 		}
-		xpAwarded = Mathf.RoundToInt(scoreThisBattle * multiplier);
+		int xpAwarded = Mathf.RoundToInt(scoreThisBattle * multiplier);
 		The.One.xpMgr.AddXP(xpAwarded);
 		The.One.xpMgr.RefreshLevelInfo();
-		leveledUp = The.One.xpMgr.levelInfo.level > levelBefore;
+		bool leveledUp = The.One.xpMgr.levelInfo.level > levelBefore;
 
-		AwardRewards(commander);
+		List<string> rewardCards = new List<string>();
+		List<string> rewardNumerals = new List<string>();
+		AwardRewards(commander, leveledUp, rewardCards, rewardNumerals);
 
 		// The highest commander beaten is stored; the menu opens the one after it.
 		if (PlayerPrefs.GetInt("max_commander", 2) < (int)commander) {
@@ -93,14 +80,13 @@ public class Debrief : MonoBehaviour {
 	}
 
 	public IEnumerator Defeat() {
-		Clear();
-		isVictory = false;
 
 		if (The.One.gameMgr.isTutorial) {
 			ShowTutorialComplete();
 			yield break;
 		}
 
+		int scoreThisBattle = 0;
 		if (The.One.battleMgrExists) {
 			scoreThisBattle = The.One.battleMgr.scoreMgr.currentScore;
 		}
@@ -115,7 +101,7 @@ public class Debrief : MonoBehaviour {
 	/// numbers the player lacks, and on a level up one card from every commander's rare ones. Each
 	/// goes into the library.
 	/// </summary>
-	private void AwardRewards(EnemyCommander commander) {
+	private void AwardRewards(EnemyCommander commander, bool leveledUp, List<string> rewardCards, List<string> rewardNumerals) {
 		string owner = GameMgr.SpriteNameForCommander(commander);
 
 		int roll = UnityEngine.Random.Range(0, 100);
@@ -157,15 +143,6 @@ public class Debrief : MonoBehaviour {
 		Show();
 	}
 
-	private void Clear() {
-		scoreThisBattle = 0;
-		xpAwarded = 0;
-		leveledUp = false;
-		medalsAwarded.Clear();
-		rewardCards.Clear();
-		rewardNumerals.Clear();
-	}
-
 	public void Show() {
 		The.One.soundMgr.FadeOutTheme(SoundMgr.SoundName.ThemeBattle);
 		continueButton.SetSize(The.One.mainCamera.screenWidthMagnified + 20,
@@ -174,11 +151,9 @@ public class Debrief : MonoBehaviour {
 		titleLabel.transform.localPosition = new Vector3(0, The.One.mainCamera.screenHalfHeightMagnified - 20, -2);
 		resultsLabel.transform.localPosition = new Vector3(0, The.One.mainCamera.screenHalfHeightMagnified - 40, -2);
 		Util.CenterOnScreen(this);
-		state = State.Visible;
 	}
 
 	public void Hide() {
-		state = State.Hidden;
 		Util.MoveOffScreen(this);
 	}
 

@@ -22,8 +22,6 @@ public class DeploymentManager : MonoBehaviour {
 	/// </summary>
 	public Card nextCardToDeploy { get; set; }
 
-	private bool _isDeploying;
-
 	public void Start() {
 		HideLaneButtons();
 	}
@@ -59,10 +57,6 @@ public class DeploymentManager : MonoBehaviour {
 	}
 
 	public void LaneButtonTapped(LaneID laneID) {
-		if (nextCardToDeploy == null || _isDeploying) {
-			return;
-		}
-
 		if (The.One.gameMgr.isTutorial) {
 			The.One.battleMgr.tutorialMgr.LaneButtonTapEventHandler();
 		}
@@ -71,7 +65,6 @@ public class DeploymentManager : MonoBehaviour {
 	}
 
 	private IEnumerator DeployLoop(Card card, LaneID laneID) {
-		_isDeploying = true;
 		HideLaneButtons();
 		The.One.expandedCard.Hide();
 		The.One.battleMgr.cardPileMgr.DiscardSelectedCard();
@@ -101,16 +94,12 @@ public class DeploymentManager : MonoBehaviour {
 		}
 
 		nextCardToDeploy = null;
-		_isDeploying = false;
 	}
 
 	/// <summary>
 	/// The lane choice's cancel button: the card stays in the hand and nothing is paid.
 	/// </summary>
 	public void CancelTapped() {
-		if (nextCardToDeploy == null || _isDeploying) {
-			return;
-		}
 		HideLaneButtons();
 		The.One.expandedCard.Hide();
 		The.One.battleMgr.cardPileMgr.selectedCardGO = null;

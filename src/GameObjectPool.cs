@@ -21,13 +21,11 @@ public class GameObjectPool : MonoBehaviour {
 	/// The object comes back active (so Awake has run) and with no parent.
 	/// </summary>
 	public GameObject Pop() {
-		GameObject go = null;
-		// A parked object destroyed with some other hierarchy compares equal to null and is skipped.
-		while (go == null && _parked.Count > 0) {
+		GameObject go;
+		if (_parked.Count > 0) {
 			go = _parked[_parked.Count - 1];
 			_parked.RemoveAt(_parked.Count - 1);
-		}
-		if (go == null) {
+		} else {
 			if (_prefab == null) {
 				_prefab = (GameObject)Resources.Load(prefabPath);
 			}
@@ -41,9 +39,6 @@ public class GameObjectPool : MonoBehaviour {
 	}
 
 	public void Add(GameObject go) {
-		if (_parked.Contains(go)) {
-			return;
-		}
 		if (!allowRegenerate) {
 			Destroy(go);
 			return;

@@ -20,14 +20,10 @@ public class ScoreManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Adds the scoring.csv amount for that event; an event with no row scores nothing.
+	/// Adds the scoring.csv amount for that event.
 	/// </summary>
 	public void AddPointsFor(string eventName) {
-		if (The.One.csvMgr.scoreAmountDict.ContainsKey(eventName)) {
-			AddPoints(The.One.csvMgr.scoreAmountDict[eventName]);
-		} else {
-			Debug.LogWarning("no score for event " + eventName);
-		}
+		AddPoints(The.One.csvMgr.scoreAmountDict[eventName]);
 	}
 
 	public void CardSuccessfullyUsedEventHandler(Card card) {

@@ -1252,9 +1252,7 @@ public class Tactics : MonoBehaviour
                     troopSprite.troop.healthPoints = 0;
                     troopSprite.UpdateApHpText();
                     troopSprite.StopShouting();
-                    {
-                        StartCoroutine(troopSprite.AnimateDeath());
-                    }
+                    StartCoroutine(troopSprite.AnimateDeath());
                 }
 
                 yield return The.One.gameMgr.StartCoroutine(The.One.gameMgr.WaitForAllTroopEffectAnims());

@@ -479,7 +479,7 @@ public class Tutorial : MonoBehaviour
 		// point at AP in expanded card
 		yAdjust = -34;
 		xAdjust = -4;
-		// Relies on a troop occupying the Point zone of lane C. This arrow sits on the field unit
+		// Relies on a troop occupying the Blue7 zone of lane C. This arrow sits on the field unit
 		// and the next one on the expanded card.
 		arrowPos = The.One.battleMgr.battlefield.battleLanes.zonesLaneC[(int)ZoneID.Blue7].Occupant.transform.position + new Vector3(xAdjust, yAdjust, 0f);			
 		ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 180f));
