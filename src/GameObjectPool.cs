@@ -14,7 +14,6 @@ public class GameObjectPool : MonoBehaviour {
 	public bool allowRegenerate = true;
 
 	private GameObject _prefab;
-	private int _made;
 	private List<GameObject> _parked = new List<GameObject>();
 
 	/// <summary>
@@ -30,8 +29,6 @@ public class GameObjectPool : MonoBehaviour {
 				_prefab = (GameObject)Resources.Load(prefabPath);
 			}
 			go = (GameObject)Instantiate(_prefab);
-			// numbered, so each copy on screen can be told apart by name
-			go.name = _prefab.name + " " + (++_made);
 		}
 		go.transform.parent = null;
 		go.SetActive(true);

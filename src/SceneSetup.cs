@@ -83,6 +83,8 @@ public static class SceneSetup {
 			mainMenu.undiscoveredCommanderGOs[i] = Child<PackedSprite>(destination, name + " undiscovered").gameObject;
 			mainMenu.lockBoxPositions[i] = new Vector3(0, -24, -1);
 		}
+		// the screen buttons sit on the button panel
+		Under(mainMenu.buttonsBackgroundButton, mainMenu.deckEditorButton, mainMenu.storeButton, mainMenu.optionsButton);
 		Bind(mainMenu.deckEditorButton, mainMenu, "DeckEditorTapped");
 		Bind(mainMenu.storeButton, mainMenu, "StoreTapped");
 		Bind(mainMenu.optionsButton, mainMenu, "OptionsTapped");
