@@ -42,6 +42,9 @@ public static class Program {
 				Console.WriteLine("? " + line);
 			}
 			RunAndPrint(0.5f);
+			if (Application.quitRequested) {
+				break;
+			}
 		}
 	}
 
