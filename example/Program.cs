@@ -102,7 +102,7 @@ public static class Program {
 
 	/// <summary>
 	/// The control's own text, else the texts beside it (a card's name and numbers) and the digits
-	/// drawn there (a card's cost: one placeholder sprite a digit, named after it).
+	/// drawn just under them (a card's cost: one placeholder sprite a digit, named after it).
 	/// </summary>
 	private static string Label(AutoSpriteControlBase control) {
 		List<string> texts = new List<string>();
@@ -115,7 +115,7 @@ public static class Program {
 					texts.Add(label.Text);
 				}
 			}
-			string digits = Digits(control.transform.parent);
+			string digits = Digits(control.transform.parent, 2);
 			if (digits.Length > 0) {
 				texts.Insert(0, "(" + digits + ")");
 			}
@@ -123,14 +123,17 @@ public static class Program {
 		return texts.Count == 0 ? string.Empty : "  \"" + string.Join(" ", texts.ToArray()).Replace("\n", " / ") + "\"";
 	}
 
-	private static string Digits(Transform parent) {
+	private static string Digits(Transform parent, int depth) {
 		string digits = string.Empty;
+		if (depth == 0) {
+			return digits;
+		}
 		foreach (Transform child in parent) {
 			string name = child.name.Replace("(Clone)", "");
 			if (child.gameObject.activeInHierarchy && (name == "neg" || (name.Length == 1 && char.IsDigit(name[0])))) {
 				digits += name == "neg" ? "-" : name;
 			}
-			digits += Digits(child);
+			digits += Digits(child, depth - 1);
 		}
 		return digits;
 	}
