@@ -509,15 +509,15 @@ public class Battlefield : MonoBehaviour
 
     public IEnumerator DeployPhalanx(Card card)
     {
-        // One DeployTroop is started per lane that is not sealed for the current team, and all of
-        // them run at the same time before the waits below.
+        // One DeployTroop per lane that is not sealed for the current team, one lane after
+        // another.
         for (int lane = 1; lane <= 3; lane++)
         {
             if (!IsLaneSealed(
                     The.One.battleMgr.turnMgr.currentTeam, 
                     (LaneID)lane))
             {
-                StartCoroutine(DeployTroop(card, (LaneID)lane));
+                yield return StartCoroutine(DeployTroop(card, (LaneID)lane));
             }
         }
 
@@ -806,7 +806,7 @@ public class Battlefield : MonoBehaviour
 
     public IEnumerator ProcessAttacker(TroopSprite attacker)
     {
-        if (attacker != null && attacker.troop != null)
+        if (attacker != null && attacker.troop != null && attacker.troop.healthPoints > 0)
         {
             // attackerss attack now
             yield return

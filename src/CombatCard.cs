@@ -738,13 +738,13 @@ public class CombatCard : MonoBehaviour
                                 if (card.troopType == Troop.Type.Instant || card.troopType == Troop.Type.AllLanes)
                                 {
                                     The.One.battleMgr.cardPileMgr.DiscardSelectedCard();
-                                    StartCoroutine(The.One.battleMgr.tactics.Execute(card, LaneID.LENGTH));
+                                    The.One.battleMgr.tactics.StartCoroutine(The.One.battleMgr.tactics.Execute(card, LaneID.LENGTH));
                                     // Random.Range with int bounds returns 0..99, so 30 of 100
                                     // values trigger speech (30%). Speech is skipped in turbo
                                     // mode.
                                     if (!The.One.persistenceMgr.isTurboMode && UnityEngine.Random.Range(0, 100) < 30)
                                     {
-                                        StartCoroutine(The.One.speechMgr.SpeakLoop(card.cardName));
+                                        The.One.speechMgr.StartCoroutine(The.One.speechMgr.SpeakLoop(card.cardName));
                                     }
                                 }
                                 else

@@ -101,6 +101,7 @@ public class PersistenceMgr : MonoBehaviour {
 			battleMgr.CommanderYellow.SaveState(writer);
 			battleMgr.cardHand.SaveState(writer);
 			battleMgr.cardHandYellow.SaveState(writer);
+			writer.Write(battleMgr.AI.metaLeft, "ai-meta");
 			The.One.medalMgr.SaveState(writer);
 			writer.Save();
 		}
@@ -132,6 +133,7 @@ public class PersistenceMgr : MonoBehaviour {
 			battleMgr.CommanderYellow.RestoreState(reader);
 			battleMgr.cardHand.RestoreState(reader);
 			battleMgr.cardHandYellow.RestoreState(reader);
+			battleMgr.AI.metaLeft = reader.Read<int>("ai-meta");
 			The.One.medalMgr.RestoreState(reader);
 		}
 

@@ -16,14 +16,25 @@ public class PlayerAI : MonoBehaviour {
 
 	public CommanderInfo commanderInfo { get; set; }
 
+	/// <summary>
+	/// Meta left to pay with this turn. It is saved with the battle, so a resumed turn plays on
+	/// from it.
+	/// </summary>
+	public int metaLeft { get; set; }
+
 	public void Reset() {
 		commanderInfo = The.One.csvMgr.GetCommanderInfo(The.One.gameMgr.opposingCommander);
 	}
 
-	public IEnumerator TakeTurn() {
+	/// <summary>
+	/// The commander's budget for the turn that begins.
+	/// </summary>
+	public void BeginTurn() {
 		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
-		int metaLeft = commanderInfo.meta[Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1];
+		metaLeft = commanderInfo.meta[Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1];
+	}
 
+	public IEnumerator TakeTurn() {
 		// None holds the cards with no priority in the CSV, so it goes last
 		List<AI.HandPriority> priorities = new List<AI.HandPriority>();
 		for (int i = 1; i < (int)AI.HandPriority.LENGTH; i++) {

@@ -1256,17 +1256,17 @@ public class TroopSprite : MonoBehaviour
                     logString += " " + target.name;
                 }
 
-                // IMPLANT turns a soldier target into FUNGOIDS on the attacker's team and recycles
-                // the attacker. The morphed troop then checks its new zone for enemy mines.
-                if (target != null && target.card.troopType == Troop.Type.Soldier && _card.HasAbility("IMPLANT"))
+                // IMPLANT turns a living soldier target into FUNGOIDS on the attacker's team, which
+                // checks its zone for enemy mines, and then recycles the attacker.
+                if (target != null && target.troop.healthPoints > 0 && target.card.troopType == Troop.Type.Soldier && _card.HasAbility("IMPLANT"))
                 {
                     logString += " and implanting an egg";
 
                     The.One.logMgr.Game(logString);
                     yield return StartCoroutine(target.Morph(The.One.csvMgr.GetCard("FUNGOIDS")));
-                    Recycle();
 
                     yield return StartCoroutine(target.CheckForEnemyLandMine());
+                    Recycle();
                 }
                 else if(target != null)
                 {
@@ -1523,14 +1523,14 @@ public class TroopSprite : MonoBehaviour
                     }
 
                     // SCAVENGE
-                    yield return StartCoroutine(The.One.battleMgr.battlefield.CheckForScavengers(zone.LaneID));
+                    yield return The.One.battleMgr.battlefield.StartCoroutine(The.One.battleMgr.battlefield.CheckForScavengers(zone.LaneID));
 
                     // now that the animation is resolved and damage is applied, update the targets and rest of ap indicators if not animating
                     foreach (TroopSprite casualty in The.One.battleMgr.battlefield.casualties)
                     {
                         if (casualty != null)
                         {
-                            StartCoroutine(casualty.CheckForDeath());
+                            The.One.battleMgr.battlefield.StartCoroutine(casualty.CheckForDeath());
                         }
                     }
 
@@ -1680,6 +1680,13 @@ public class TroopSprite : MonoBehaviour
 
     public IEnumerator AnimateDeath()
     {
+        // A troop dies once; a blast or an attack that finds it dying starts no second death.
+        if (_state == State.AnimatingDeath || _isSelfDestructing)
+        {
+            yield break;
+        }
+        _state = State.AnimatingDeath;
+
         The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.Death);
 
         The.One.logMgr.Game(_team + " " + name + " died");
@@ -2295,6 +2302,7 @@ public class TroopSprite : MonoBehaviour
                 {
                     transform.Translate(new Vector3(stepDistance, 0, 0));
                     yield return new WaitForSeconds(0.025f);
+                    stepDistance = 4 * Time.timeScale;
                 }
             }
             else
@@ -2303,6 +2311,7 @@ public class TroopSprite : MonoBehaviour
                 {
                     transform.Translate(new Vector3(-stepDistance, 0, 0));
                     yield return new WaitForSeconds(0.025f);
+                    stepDistance = 4 * Time.timeScale;
                 }
             }
         }
@@ -2347,7 +2356,7 @@ public class TroopSprite : MonoBehaviour
         if (zone.hasLandMine[enemyTeam])
         {
             The.One.logMgr.Game(_team + " " + name + " triggered an enemy land mine");
-            yield return StartCoroutine(zone.SplodeLandMine(this));
+            yield return zone.StartCoroutine(zone.SplodeLandMine(this));
         }
 
         if (_card != null && _card.troopSize == 2)
@@ -2355,12 +2364,12 @@ public class TroopSprite : MonoBehaviour
             if (_team == Team.BlueTeam && zone.LeftNeighbor.hasLandMine[enemyTeam])
             {
                 The.One.logMgr.Game(_team + " " + name + " triggered an enemy land mine");
-                yield return StartCoroutine(zone.LeftNeighbor.SplodeLandMine(this));
+                yield return zone.LeftNeighbor.StartCoroutine(zone.LeftNeighbor.SplodeLandMine(this));
             }
             else if (_team == Team.YellowTeam && zone.RightNeighbor.hasLandMine[enemyTeam])
             {
                 The.One.logMgr.Game(_team + " " + name + " triggered an enemy land mine");
-                yield return StartCoroutine(zone.RightNeighbor.SplodeLandMine(this));
+                yield return zone.RightNeighbor.StartCoroutine(zone.RightNeighbor.SplodeLandMine(this));
             }
         }
     }

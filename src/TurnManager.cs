@@ -54,7 +54,7 @@ public class TurnManager : MonoBehaviour {
 
 	/// <summary>
 	/// Carries on a battle rebuilt from the save: the player gets the controls back in the saved
-	/// phase, and the enemy plays its turn again from its restored hand.
+	/// phase, and the enemy plays on from its restored hand and meta.
 	/// </summary>
 	public IEnumerator ResumeBattle() {
 		yield return null;
@@ -114,6 +114,7 @@ public class TurnManager : MonoBehaviour {
 			yield return battleMgr.cardHand.StartCoroutine(battleMgr.cardHand.Deal());
 			yield return battleMgr.cardHandYellow.StartCoroutine(battleMgr.cardHandYellow.Deal());
 			ApplyTurnStartTactics(team);
+			battleMgr.AI.BeginTurn();
 
 			yield return StartCoroutine(EnemyTurnLoop());
 		}

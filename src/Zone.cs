@@ -112,6 +112,8 @@ public class Zone : MonoBehaviour {
 		Reset();
 		
 		yield return StartCoroutine( troopSprite.AdjustHealth( damage, false ) );
-		yield return StartCoroutine( troopSprite.CheckForDeath() );
+		if( troopSprite.troop.healthPoints <= 0 ) {
+			yield return StartCoroutine( troopSprite.AnimateDeath() );
+		}
 	}
 }
