@@ -16,8 +16,22 @@ public class PlayerAI : MonoBehaviour {
 
 	public CommanderInfo commanderInfo { get; set; }
 
+	/// <summary>
+	/// Meta left to pay with this turn. It is saved with the battle, so a resumed turn plays on
+	/// from it.
+	/// </summary>
+	public int metaLeft { get; set; }
+
 	public void Reset() {
 		commanderInfo = The.One.csvMgr.GetCommanderInfo(The.One.gameMgr.opposingCommander);
+	}
+
+	/// <summary>
+	/// The commander's budget for the turn that begins.
+	/// </summary>
+	public void BeginTurn() {
+		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
+		metaLeft = commanderInfo.meta[Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1];
 	}
 
 	public IEnumerator TakeTurn() {
@@ -25,8 +39,6 @@ public class PlayerAI : MonoBehaviour {
 		if (The.One.persistenceMgr.pacifistCommanders) {
 			yield break;
 		}
-		int turn = The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.YellowTeam];
-		int metaLeft = commanderInfo.meta[Mathf.Clamp(turn, 1, commanderInfo.meta.Length) - 1];
 
 		// None holds the cards with no priority in the CSV, so it goes last
 		List<AI.HandPriority> priorities = new List<AI.HandPriority>();
