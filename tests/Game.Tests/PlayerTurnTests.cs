@@ -155,7 +155,6 @@ public class PlayerTurnTests {
 		Assert.Equal(1, b.calcLogic.NumeralCount());
 
 		// the sum is not its cost, so only the pay-any-number toggle lets it be played
-		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		TapCard(tactic);
 		Engine.Run(1f);
@@ -176,7 +175,6 @@ public class PlayerTurnTests {
 	[Fact]
 	public void PhalanxAndTacticianDeployThenFightMarches() {
 		StartBattle();
-		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		TestGame.Tap(TestGame.Tile(0));
 		TapCard(Give("HATE LEGION"));

@@ -25,7 +25,6 @@ public class SaveGameTests {
 	public void ADeployIsSavedAndTheNextStartResumesTheBattle() {
 		The the = StartBattle();
 		BattleMgr bm = the.battleMgr;
-		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		TestGame.Tap(TestGame.Tile(0));
 		CombatCard card = the.gameMgr.allCombatCards.First(c => c.transform.parent != null && c.transform.parent.parent == bm.cardHand.transform && c.card.role == CardRole.Offensive);

@@ -47,7 +47,6 @@ public class TacticsTests {
 		TroopSprite other = Place(Team.YellowTeam, "SMC GRUNT", LaneID.C, ZoneID.Yellow5);
 
 		// The player pays with a number, taps the card, then lane B.
-		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		battle.cardHand.DiscardAll();
 		GameObject cardGO = battle.cardPileMgr.DrawSpecific(Team.BlueTeam, "ARTILLERY BARRAGE!");

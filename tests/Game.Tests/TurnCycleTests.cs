@@ -26,7 +26,6 @@ public class TurnCycleTests {
 	/// </summary>
 	static TroopSprite PlayTroop(The the) {
 		BattleMgr battle = the.battleMgr;
-		Debug.SetDebugBuild(true);
 		the.persistenceMgr.payAnyNumeral = true;
 		CombatCard card = Hand(the).Find(c => c.card.role != CardRole.Tactic && !c.card.HasAbility("PHALANX"));
 		TestGame.Tap(TestGame.Tile(0));
