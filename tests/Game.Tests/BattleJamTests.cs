@@ -4,7 +4,8 @@ using Xunit;
 
 /// <summary>
 /// Battles that must play on: a trap card played, the options opened during the enemy's turn, a
-/// battle resumed mid enemy turn, an attacker killed by a counter strike, a phalanx.
+/// battle resumed mid enemy turn, an attacker killed by a counter strike, a phalanx, an implant
+/// and a march onto a mine.
 /// </summary>
 public class BattleJamTests {
 	static int Troops(The the, Team team, string cardName) {
@@ -106,5 +107,34 @@ public class BattleJamTests {
 		Assert.True(Engine.RunUntil(() => battle.turnMgr.currentTeam == Team.YellowTeam && battle.turnMgr.phase == TurnManager.Phase.Advancement, 30f));
 		Assert.Equal(1, Troops(the, Team.YellowTeam, "HATE LEGION"));
 		Assert.True(Engine.RunUntil(() => TestGame.PlayerCanPlay(battle), 60f));
+	}
+
+	[Fact]
+	public void AnImplantedTroopSetsOffTheEnemyMineItStandsOn() {
+		The the = TestGame.StartAtMainMenu();
+		BattleMgr battle = TestGame.IntoBattle(the, "Fancybot");
+		battle.battlefield.PlaceTroop(Team.BlueTeam, the.csvMgr.GetCard("FUNGAL HOST"), LaneID.B, ZoneID.Blue1);
+		battle.battlefield.PlaceTroop(Team.YellowTeam, the.csvMgr.GetCard("SMC GRUNT"), LaneID.B, ZoneID.Midway);
+		Zone mined = battle.battlefield.battleLanes.zoneDict[LaneID.B][ZoneID.Midway];
+		mined.DropLandMine(Team.YellowTeam, 4);
+		Engine.Run(1f);
+
+		TestGame.Tap("fightButton");
+
+		Assert.True(Engine.RunUntil(() => battle.turnMgr.currentTeam == Team.YellowTeam, 30f));
+		Assert.False(mined.hasLandMine[Team.YellowTeam]);
+		Assert.Equal(0, Troops(the, Team.BlueTeam, "FUNGOIDS") + Troops(the, Team.YellowTeam, "SMC GRUNT"));
+	}
+
+	[Fact]
+	public void ATroopKilledByAMineOnItsMarchLeavesTheTurnGoing() {
+		The the = TestGame.StartAtMainMenu();
+		BattleMgr battle = TestGame.IntoBattle(the, "Fancybot");
+		battle.battlefield.PlaceTroop(Team.BlueTeam, the.csvMgr.GetCard("SMC GRUNT"), LaneID.B, ZoneID.Blue8);
+		battle.battlefield.battleLanes.zoneDict[LaneID.B][ZoneID.Blue7].DropLandMine(Team.YellowTeam, 4);
+		Engine.Run(1f);
+
+		TestGame.FightUntil(the, () => false, 1);
+		Assert.Equal(0, Troops(the, Team.BlueTeam, "SMC GRUNT"));
 	}
 }

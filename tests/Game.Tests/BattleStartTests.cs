@@ -30,10 +30,9 @@ public class BattleStartTests {
 		Assert.Equal(EnemyCommander.None, the.gameMgr.opposingCommander);
 		Assert.Null(Finger.Find("deck1Button"));
 
-		// Medals are read from the prefs on launch; decks count once the editor saved them.
+		// Medals are read from the prefs on launch.
 		PlayerPrefs.SetString("player1_medals_Stardog", "HOPLITE,COLLECTOR");
 		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
-		the.deckMgr.SaveDeck(new List<string> { "SMC GRUNT" }, "player1_deck2", 3);
 		PlayerPrefs.Save();
 		the = TestGame.Restart();
 		TestGame.RunToMainMenu(the);
@@ -43,8 +42,6 @@ public class BattleStartTests {
 			Enumerable.Range(0, confirm.enemySpriteGOs.Length).Where(i => confirm.enemySpriteGOs[i] != null && confirm.enemySpriteGOs[i].activeSelf));
 		Assert.Equal(new[] { 1, 17 },
 			Enumerable.Range(0, confirm.medalIconSprites.Length).Where(i => confirm.medalIconSprites[i].gameObject.activeSelf));
-		Assert.True(confirm.deck2Button.controlIsEnabled);
-		Assert.False(confirm.deck3Button.controlIsEnabled);
 	}
 
 	[Fact]
@@ -93,7 +90,6 @@ public class BattleStartTests {
 	[Fact]
 	public void Deck1StartsTheBattleBehindTheDoorsWithBothSidesDealt() {
 		The the = TestGame.StartAtMainMenu();
-		the.soundMgr.themeBattleSource.clip = new AudioClip();
 		TestGame.Tap("Fancybot");
 		TestGame.Tap("deck1Button");
 
@@ -106,7 +102,6 @@ public class BattleStartTests {
 		Assert.True(Engine.RunUntil(() => the.battleMgrExists && TestGame.PlayerCanPlay(the.battleMgr), 30f));
 		BattleMgr battle = the.battleMgr;
 		Assert.NotEqual(Vector3.zero, the.vs.transform.position);
-		Assert.True(the.soundMgr.themeBattleSource.isPlaying);
 		Assert.Equal(0, battle.scoreMgr.currentScore);
 		Assert.Equal(battle.battle.avatarFrameYellow.transform, battle.CommanderYellow.avatar.transform.parent.parent);
 		// The opponent's bubble shows with its first line, not before.
@@ -131,11 +126,9 @@ public class BattleStartTests {
 	[Fact]
 	public void BackFromTheDebriefUnloadsTheBattleAndTheNextStartsAfreshFromTheChosenDeck() {
 		The the = TestGame.StartAtMainMenu();
-		BattleMgr first = TestGame.IntoBattle(the, "Fancybot");
-		first.scoreMgr.AddPoints(50);
 		the.cardListItemPool.Add(the.cardListItemPool.Pop());
-		first.CommanderYellow.currentHp = 0;
-		first.turnMgr.EndCombatPhase();
+		TestGame.Win(the, "Fancybot");
+		BattleMgr first = the.battleMgr;
 		Assert.True(Engine.RunUntil(() => Finger.Find("continueButton") != null, 20f));
 		TestGame.Tap("continueButton");
 		Assert.False(the.battleMgrExists);

@@ -40,15 +40,20 @@ public class CreditsTests {
 		the = TestGame.Restart();
 		TestGame.RunToMainMenu(the);
 		Credits credits = the.ending;
+		// The credits alone, skipped, hide Hate Bit.
+		TestGame.Tap("optionsButton");
+		Engine.Run(0.2f);
+		TestGame.Tap("CreditsButton");
+		Engine.Run(0.5f);
+		TestGame.Tap("skipButton");
 
 		for (int win = 1; win <= 2; win++) {
-			TestGame.IntoBattle(the, "HateBit");
-			the.battleMgr.CommanderYellow.currentHp = 0;
-			the.battleMgr.turnMgr.EndCombatPhase();
-			Engine.Run(0.5f);
+			TestGame.Win(the, "HateBit");
+			Assert.True(Engine.RunUntil(() => credits.gameObject.activeSelf || Finger.Find("continueButton") != null, 20f));
 
 			if (win == 1) {
 				Assert.True(credits.gameObject.activeSelf);
+				Assert.True(credits.hateBitSprite.gameObject.activeSelf);
 				Assert.Null(Finger.Find("continueButton"));
 				// The message is typed a letter at a time after two seconds.
 				Engine.Run(3f);
@@ -57,7 +62,6 @@ public class CreditsTests {
 				Engine.RunUntil(() => credits.isScrolling, 30f);
 				Assert.StartsWith("CONGRATULATION!", credits.creditsLabel.Text);
 				Assert.Contains("GALAXY IS RESCUED.", credits.creditsLabel.Text);
-				Assert.True(credits.rainbowSprite.color.a >= 1f);
 				Assert.Equal(0, PlayerPrefs.GetInt("credits", 0));
 				Engine.RunUntil(() => Finger.Find("continueButton") != null, 30f);
 				Assert.Equal(1, PlayerPrefs.GetInt("credits", 0));

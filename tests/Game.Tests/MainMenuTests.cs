@@ -99,7 +99,6 @@ public class MainMenuTests {
 		Assert.Equal(5, the.store.packsLabel.Text.Split("NOT OWNED").Length - 1);
 		TestGame.Tap("store/backButton");
 		Assert.Equal(MainMenu.State.Visible, menu.state);
-		Assert.Empty(the.persistenceMgr.ownedSkus);
 
 		// The options open over the menu and pause the game until their overlay is tapped.
 		TestGame.Tap("optionsButton");

@@ -45,7 +45,7 @@ public class SaveGameTests {
 	}
 
 	[Fact]
-	public void StunBuffsMinesSealsAndMedalCountersComeBackAndTheEndDropsTheSave() {
+	public void StunBuffsMinesSealsAndMedalCountersComeBack() {
 		The the = StartBattle();
 		BattleMgr bm = the.battleMgr;
 		TroopSprite troop = bm.battlefield.PlaceTroop(Team.YellowTeam, the.csvMgr.GetCard("ARMOR COLUMN"), LaneID.A, (ZoneID)12);
@@ -73,11 +73,5 @@ public class SaveGameTests {
 		Assert.True(bm.battlefield.tubeSealBlueLaneB.activeSelf);
 		Assert.Equal(3, the.medalMgr.squashedUnitsYellowTotal);
 		Assert.False(the.medalMgr.isTactician);
-
-		// A battle that is over cannot be resumed.
-		bm.CommanderYellow.currentHp = 0;
-		bm.turnMgr.EndCombatPhase();
-		Engine.Run(1f);
-		Assert.False(ES2.Exists("asg.txt"));
 	}
 }

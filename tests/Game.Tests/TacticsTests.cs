@@ -115,7 +115,11 @@ public class TacticsTests {
 		Assert.Equal(new[] { LaneID.A, LaneID.C }, battlefield.GetUnsealedLanes(Team.YellowTeam));
 		Assert.True(battlefield.tubeSealYellowLaneB.activeSelf);
 
-		battlefield.TurnStartedEventHandler();
+		// The enemy's turn finds it closed; the caster's next turn opens it.
+		TestGame.Tap("fightButton");
+		Assert.True(Engine.RunUntil(() => the.battleMgr.turnMgr.currentTeam == Team.YellowTeam, 30f));
+		Assert.True(battlefield.IsLaneSealed(Team.YellowTeam, LaneID.B));
+		TestGame.RunToNextTurn(the, () => false);
 		Assert.False(battlefield.IsLaneSealed(Team.YellowTeam, LaneID.B));
 		Assert.False(battlefield.tubeSealYellowLaneB.activeSelf);
 	}

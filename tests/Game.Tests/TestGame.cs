@@ -67,6 +67,60 @@ public static class TestGame {
 		return the.battleMgr;
 	}
 
+	/// <summary>
+	/// Deck 1 holds that one card, any number pays and the enemy plays no cards (the dev options);
+	/// then into battle through the controls.
+	/// </summary>
+	public static BattleMgr IntoBattle(The the, string commander, string card) {
+		the.deckMgr.SaveDeck(new System.Collections.Generic.List<string> { card }, "player1_deck1", 3);
+		PlayerPrefs.SetInt("dev_pay_any_numeral", 1);
+		PlayerPrefs.SetInt("dev_pacifist_commanders", 1);
+		the.persistenceMgr.LoadPrefs();
+		return IntoBattle(the, commander);
+	}
+
+	/// <summary>
+	/// The hand's first card, paid with the first number, into lane B.
+	/// </summary>
+	public static void PlayTheCard(BattleMgr battle) {
+		Tap("numeral TopLeft/buttonNormal");
+		Tap("Card Slot TopLeft/Button");
+		Tap("laneButtonB/buttonScript");
+		Assert.True(Engine.RunUntil(() => PlayerCanPlay(battle), 20f));
+	}
+
+	/// <summary>
+	/// Frames until the player's next turn can be played, or until that.
+	/// </summary>
+	public static void RunToNextTurn(The the, Func<bool> orUntil) {
+		BattleMgr battle = the.battleMgr;
+		int turn = battle.turnMgr.currentTurnCounts[(int)Team.BlueTeam];
+		Assert.True(Engine.RunUntil(() => orUntil() ||
+			(battle.turnMgr.currentTurnCounts[(int)Team.BlueTeam] > turn && PlayerCanPlay(battle)), 90f));
+	}
+
+	/// <summary>
+	/// FIGHT and the turns after it, up to that many times, until that.
+	/// </summary>
+	public static void FightUntil(The the, Func<bool> done, int fights) {
+		for (int i = 0; i < fights && !done(); i++) {
+			Tap("fightButton");
+			RunToNextTurn(the, done);
+		}
+	}
+
+	/// <summary>
+	/// A scout marches into the base of an enemy left with 1 HP, in three turns at most; returns
+	/// when the enemy has fallen.
+	/// </summary>
+	public static void Win(The the, string commander) {
+		BattleMgr battle = IntoBattle(the, commander, "SMC SCOUT");
+		battle.CommanderYellow.currentHp = 1;
+		PlayTheCard(battle);
+		FightUntil(the, () => battle.CommanderYellow.currentHp <= 0, 3);
+		Assert.True(battle.CommanderYellow.currentHp <= 0);
+	}
+
 	public static bool PlayerCanPlay(BattleMgr battle) {
 		return battle.turnMgr.currentTeam == Team.BlueTeam && battle.turnMgr.phase == TurnManager.Phase.Deployment
 			&& battle.dashboard.fightButton.controlIsEnabled && battle.calcLogic.spawningNumerals == 0;

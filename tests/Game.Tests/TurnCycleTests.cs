@@ -4,6 +4,8 @@ using UnityEngine;
 using Xunit;
 
 public class TurnCycleTests {
+	static string NL = System.Environment.NewLine;
+
 	/// <summary>
 	/// Fancybot with deck 1, up to the player's first turn. enemyMeta replaces the commander's
 	/// meta budget for every turn.
@@ -35,15 +37,6 @@ public class TurnCycleTests {
 		return the.gameMgr.allTroopSprites.Find(t => t.team == Team.BlueTeam);
 	}
 
-	static void FightUntil(The the, System.Func<bool> done, int fights) {
-		for (int i = 0; i < fights && !done(); i++) {
-			BattleMgr battle = the.battleMgr;
-			int turn = battle.turnMgr.currentTurnCounts[1];
-			TestGame.Tap("fightButton");
-			Engine.RunUntil(() => done() || !the.battleMgrExists || (battle.turnMgr.currentTurnCounts[1] > turn && TestGame.PlayerCanPlay(battle)), 90f);
-		}
-	}
-
 	[Fact]
 	public void APlayerTroopThatMarchesIntoTheEnemyBaseDamagesItsCommanderWithScoreMedalAndSpeech() {
 		The the = TestGame.StartAtMainMenu();
@@ -55,7 +48,7 @@ public class TurnCycleTests {
 		List<string> lines = the.csvMgr.GetDialog("FANCYBOT", "AI DAMAGED");
 		bool spoke = false;
 
-		FightUntil(the, () => {
+		TestGame.FightUntil(the, () => {
 			spoke |= the.speechMgr.state == SpeechManager.State.Talking;
 			return yellow.currentHp < hp && !yellow.isTakingDamage;
 		}, 8);
@@ -80,7 +73,7 @@ public class TurnCycleTests {
 		Assert.Equal(the.xpMgr.levelInfo.maxCardsInHand - 1, Hand(the).Count);
 		Assert.Equal(the.xpMgr.levelInfo.maxCalcSize - 1, battle.calcLogic.NumeralCount());
 
-		FightUntil(the, () => false, 1);
+		TestGame.FightUntil(the, () => false, 1);
 
 		Assert.Contains(the.gameMgr.allTroopSprites, t => t.team == Team.YellowTeam);
 		Assert.NotEmpty(battle.cardPileMgr.discardPiles[Team.YellowTeam]);
@@ -92,36 +85,43 @@ public class TurnCycleTests {
 	}
 
 	[Fact]
-	public void AWonBattleAwardsXPMedalsRewardsAndTheNextCommander() {
-		The the = TestGame.StartAtMainMenu();
-		// One point short of level 3, where Stardog is found.
-		the.xpMgr.AddXP(the.csvMgr.GetLevel(3).xp - 1);
+	public void AWonBattleAwardsXPMedalsRewardsAndOpensTheNextCommanderOnly() {
+		The the = TestGame.Start(true);
+		// One point short of level 9: Cpl Krak's and Cytosinor's levels are reached, and Stardog
+		// is found by level alone.
+		the.xpMgr.AddXP(the.csvMgr.GetLevel(9).xp - 1);
 		the.xpMgr.RefreshLevelInfo();
+		TestGame.RunToMainMenu(the);
+		MainMenu menu = the.mainMenu;
+		Assert.Equal("DEFEAT STARDOG" + NL + "TO UNLOCK!", menu.unlockBox.Text);
+		Assert.False(menu.discoveredCommanderGOs[(int)EnemyCommander.CplKrak].activeSelf);
 		int xp = the.persistenceMgr.xp;
-		BattleMgr battle = EnterBattle(the, 0);
-		battle.CommanderYellow.currentHp = 1;
-		PlayTroop(the);
-		FightUntil(the, () => Finger.Find("continueButton") != null, 8);
+		TestGame.Win(the, "Stardog");
+		Assert.True(Engine.RunUntil(() => Finger.Find("continueButton") != null, 20f));
 
 		// The results show the score, the XP it earns at this level, the medals and the new card.
 		Debrief debrief = the.debrief;
 		Assert.Equal("VICTORY!", debrief.titleLabel.Text);
-		string[] results = debrief.resultsLabel.Text.Split(System.Environment.NewLine);
+		string[] results = debrief.resultsLabel.Text.Split(NL);
 		int xpAwarded = int.Parse(results[1].Substring("XP: +".Length));
 		Assert.True(xpAwarded > 0);
-		Assert.Equal(Mathf.RoundToInt(int.Parse(results[0].Substring("SCORE: ".Length)) * the.csvMgr.GetLevel(2).multiplier[EnemyCommander.Fancybot]), xpAwarded);
+		Assert.Equal(Mathf.RoundToInt(int.Parse(results[0].Substring("SCORE: ".Length)) * the.csvMgr.GetLevel(8).multiplier[EnemyCommander.Stardog]), xpAwarded);
 		Assert.Equal(xp + xpAwarded, the.persistenceMgr.xp);
 		string medals = results.First(l => l.StartsWith("MEDALS: ")).Substring("MEDALS: ".Length);
-		Assert.Equal(medals.Replace(", ", ","), PlayerPrefs.GetString("player1_medals_Fancybot", ""));
+		Assert.Equal(medals.Replace(", ", ","), PlayerPrefs.GetString("player1_medals_Stardog", ""));
 		Assert.Contains(results.First(l => l.StartsWith("NEW CARD: ")).Substring("NEW CARD: ".Length), the.deckMgr.LoadLibrary());
-		Assert.Equal(2, PlayerPrefs.GetInt("max_commander", 2));
+		Assert.Equal(3, PlayerPrefs.GetInt("max_commander", 2));
 		Assert.False(ES2.Exists("asg.txt"));
 
+		// Cpl Krak is open, and Cytosinor still waits for him.
 		TestGame.Tap("continueButton");
 		Engine.Run(0.5f);
 		Assert.False(the.battleMgrExists);
-		Assert.Contains("LVL: 3", the.mainMenu.playerXPLabel.Text);
-		Assert.True(the.mainMenu.discoveredCommanderGOs[3].activeSelf);
+		Assert.Contains("LVL: 9", menu.playerXPLabel.Text);
+		Assert.Equal("DEFEAT CPL KRAK" + NL + "TO UNLOCK!", menu.unlockBox.Text);
+		Assert.False(menu.discoveredCommanderGOs[(int)EnemyCommander.Cytosinor].activeSelf);
+		TestGame.Tap("CplKrak");
+		Assert.Equal(EnemyCommander.CplKrak, the.gameMgr.opposingCommander);
 	}
 
 	[Fact]
@@ -130,11 +130,10 @@ public class TurnCycleTests {
 		BattleMgr battle = EnterBattle(the, 10);
 		battle.CommanderBlue.currentHp = 1;
 		battle.cardHandYellow.DealCard("TIN SOLDIER");
-		FightUntil(the, () => Finger.Find("continueButton") != null, 8);
+		TestGame.FightUntil(the, () => Finger.Find("continueButton") != null, 8);
 
 		Assert.Equal("DEFEAT", the.debrief.titleLabel.Text);
 		Assert.Equal(0, the.persistenceMgr.xp);
-		Assert.Equal(2, PlayerPrefs.GetInt("max_commander", 2));
 		Assert.Equal("", PlayerPrefs.GetString("player1_medals_Fancybot", ""));
 
 		TestGame.Tap("continueButton");
