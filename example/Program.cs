@@ -18,7 +18,9 @@ public static class Program {
 		Directory.CreateDirectory(dataDir);
 
 		SceneSetup.LoadFirstScene();
-		RunAndPrint(12f);
+		// only the frames that bring up the first screen, so the first line can reach it
+		Engine.RunUntil(() => Finger.OnScreen().Count > 0, 12f);
+		PrintChangedTexts();
 
 		string line;
 		while ((line = Console.ReadLine()) != null) {
@@ -129,7 +131,7 @@ public static class Program {
 			return digits;
 		}
 		foreach (Transform child in parent) {
-			string name = child.name.Replace("(Clone)", "");
+			string name = child.name;
 			if (child.gameObject.activeInHierarchy && (name == "neg" || (name.Length == 1 && char.IsDigit(name[0])))) {
 				digits += name == "neg" ? "-" : name;
 			}

@@ -51,7 +51,7 @@ public class CalculatorLogic : MonoBehaviour {
 		get { return _spawningNumerals; }
 	}
 
-	private int _calculordsThisTurn;
+	private int _calculordCountThisTurn;
 
 	public void ResetAllNumerals() {
 		foreach (Numeral numeral in cardHandNumerals.numerals) {
@@ -65,7 +65,7 @@ public class CalculatorLogic : MonoBehaviour {
 	/// A new turn empties the calculator; only the player's turn deals a fresh set.
 	/// </summary>
 	public void TurnStartedEventHandler() {
-		_calculordsThisTurn = 0;
+		_calculordCountThisTurn = 0;
 		isCalculord = false;
 		ResetAllNumerals();
 		if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) {
@@ -289,14 +289,14 @@ public class CalculatorLogic : MonoBehaviour {
 	}
 
 	private void Calculord() {
-		_calculordsThisTurn++;
-		if (_calculordsThisTurn == 1) {
+		_calculordCountThisTurn++;
+		if (_calculordCountThisTurn == 1) {
 			The.One.logMgr.Game(Team.BlueTeam + " CALCULORD");
 			isCalculord = true;
 			The.One.battleMgr.bonusMgr.ShowBonus(The.One.battleMgr.bonusMgr.calculordBonusButton);
 			The.One.battleMgr.scoreMgr.AddPointsFor("CALCULORD_BONUS");
 			Deal();
-		} else if (_calculordsThisTurn == 2) {
+		} else if (_calculordCountThisTurn == 2) {
 			The.One.logMgr.Game(Team.BlueTeam + " DOUBLE CALCULORD");
 			The.One.battleMgr.bonusMgr.ShowBonus(The.One.battleMgr.bonusMgr.doubleCalculordBonusButton);
 			The.One.battleMgr.scoreMgr.AddPointsFor("DOUBLE_CALCULORD_BONUS");
@@ -330,13 +330,13 @@ public class CalculatorLogic : MonoBehaviour {
 		}
 		writer.Write<int, int>(values, "cl-nums");
 		writer.Write(isCalculord, "cl-iscl");
-		writer.Write(_calculordsThisTurn, "cl-cltt");
+		writer.Write(_calculordCountThisTurn, "cl-cltt");
 	}
 
 	public void RestoreState(ES2Reader reader) {
 		ResetAllNumerals();
 		isCalculord = reader.Read<bool>("cl-iscl");
-		_calculordsThisTurn = reader.Read<int>("cl-cltt");
+		_calculordCountThisTurn = reader.Read<int>("cl-cltt");
 		Dictionary<int, int> values = reader.ReadDictionary<int, int>("cl-nums");
 		foreach (KeyValuePair<int, int> kvp in values) {
 			if (kvp.Value != -9999) {

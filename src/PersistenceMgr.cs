@@ -8,7 +8,7 @@ using System.Collections.Generic;
 /// </summary>
 public class PersistenceMgr : MonoBehaviour {
 	public const string saveGameFile = "asg.txt";
-	public const string firstLogFile = "/calculords1.log.csv";
+	public const string firstLogFile = "/game.log.csv";
 
 	/// <summary>
 	/// Stored as soon as it is set, so a later LoadPrefs keeps XP that was just added.

@@ -49,8 +49,11 @@ public static class SceneSetup {
 		the.story.storySprite.width = 480;
 		Bind(the.story.overlayButton, the.story, "SkipStory");
 		Bind(the.ending.skipButton, the.ending, "SkipButtonTapped");
+		// the screens that come over the others sit on the GUI layer, in front of them
+		Depth(-(int)SpriteLayer.GUI, the.optionsMenu.gameObject, the.exitConfirm.gameObject, the.debrief.gameObject, the.ending.gameObject);
 
 		// the screens not yet shown start where their own Hide leaves them
+		Util.MoveOffScreen(the.story);
 		the.mainMenu.Hide();
 		the.optionsMenu.Hide();
 		the.expandedCard.Hide();
@@ -60,6 +63,11 @@ public static class SceneSetup {
 		the.battleConfirm.cardCollectionPopupGO.SetActive(false);
 
 		root.SetActive(true);
+		// the overlays that no code sizes cover the screen and 20 beyond, as the others
+		UIButton medalLegendOverlayButton = the.battleConfirm.medalLegendPopupGO.transform.FindChild("medalLegendOverlayButton").GetComponent<UIButton>();
+		foreach (UIButton overlay in new UIButton[] { the.exitConfirm.overlayButton, medalLegendOverlayButton }) {
+			overlay.SetSize(the.mainCamera.screenWidthMagnified + 20, the.mainCamera.screenHeightMagnified + 20);
+		}
 		return the;
 	}
 
@@ -112,6 +120,7 @@ public static class SceneSetup {
 		Under(battleConfirm.cardCollectionPopupGO, battleConfirm.cardCollectionOverlayButton);
 		Bind(battleConfirm.cardCollectionOverlayButton, battleConfirm, "CloseCardsPopup");
 		Bind(Child<UIButton>(battleConfirm.medalLegendPopupGO.transform, "medalLegendOverlayButton"), battleConfirm, "CloseMedalsPopup");
+		Depth(-1, battleConfirm.medalLegendPopupGO, battleConfirm.cardCollectionPopupGO);
 	}
 
 	/// <summary>
@@ -144,6 +153,8 @@ public static class SceneSetup {
 			optionsMenu.XPTextField, optionsMenu.ButtonWrapperBattleDev.transform, optionsMenu.ButtonWrapperOtherDev.transform);
 		Under(optionsMenu.popupOverlayButton, optionsMenu.restartMenuGO.transform, optionsMenu.quitMenuGO.transform, optionsMenu.rateMenuGO.transform,
 			optionsMenu.FillLibraryDialogGO.transform, optionsMenu.NukeLibraryDialogGO.transform);
+		// the popups come over the options' own buttons
+		Depth(-1, optionsMenu.popupOverlayButton.gameObject);
 		Under(optionsMenu.restartMenuGO, optionsMenu.PopupRestartOKButton, optionsMenu.PopupRestartCancelButton);
 		Under(optionsMenu.quitMenuGO, optionsMenu.PopupQuitOKButton, optionsMenu.PopupQuitCancelButton);
 		Under(optionsMenu.rateMenuGO, optionsMenu.PopupRateOKButton, optionsMenu.PopupRateCancelButton);
@@ -345,6 +356,15 @@ public static class SceneSetup {
 
 	private static void Under(GameObject container, params Component[] parts) {
 		Under(container.transform, parts);
+	}
+
+	/// <summary>
+	/// Sets each part's depth on its parent; a smaller z is nearer the camera, so in front.
+	/// </summary>
+	private static void Depth(float z, params GameObject[] parts) {
+		foreach (GameObject part in parts) {
+			part.transform.localPosition = new Vector3(part.transform.localPosition.x, part.transform.localPosition.y, z);
+		}
 	}
 
 	private static void Bind(AutoSpriteControlBase control, MonoBehaviour script, string method) {

@@ -73,7 +73,8 @@ public class AutoSpriteControlBase : AutoSpriteBase {
 
 	/// Stand-in only (see Finger): whether a finger on the control does anything.
 	internal bool TakesInput() {
-		return inputDelegate != null || !string.IsNullOrEmpty(methodToInvoke) || this is UISlider || this is UITextField;
+		return m_controlIsEnabled && (inputDelegate != null || !string.IsNullOrEmpty(methodToInvoke) || this is UISlider ||
+			this is UITextField || this is UIStateToggleBtn);
 	}
 
 	/// Stand-in only (see Finger): a finger pressed and lifted on the control at once: PRESS, then TAP.

@@ -1,5 +1,6 @@
 // Host side, not the kit's API: the player's finger on the screen, handed on to the controls as the kit's input
-// manager does. A control is on screen while it is active, not hidden and inside the active camera's view.
+// manager does. A control is on screen while it is active, not hidden, inside the active camera's view and not covered
+// by a control nearer the camera.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -37,15 +38,19 @@ public static class Finger {
 		return true;
 	}
 
-	/// Two taps, a moment apart.
+	/// Two taps, a moment apart: the second lands on whatever bears the first one's whole path of names by then.
 	public static bool DoubleTap(string path) {
 		AutoSpriteControlBase control = Find(path);
 		if (control == null) {
 			return false;
 		}
+		string wholePath = control.name;
+		for (Transform t = control.transform.parent; t != null; t = t.parent) {
+			wholePath = t.name + "/" + wholePath;
+		}
 		control.Tap();
 		Engine.Run(doubleTapGap);
-		control.Tap();
+		Tap(wholePath);
 		return true;
 	}
 
@@ -116,7 +121,21 @@ public static class Finger {
 				visible.Add(control);
 			}
 		}
-		return visible;
+		return visible.FindAll(control => !Covered(control, visible));
+	}
+
+	/// The kit hands a touch to the nearest control under the finger: a control whose spot lies under another that
+	/// answers a finger, nearer the camera (a smaller z), is out of reach.
+	static bool Covered(AutoSpriteControlBase control, List<AutoSpriteControlBase> visible) {
+		Vector3 at = control.transform.position + control.offset;
+		foreach (AutoSpriteControlBase other in visible) {
+			Vector3 otherAt = other.transform.position + other.offset;
+			if (otherAt.z < at.z && other.TakesInput() &&
+				Mathf.Abs(at.x - otherAt.x) <= other.width / 2f && Mathf.Abs(at.y - otherAt.y) <= other.height / 2f) {
+				return true;
+			}
+		}
+		return false;
 	}
 
 	/// The control's name, with as few of its ancestors' names before it as make it the only match.

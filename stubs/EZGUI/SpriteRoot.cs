@@ -1,4 +1,4 @@
-// Stand-in for EZ GUI's SpriteRoot: the base of every sprite and control; size, offset, colour and hiding are data.
+// Stand-in for EZ GUI's SpriteRoot: the base of every sprite and control; size, offset and hiding are data.
 using UnityEngine;
 
 public class SpriteRoot : MonoBehaviour {
@@ -6,7 +6,6 @@ public class SpriteRoot : MonoBehaviour {
 	public float height;
 	/// Where the sprite is drawn relative to its transform.
 	public Vector3 offset;
-	public Color color = Color.white;
 	[SerializeField]
 	protected bool m_hidden;
 
@@ -33,7 +32,7 @@ public class SpriteRoot : MonoBehaviour {
 		return m_hidden;
 	}
 
+	/// With no drawing, a colour shows nowhere.
 	public void SetColor(Color c) {
-		color = c;
 	}
 }

@@ -5,7 +5,8 @@ using UnityEngine;
 /// The text is plain data, laid out in a fixed-width font (each character half as wide as characterSize, each line
 /// characterSize high) and wrapped between words at maxWidth.
 public class SpriteText : MonoBehaviour {
-	public string text = string.Empty;
+	[SerializeField]
+	internal string text = string.Empty;
 	[SerializeField]
 	internal float characterSize = 16f;
 	/// The width lines wrap at; 0 for no wrapping.

@@ -1,4 +1,4 @@
-// Stand-in for Prime31's Etcetera plug-in for Android (EtceteraAndroid): with no phone, it records what was asked.
+// Stand-in for Prime31's Etcetera plug-in for Android (EtceteraAndroid): with no phone, it records and logs what was asked.
 using System.Collections.Generic;
 
 public class EtceteraAndroid {
@@ -7,5 +7,6 @@ public class EtceteraAndroid {
 
 	public static void openReviewPageInPlayStore(bool isAmazonAppStore) {
 		reviewPageRequests.Add(isAmazonAppStore);
+		UnityEngine.Debug.Log("Opens the review page in the " + (isAmazonAppStore ? "Amazon Appstore" : "Play Store"));
 	}
 }

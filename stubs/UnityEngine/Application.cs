@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's Application: the save folder, and OpenURL/Quit recorded for the host.
+// Stand-in for the Unity engine's Application: the save folder, and OpenURL/Quit recorded for the host (a URL is logged too).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,6 +26,7 @@ namespace UnityEngine {
 
 		public static void OpenURL(string url) {
 			openedURLs.Add(url);
+			Debug.Log("Opens " + url);
 		}
 
 		public static void Quit() {

@@ -28,7 +28,7 @@ namespace UnityEngine {
 			Write("Error: ", message);
 		}
 
-		public static void LogException(Exception exception) {
+		internal static void LogException(Exception exception) {
 			Write("Exception: ", exception.GetType().Name + ": " + exception.Message);
 			if (exception.StackTrace != null) {
 				Console.Error.WriteLine(exception.StackTrace);

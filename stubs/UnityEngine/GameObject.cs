@@ -9,7 +9,7 @@ namespace UnityEngine {
 		internal bool isTemplate;
 		bool active = true;
 		Transform ownTransform;
-		string ownTag = "Untagged";
+		string ownTag;
 
 		public GameObject(string name) {
 			this.name = name;
@@ -226,15 +226,6 @@ namespace UnityEngine {
 				received |= child.gameObject.Broadcast(methodName);
 			}
 			return received;
-		}
-
-		public static GameObject Find(string name) {
-			foreach (GameObject go in Engine.objects) {
-				if (go.name == name && go.activeInHierarchy) {
-					return go;
-				}
-			}
-			return null;
 		}
 
 		public static GameObject[] FindGameObjectsWithTag(string tag) {

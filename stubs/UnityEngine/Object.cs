@@ -51,7 +51,6 @@ namespace UnityEngine {
 			GameObject go = (GameObject)original;
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>();
 			GameObject copy = go.CopyHierarchy(map);
-			copy.name = go.name + "(Clone)";
 			Remap(map);
 			if (go.activeSelf || go.isTemplate) {
 				copy.SetActive(true);

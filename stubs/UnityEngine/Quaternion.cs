@@ -4,10 +4,10 @@ using System;
 namespace UnityEngine {
 
 	public struct Quaternion {
-		public float x;
-		public float y;
-		public float z;
-		public float w;
+		internal float x;
+		internal float y;
+		internal float z;
+		internal float w;
 
 		public Quaternion(float x, float y, float z, float w) {
 			this.x = x;
@@ -23,7 +23,7 @@ namespace UnityEngine {
 			Quaternion qx = Axis(x, 1f, 0f, 0f);
 			Quaternion qy = Axis(y, 0f, 1f, 0f);
 			Quaternion qz = Axis(z, 0f, 0f, 1f);
-			return qy * qx * qz;
+			return Multiply(Multiply(qy, qx), qz);
 		}
 
 		static Quaternion Axis(float degrees, float ax, float ay, float az) {
@@ -40,7 +40,7 @@ namespace UnityEngine {
 			return new Quaternion(-q.x / n, -q.y / n, -q.z / n, q.w / n);
 		}
 
-		public static Quaternion operator *(Quaternion a, Quaternion b) {
+		internal static Quaternion Multiply(Quaternion a, Quaternion b) {
 			return new Quaternion(
 				a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
 				a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
@@ -48,7 +48,7 @@ namespace UnityEngine {
 				a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 		}
 
-		public static Vector3 operator *(Quaternion q, Vector3 v) {
+		internal static Vector3 Rotate(Quaternion q, Vector3 v) {
 			if (q.x == 0f && q.y == 0f && q.z == 0f) {
 				return v;
 			}

@@ -5,7 +5,7 @@ namespace UnityEngine {
 		static int seedValue = System.Environment.TickCount;
 		static System.Random generator = new System.Random(seedValue);
 
-		public static int seed {
+		internal static int seed {
 			get { return seedValue; }
 			set {
 				seedValue = value;

@@ -64,8 +64,8 @@ namespace UnityEngine {
 		}
 
 		public Quaternion rotation {
-			get { return parentTransform == null ? localRotationValue : parentTransform.rotation * localRotationValue; }
-			set { localRotationValue = parentTransform == null ? value : Quaternion.Inverse(parentTransform.rotation) * value; }
+			get { return parentTransform == null ? localRotationValue : Quaternion.Multiply(parentTransform.rotation, localRotationValue); }
+			set { localRotationValue = parentTransform == null ? value : Quaternion.Multiply(Quaternion.Inverse(parentTransform.rotation), value); }
 		}
 
 		internal Vector3 lossyScale {
@@ -81,19 +81,19 @@ namespace UnityEngine {
 
 		internal Vector3 TransformPoint(Vector3 point) {
 			Vector3 scaled = new Vector3(point.x * localScaleValue.x, point.y * localScaleValue.y, point.z * localScaleValue.z);
-			Vector3 inParent = localRotationValue * scaled + localPositionValue;
+			Vector3 inParent = Quaternion.Rotate(localRotationValue, scaled) + localPositionValue;
 			return parentTransform == null ? inParent : parentTransform.TransformPoint(inParent);
 		}
 
 		internal Vector3 InverseTransformPoint(Vector3 point) {
 			Vector3 inParent = parentTransform == null ? point : parentTransform.InverseTransformPoint(point);
-			Vector3 unrotated = Quaternion.Inverse(localRotationValue) * (inParent - localPositionValue);
+			Vector3 unrotated = Quaternion.Rotate(Quaternion.Inverse(localRotationValue), new Vector3(inParent.x - localPositionValue.x, inParent.y - localPositionValue.y, inParent.z - localPositionValue.z));
 			return new Vector3(Divide(unrotated.x, localScaleValue.x), Divide(unrotated.y, localScaleValue.y), Divide(unrotated.z, localScaleValue.z));
 		}
 
 		/// Moves in the object's own axes (Space.Self, the engine's default).
 		public void Translate(Vector3 translation) {
-			position = position + rotation * translation;
+			position = position + Quaternion.Rotate(rotation, translation);
 		}
 
 		public int childCount {
@@ -105,7 +105,7 @@ namespace UnityEngine {
 		}
 
 		/// A child by name.
-		public Transform Find(string name) {
+		internal Transform Find(string name) {
 			foreach (Transform child in children) {
 				if (child.name == name) {
 					return child;

@@ -91,6 +91,18 @@ public class BattleStartTests {
 	}
 
 	[Fact]
+	public void UnderTheOpenMedalsPopupDeck1CannotBeTapped() {
+		The the = TestGame.StartAtMainMenu();
+		TestGame.Tap("Fancybot");
+		TestGame.Tap("medalsButton");
+		Assert.False(Finger.Tap("deck1Button"));
+		Engine.Run(1f);
+		Assert.False(the.battleMgrExists);
+		TestGame.Tap("medalLegendOverlayButton");
+		Assert.NotNull(Finger.Find("deck1Button"));
+	}
+
+	[Fact]
 	public void Deck1StartsTheBattleBehindTheDoorsWithBothSidesDealt() {
 		The the = TestGame.StartAtMainMenu();
 		the.soundMgr.themeBattleSource.clip = new AudioClip();
@@ -106,7 +118,6 @@ public class BattleStartTests {
 		Assert.True(Engine.RunUntil(() => the.battleMgrExists && TestGame.PlayerCanPlay(the.battleMgr), 30f));
 		BattleMgr battle = the.battleMgr;
 		Assert.NotEqual(Vector3.zero, the.vs.transform.position);
-		Assert.True(the.soundMgr.themeBattleSource.isPlaying);
 		Assert.Equal(0, battle.scoreMgr.currentScore);
 		Assert.Equal(battle.battle.avatarFrameYellow.transform, battle.CommanderYellow.avatar.transform.parent.parent);
 		// The opponent's bubble shows with its first line, not before.

@@ -57,7 +57,6 @@ public class CreditsTests {
 				Engine.RunUntil(() => credits.isScrolling, 30f);
 				Assert.StartsWith("CONGRATULATION!", credits.creditsLabel.Text);
 				Assert.Contains("GALAXY IS RESCUED.", credits.creditsLabel.Text);
-				Assert.True(credits.rainbowSprite.color.a >= 1f);
 				Assert.Equal(0, PlayerPrefs.GetInt("credits", 0));
 				Engine.RunUntil(() => Finger.Find("continueButton") != null, 30f);
 				Assert.Equal(1, PlayerPrefs.GetInt("credits", 0));

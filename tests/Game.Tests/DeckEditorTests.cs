@@ -39,6 +39,16 @@ public class DeckEditorTests {
 	}
 
 	[Fact]
+	public void ADoubleTapOnACardWithThreeCopiesTakesTwoOfIt() {
+		The the = TestGame.StartAtMainMenu();
+		TestGame.Tap("deckEditorButton");
+		Assert.Equal(3, Copies(the, "player1_deck1", "SMC TROOPER"));
+		TestGame.DoubleTap("SMC TROOPER/Button");
+		Assert.Equal(1, Copies(the, "player1_deck1", "SMC TROOPER"));
+		Assert.StartsWith("DECK 1: 18 CARDS", the.deckEditor.deckLabel.Text);
+	}
+
+	[Fact]
 	public void AHoldOpensTheEnlargedCard() {
 		The the = TestGame.StartAtMainMenu();
 		OpenWithFullLibrary(the);

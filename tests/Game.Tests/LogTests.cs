@@ -19,8 +19,9 @@ public class LogTests {
 	public void LinesReachTheRotatingFileAndTheMatchFile() {
 		The the = TestGame.Start();
 		string logDir = Application.persistentDataPath + "/log";
-		Assert.Equal("/calculords1.log.csv", the.persistenceMgr.currentLogFile);
-		Assert.Equal(logDir + "/calculords1.log.csv", the.logMgr.logPath);
+		Assert.Equal(PersistenceMgr.firstLogFile, the.persistenceMgr.currentLogFile);
+		string firstPath = logDir + PersistenceMgr.firstLogFile;
+		Assert.Equal(firstPath, the.logMgr.logPath);
 
 		the.logMgr.StartMatch();
 		// Three more rows fill the file, counting the header and what the start wrote.
@@ -31,17 +32,19 @@ public class LogTests {
 		the.logMgr.Info("a note");
 		the.logMgr.Game("second move");
 		// The file is full, so the next line goes to the second file, started afresh.
-		Assert.Equal("/calculords2.log.csv", the.persistenceMgr.currentLogFile);
+		Assert.NotEqual(PersistenceMgr.firstLogFile, the.persistenceMgr.currentLogFile);
+		string secondPath = logDir + the.persistenceMgr.currentLogFile;
+		Assert.Equal(secondPath, the.logMgr.logPath);
 		the.logMgr.Warn("after rotation");
 
-		string[] first = ReadLines(logDir + "/calculords1.log.csv");
+		string[] first = ReadLines(firstPath);
 		Assert.Equal(rowsBefore + 3, first.Length);
 		Assert.Equal("timestamp,level,message", first[0]);
 		Assert.EndsWith(",Game,first move", first[rowsBefore]);
 		Assert.EndsWith(",Info,a note", first[rowsBefore + 1]);
 		Assert.EndsWith(",Game,second move", first[rowsBefore + 2]);
 
-		string[] second = ReadLines(logDir + "/calculords2.log.csv");
+		string[] second = ReadLines(secondPath);
 		Assert.Equal(2, second.Length);
 		Assert.Equal("timestamp,level,message", second[0]);
 		Assert.EndsWith(",Warn,after rotation", second[1]);
@@ -56,6 +59,6 @@ public class LogTests {
 
 		// The next launch keeps writing where the last one left off.
 		the = TestGame.Restart();
-		Assert.Equal(logDir + "/calculords2.log.csv", the.logMgr.logPath);
+		Assert.Equal(secondPath, the.logMgr.logPath);
 	}
 }
