@@ -88,6 +88,18 @@ public class BattleStartTests {
 	}
 
 	[Fact]
+	public void UnderTheOpenMedalsPopupDeck1CannotBeTapped() {
+		The the = TestGame.StartAtMainMenu();
+		TestGame.Tap("Fancybot");
+		TestGame.Tap("medalsButton");
+		Assert.False(Finger.Tap("deck1Button"));
+		Engine.Run(1f);
+		Assert.False(the.battleMgrExists);
+		TestGame.Tap("medalLegendOverlayButton");
+		Assert.NotNull(Finger.Find("deck1Button"));
+	}
+
+	[Fact]
 	public void Deck1StartsTheBattleBehindTheDoorsWithBothSidesDealt() {
 		The the = TestGame.StartAtMainMenu();
 		TestGame.Tap("Fancybot");
