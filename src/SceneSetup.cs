@@ -308,10 +308,12 @@ public static class SceneSetup {
 			numeral.transform.parent = projector.transform;
 			numeral.transform.localPosition = new Vector3(0, 0, -1);
 			numeral.label.gameObject.AddComponent<FixedSpriteLayer>().layer = SpriteLayer.CalcButtonNumerals;
-			Bind(numeral.buttonNormal, numeral, "NormalTapped");
-			Bind(numeral.buttonNormalSelected, numeral, "NormalActiveTapped");
-			Bind(numeral.buttonCalculord, numeral, "CalculordTapped");
-			Bind(numeral.buttonCalculordSelected, numeral, "CalculordActiveTapped");
+			// each look calls its own handler: buttonNormalSelected calls NormalActiveTapped
+			foreach (Transform look in numeral.transform) {
+				if (look.GetComponent<UIButton>() != null) {
+					Bind(look.GetComponent<UIButton>(), numeral, look.name.Substring("button".Length).Replace("Selected", "Active") + "Tapped");
+				}
+			}
 			cardHandNumbers.numerals.Add(numeral);
 		}
 	}

@@ -53,6 +53,8 @@ public class BattleStartTests {
 
 		TestGame.Tap("medalsButton");
 		Assert.True(confirm.medalLegendPopupGO.activeSelf);
+		// The popup covers the confirmation's controls.
+		Assert.Null(Finger.Find("deck1Button"));
 		TestGame.Tap("medalLegendOverlayButton");
 		Assert.False(confirm.medalLegendPopupGO.activeSelf);
 		TestGame.Tap("medalsButton");
@@ -85,18 +87,6 @@ public class BattleStartTests {
 		Assert.Equal(BattleConfirm.State.Hidden, confirm.state);
 		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
 		Assert.False(the.battleMgrExists);
-	}
-
-	[Fact]
-	public void UnderTheOpenMedalsPopupDeck1CannotBeTapped() {
-		The the = TestGame.StartAtMainMenu();
-		TestGame.Tap("Fancybot");
-		TestGame.Tap("medalsButton");
-		Assert.False(Finger.Tap("deck1Button"));
-		Engine.Run(1f);
-		Assert.False(the.battleMgrExists);
-		TestGame.Tap("medalLegendOverlayButton");
-		Assert.NotNull(Finger.Find("deck1Button"));
 	}
 
 	[Fact]

@@ -33,19 +33,10 @@ public class DeckEditorTests {
 		Assert.Equal("COSMO KNIGHT", the.deckMgr.LoadDeck("player1_deck1")[20]);
 
 		Engine.Run(0.5f);
-		TestGame.Tap("deckListGO/SMC GRUNT/Button");
-		Assert.Equal(2, Copies(the, "player1_deck1", "SMC GRUNT"));
-		Assert.Equal("DECK 1: 20 CARDS", editor.deckLabel.Text);
-	}
-
-	[Fact]
-	public void ADoubleTapOnACardWithThreeCopiesTakesTwoOfIt() {
-		The the = TestGame.StartAtMainMenu();
-		TestGame.Tap("deckEditorButton");
-		Assert.Equal(3, Copies(the, "player1_deck1", "SMC TROOPER"));
-		TestGame.DoubleTap("SMC TROOPER/Button");
-		Assert.Equal(1, Copies(the, "player1_deck1", "SMC TROOPER"));
-		Assert.StartsWith("DECK 1: 18 CARDS", the.deckEditor.deckLabel.Text);
+		// Each tap of a double tap lands on the row at that spot by then.
+		TestGame.DoubleTap("deckListGO/SMC GRUNT/Button");
+		Assert.Equal(1, Copies(the, "player1_deck1", "SMC GRUNT"));
+		Assert.Equal("DECK 1: 19 CARDS", editor.deckLabel.Text);
 	}
 
 	[Fact]

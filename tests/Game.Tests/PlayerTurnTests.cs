@@ -168,7 +168,8 @@ public class PlayerTurnTests {
 		Assert.Equal(the.xpMgr.levelInfo.maxCalcSizeCalculord, b.calcLogic.NumeralCount());
 		Assert.True(nums[0].buttonCalculord.gameObject.activeSelf);
 		TestGame.Tap(TestGame.Tile(0));
-		Assert.True(nums[0].buttonCalculordSelected.gameObject.activeSelf);
+		Assert.EndsWith("Selected", TestGame.Tile(0));
+		Assert.False(nums[0].buttonNormalSelected.gameObject.activeSelf);
 		Assert.True(Hand().All(c => c.tapEnabled) && b.dashboard.fightButton.controlIsEnabled);
 	}
 

@@ -132,9 +132,9 @@ public static class TestGame {
 	/// </summary>
 	public static string Tile(int slot) {
 		string tile = "numeral " + (CalculatorLogic.CardSlot)slot + "/";
-		foreach (string look in new[] { "buttonNormal", "buttonNormalSelected", "buttonCalculord", "buttonCalculordSelected" }) {
-			if (Finger.Find(tile + look) != null) {
-				return tile + look;
+		foreach (Transform look in The.One.battleMgr.calcLogic.cardHandNumerals.numerals[slot].transform) {
+			if (Finger.Find(tile + look.name) != null) {
+				return tile + look.name;
 			}
 		}
 		return tile + "buttonNormal";
