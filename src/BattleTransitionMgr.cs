@@ -4,7 +4,7 @@ using System.Collections;
 /// <summary>
 /// Takes the player from a menu into a battle against gameMgr.opposingCommander: the VS doors
 /// close, the battle is created, laid out and dealt behind them, and the doors open on the
-/// player's first turn.
+/// enemy's first turn.
 /// </summary>
 public class BattleTransitionMgr : MonoBehaviour {
 	/// <summary>
@@ -59,7 +59,7 @@ public class BattleTransitionMgr : MonoBehaviour {
 			battleMgr.tutorialMgr.Reset();
 			battleMgr.tutorialMgr.StartCoroutine(battleMgr.tutorialMgr.DoTutorial());
 		} else {
-			yield return battleMgr.turnMgr.StartCoroutine(battleMgr.turnMgr.BeginTurn(Team.BlueTeam));
+			yield return battleMgr.turnMgr.StartCoroutine(battleMgr.turnMgr.BeginTurn(Team.YellowTeam));
 		}
 	}
 

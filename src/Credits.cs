@@ -219,11 +219,16 @@ public class Credits : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Skipping goes straight to the main menu, so the credits flag, victory debrief and random
-	/// commander pick in Update never happen.
+	/// Skipping leads on as the end of the scroll does, to the victory debrief after a win, else
+	/// the main menu; the credits flag and random commander pick in Update never happen.
 	/// </summary>
 	public void SkipButtonTapped() {
-		The.One.mainMenu.Show();
+		if (isVictory) {
+			The.One.soundMgr.StopAll();
+			StartCoroutine(The.One.debrief.Victory());
+		} else {
+			The.One.mainMenu.Show();
+		}
 		Reset();
 	}
 }

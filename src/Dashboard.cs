@@ -21,11 +21,10 @@ public class Dashboard : MonoBehaviour {
 	}
 	
 	public void Start() {
-		// The tutorial opens on rails, with every button shut but options; it unlocks them itself.
-		if (The.One.gameMgr.isTutorial) {
-			DisableAll();
-			optionButton.controlIsEnabled = true;
-		}
+		// Every battle opens with the buttons shut but options, until the player's turn (or, on
+		// rails, the tutorial) unlocks them.
+		DisableAll();
+		optionButton.controlIsEnabled = true;
 	}
 	
 	public void EnableAll() {

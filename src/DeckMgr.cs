@@ -4,8 +4,8 @@ using System.Collections.Generic;
 /// <summary>
 /// The player's cards, kept in PlayerPrefs as comma-separated names. The library holds every card
 /// the player owns; each of the three decks ("player1_deck1" to "player1_deck3") is picked from it.
-/// A deck counts as edited once it has been saved, which is what enables decks 2 and 3 in
-/// BattleConfirm.
+/// A deck counts as edited once it has been saved with cards, which is what enables decks 2 and 3
+/// in BattleConfirm.
 /// </summary>
 public class DeckMgr : MonoBehaviour {
 	public const string libraryKey = "player1_library";
@@ -69,7 +69,7 @@ public class DeckMgr : MonoBehaviour {
 	}
 
 	public bool IsDeckEdited(string deckName) {
-		return PlayerPrefs.GetString(deckName, null) != null;
+		return !string.IsNullOrEmpty(PlayerPrefs.GetString(deckName, null));
 	}
 
 	public void AddToLibrary(string cardName) {

@@ -165,18 +165,21 @@ public class GameMgr : MonoBehaviour {
 		}
 		_isGameOver = true;
 		EndCombat();
+		// The blow that ended it finishes its step before the troops go.
+		yield return null;
 		yield return StartCoroutine(The.One.battleMgr.battlefield.EndCombatLoop());
 		_isGameOver = false;
 	}
 
 	/// <summary>
-	/// Stops the turns and the enemy, and drops the saved battle, which cannot be resumed once it
-	/// is over.
+	/// Stops the turns, the enemy and the fighting, and drops the saved battle, which cannot be
+	/// resumed once it is over.
 	/// </summary>
 	public void EndCombat() {
 		if (The.One.battleMgrExists) {
 			The.One.battleMgr.turnMgr.StopAllCoroutines();
 			The.One.battleMgr.AI.StopAllCoroutines();
+			The.One.battleMgr.battlefield.StopAllCoroutines();
 		}
 		if (ES2.Exists(PersistenceMgr.saveGameFile)) {
 			ES2.Delete(PersistenceMgr.saveGameFile);
@@ -194,6 +197,8 @@ public class GameMgr : MonoBehaviour {
 			}
 		}
 		EndCombat();
+		// The enemy's card, stopped while it showed, goes with the battle.
+		The.One.expandedCard.Hide();
 		yield return null;
 		The.One.UnloadBattle();
 	}

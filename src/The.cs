@@ -98,13 +98,14 @@ public class The : MonoBehaviour {
 
 	/// <summary>
 	/// Destroys the battle with everything under it, and forgets the troops and cards that went
-	/// with it.
+	/// with it; the tutorial's TAP TO CONTINUE goes too.
 	/// </summary>
 	public void UnloadBattle() {
 		if (battleMgr != null) {
 			Destroy(battleMgr.gameObject);
 		}
 		battleMgr = null;
+		tapToContinue.Hide();
 		gameMgr.allTroopSprites.RemoveAll(t => t == null);
 		gameMgr.allCombatCards.RemoveAll(c => c == null);
 		gameMgr.allYellowCombatCards.RemoveAll(c => c == null);

@@ -1534,16 +1534,12 @@ public class TroopSprite : MonoBehaviour
                         }
                     }
 
-                    // wait for all troops in the lane to finish their effects before proceeding
-                    if (zone != null)
+                    // wait until no troop in the lane is self-destructing (a blast chain included) or
+                    // playing an effect before proceeding
+                    while (zone != null && The.One.battleMgr.battlefield.GetTroopsInLane(zone.LaneID).Exists(troopSprite => troopSprite.isSelfDestructing ||
+                           (troopSprite.effectSprite.gameObject.activeInHierarchy && (troopSprite.effectSprite.IsAnimating() || troopSprite.state == TroopSprite.State.AnimatingEffect))))
                     {
-                        foreach (TroopSprite troopSprite in The.One.battleMgr.battlefield.GetTroopsInLane(zone.LaneID))
-                        {
-                            while (troopSprite != null && troopSprite.effectSprite.gameObject.activeInHierarchy && (troopSprite.effectSprite.IsAnimating() || troopSprite.state == TroopSprite.State.AnimatingEffect))
-                            {
-                                yield return null;
-                            }
-                        }
+                        yield return null;
                     }
                 } // end if target != null
             } // end else can attack base

@@ -61,7 +61,10 @@ public class BattleJamTests {
 	public void AResumedEnemyTurnPlaysOnFromTheMetaItHadLeft() {
 		The the = TestGame.StartAtMainMenu();
 		BattleMgr battle = TestGame.IntoBattle(the, "Fancybot");
-		// Four 1-meta troops against Fancybot's first budget of 2: two are played.
+		// Four 1-meta troops against a budget of 2 (Fancybot's first): two are played.
+		for (int i = 0; i < battle.AI.commanderInfo.meta.Length; i++) {
+			battle.AI.commanderInfo.meta[i] = 2;
+		}
 		for (int i = 0; i < 4; i++) {
 			battle.cardHandYellow.DealCard("TIN SOLDIER");
 		}

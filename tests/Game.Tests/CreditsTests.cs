@@ -33,12 +33,24 @@ public class CreditsTests {
 	}
 
 	[Fact]
+	public void SkippingTheEndingAfterBeatingHateBitKeepsTheVictory() {
+		The the = TestGame.StartWithEveryCommander();
+		BattleMgr battle = TestGame.IntoBattle(the, "HateBit");
+		battle.CommanderYellow.currentHp = 1;
+		battle.battlefield.PlaceTroop(Team.BlueTeam, the.csvMgr.GetCard("SMC GRUNT"), LaneID.B, ZoneID.YellowTube);
+		TestGame.Tap("fightButton");
+		Assert.True(Engine.RunUntil(() => Finger.Find("skipButton") != null, 30f));
+
+		TestGame.Tap("skipButton");
+		Assert.Equal("VICTORY!", the.debrief.titleLabel.Text);
+		Assert.Contains("XP: +", the.debrief.resultsLabel.Text);
+		Assert.NotNull(Finger.Find("continueButton"));
+		Assert.Equal((int)EnemyCommander.HateBit, PlayerPrefs.GetInt("max_commander", 2));
+	}
+
+	[Fact]
 	public void TheFirstWinAgainstHateBitPlaysTheEndingOnceThenTheDebrief() {
-		The the = TestGame.Start(true);
-		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
-		PlayerPrefs.Save();
-		the = TestGame.Restart();
-		TestGame.RunToMainMenu(the);
+		The the = TestGame.StartWithEveryCommander();
 		Credits credits = the.ending;
 
 		for (int win = 1; win <= 2; win++) {

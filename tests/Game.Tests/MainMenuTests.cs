@@ -60,11 +60,7 @@ public class MainMenuTests {
 
 	[Fact]
 	public void EachCommanderTapOpensItsConfirmationAndRetreatCentresOnIt() {
-		The the = TestGame.Start(true);
-		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
-		PlayerPrefs.Save();
-		the = TestGame.Restart();
-		TestGame.RunToMainMenu(the);
+		The the = TestGame.StartWithEveryCommander();
 		MainMenu menu = the.mainMenu;
 
 		for (int i = 2; i <= 9; i++) {

@@ -156,6 +156,18 @@ public class OptionsTests {
 	}
 
 	[Fact]
+	public void QuitWhileTheEnemysCardShowsLeavesNoCardOnTheMenu() {
+		The the = StartBattleToEnemyTurn();
+		Assert.True(Engine.RunUntil(() => the.expandedCard.isVisible, 10f));
+		OpenOptions("optionButton");
+		TestGame.Tap("QuitButton");
+		TestGame.Tap("PopupQuitOKButton");
+		Engine.Run(2f);
+		Assert.Equal(MainMenu.State.Visible, the.mainMenu.state);
+		Assert.Null(Finger.Find("expandedCard/backgroundButton"));
+	}
+
+	[Fact]
 	public void QuitFromABattleLandsOnTheMainMenuWithNothingToResume() {
 		The the = StartBattleToEnemyTurn();
 		OpenOptions("optionButton");

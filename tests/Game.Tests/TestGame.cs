@@ -47,6 +47,18 @@ public static class TestGame {
 	}
 
 	/// <summary>
+	/// The same with every commander on the map, as the dev toggle leaves it.
+	/// </summary>
+	public static The StartWithEveryCommander() {
+		The the = Start(true);
+		PlayerPrefs.SetInt("dev_unlock_all_enemies", 1);
+		PlayerPrefs.Save();
+		the = Restart();
+		RunToMainMenu(the);
+		return the;
+	}
+
+	/// <summary>
 	/// Runs the story and the title's intro, then taps the title.
 	/// </summary>
 	public static void RunToMainMenu(The the) {

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -45,6 +46,17 @@ public class TurnCycleTests {
 	}
 
 	[Fact]
+	public void TheEnemyTakesTheFirstTurnWhileFightIsShut() {
+		The the = TestGame.StartAtMainMenu();
+		TestGame.Tap("Fancybot");
+		TestGame.Tap("deck1Button");
+		Assert.True(Engine.RunUntil(() => the.battleMgrExists && the.battleMgr.battlefield.isReady, 30f));
+		Assert.False(the.battleMgr.dashboard.fightButton.controlIsEnabled);
+		Assert.True(Engine.RunUntil(() => TestGame.PlayerCanPlay(the.battleMgr), 30f));
+		Assert.Equal(new[] { 0, 1, 1 }, the.battleMgr.turnMgr.currentTurnCounts);
+	}
+
+	[Fact]
 	public void APlayerTroopThatMarchesIntoTheEnemyBaseDamagesItsCommanderWithScoreMedalAndSpeech() {
 		The the = TestGame.StartAtMainMenu();
 		BattleMgr battle = EnterBattle(the, 0);
@@ -84,7 +96,7 @@ public class TurnCycleTests {
 
 		Assert.Contains(the.gameMgr.allTroopSprites, t => t.team == Team.YellowTeam);
 		Assert.NotEmpty(battle.cardPileMgr.discardPiles[Team.YellowTeam]);
-		Assert.Equal(new[] { 0, 2, 1 }, battle.turnMgr.currentTurnCounts);
+		Assert.Equal(new[] { 0, 2, 2 }, battle.turnMgr.currentTurnCounts);
 		Assert.Equal(TurnManager.Phase.Deployment, battle.turnMgr.phase);
 		Assert.Equal(the.xpMgr.levelInfo.maxCardsInHand, Hand(the).Count);
 		Assert.Equal(the.xpMgr.levelInfo.maxCalcSize, battle.calcLogic.NumeralCount());
@@ -122,6 +134,28 @@ public class TurnCycleTests {
 		Assert.False(the.battleMgrExists);
 		Assert.Contains("LVL: 3", the.mainMenu.playerXPLabel.Text);
 		Assert.True(the.mainMenu.discoveredCommanderGOs[3].activeSelf);
+	}
+
+	[Fact]
+	public void ATurboDefeatEndsInTheDebriefWithNoError() {
+		The the = TestGame.StartAtMainMenu();
+		TestGame.Tap("optionsButton");
+		Engine.Run(0.2f);
+		TestGame.Tap("TurboModeToggleBtn");
+		TestGame.Tap("optionsMenu/overlayButton");
+		BattleMgr battle = EnterBattle(the, 0);
+		battle.CommanderBlue.currentHp = 1;
+		battle.battlefield.PlaceTroop(Team.YellowTeam, the.csvMgr.GetCard("TIN SOLDIER"), LaneID.B, ZoneID.BlueTube);
+		TextWriter stderr = System.Console.Error;
+		StringWriter errors = new StringWriter();
+		System.Console.SetError(errors);
+		try {
+			FightUntil(the, () => Finger.Find("continueButton") != null, 1);
+		} finally {
+			System.Console.SetError(stderr);
+		}
+		Assert.Equal("DEFEAT", the.debrief.titleLabel.Text);
+		Assert.DoesNotContain("Exception", errors.ToString());
 	}
 
 	[Fact]
