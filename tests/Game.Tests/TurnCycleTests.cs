@@ -150,7 +150,7 @@ public class TurnCycleTests {
 		StringWriter errors = new StringWriter();
 		System.Console.SetError(errors);
 		try {
-			FightUntil(the, () => Finger.Find("continueButton") != null, 1);
+			TestGame.FightUntil(the, () => Finger.Find("continueButton") != null, 1);
 		} finally {
 			System.Console.SetError(stderr);
 		}
