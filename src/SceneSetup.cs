@@ -51,6 +51,7 @@ public static class SceneSetup {
 		Bind(the.ending.skipButton, the.ending, "SkipButtonTapped");
 		// the screens that come over the others sit on the GUI layer, in front of them
 		Depth(-(int)SpriteLayer.GUI, the.optionsMenu.gameObject, the.exitConfirm.gameObject, the.debrief.gameObject, the.ending.gameObject);
+		Depth(-(int)SpriteLayer.ExpandedCardOverlay, the.expandedCard.overlayButton.gameObject);
 
 		// the screens not yet shown start where their own Hide leaves them
 		Util.MoveOffScreen(the.story);

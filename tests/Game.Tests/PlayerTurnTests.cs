@@ -109,6 +109,7 @@ public class PlayerTurnTests {
 		// a second press within half a second opens the card, and its overlay closes it
 		TestGame.Tap(card.transform.parent.name + "/Button");
 		Assert.True(the.expandedCard.isVisible);
+		Assert.Null(Finger.Find(card.transform.parent.name + "/Button"));
 		TestGame.Tap("expandedCard/overlayButton");
 		Assert.False(the.expandedCard.isVisible);
 	}
