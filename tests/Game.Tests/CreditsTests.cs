@@ -35,10 +35,7 @@ public class CreditsTests {
 	[Fact]
 	public void SkippingTheEndingAfterBeatingHateBitKeepsTheVictory() {
 		The the = TestGame.StartWithEveryCommander();
-		BattleMgr battle = TestGame.IntoBattle(the, "HateBit");
-		battle.CommanderYellow.currentHp = 1;
-		battle.battlefield.PlaceTroop(Team.BlueTeam, the.csvMgr.GetCard("SMC GRUNT"), LaneID.B, ZoneID.YellowTube);
-		TestGame.Tap("fightButton");
+		TestGame.Win(the, "HateBit");
 		Assert.True(Engine.RunUntil(() => Finger.Find("skipButton") != null, 30f));
 
 		TestGame.Tap("skipButton");
