@@ -95,6 +95,13 @@ public class BattleConfirm : MonoBehaviour
 		The.One.persistenceMgr.LoadPrefs();
 		deck2Button.controlIsEnabled = The.One.persistenceMgr.editedDeck2;
 		deck3Button.controlIsEnabled = The.One.persistenceMgr.editedDeck3;
+		// an edited deck's label and icon show it available
+		deck2LabelShadow1.color = deck2LabelShadow2.color = deck2Button.controlIsEnabled ? Color.white : Color.gray;
+		deck3LabelShadow1.color = deck3LabelShadow2.color = deck3Button.controlIsEnabled ? Color.white : Color.gray;
+		deck2Icon.gameObject.SetActive(deck2Button.controlIsEnabled);
+		deck2IconDisabled.gameObject.SetActive(!deck2Button.controlIsEnabled);
+		deck3Icon.gameObject.SetActive(deck3Button.controlIsEnabled);
+		deck3IconDisabled.gameObject.SetActive(!deck3Button.controlIsEnabled);
 		for(int i = 0; i < enemySpriteGOs.Length; i++)
 		{
 			if (enemySpriteGOs[i] != null)

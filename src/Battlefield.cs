@@ -460,7 +460,7 @@ public class Battlefield : MonoBehaviour
             Zone zone = battleLanes.zoneDict[laneID][(ZoneID)z];
 
             TroopSprite occupant = zone.Occupant;
-            if (occupant != null)
+            if (occupant != null && !troopsInLane.Contains(occupant))
             {
                 // Occupants without a card are skipped with a warning.
                 if (occupant.card != null)

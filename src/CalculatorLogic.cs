@@ -108,8 +108,9 @@ public class CalculatorLogic : MonoBehaviour {
 
 		if (animate && !The.One.persistenceMgr.isTurboMode) {
 			numeral.AnimateAppear();
-			// the label shows again once the tile has grown; a tile reset meanwhile stops waiting
-			while (numeral.gameObject.activeInHierarchy && !numeral.label.gameObject.activeSelf) {
+			// the label shows again once the tile has grown, unless the tile is overloaded; a tile
+			// reset meanwhile stops waiting
+			while (numeral.gameObject.activeInHierarchy && !numeral.label.gameObject.activeSelf && !numeral.overloadSprite.gameObject.activeSelf) {
 				yield return null;
 			}
 		} else {

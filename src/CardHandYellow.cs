@@ -178,10 +178,10 @@ public class CardHandYellow : MonoBehaviour {
         if (emptyCardSlot == CardSlot.Length) {
             // Discard card somewhere
             if (discardables.Count > 0) {
-                emptyCardSlot = discardables[UnityEngine.Random.Range(0, discardables.Count - 1)];
+                emptyCardSlot = discardables[UnityEngine.Random.Range(0, discardables.Count)];
             }
             else {
-                int slotChoice = UnityEngine.Random.Range(0, (int)CardSlot.Length - 1);
+                int slotChoice = UnityEngine.Random.Range(0, (int)CardSlot.Length);
                 emptyCardSlot = (CardSlot)slotChoice;
             }
             // Every slot has a child at this point, so the lookup always finds a card.

@@ -311,8 +311,9 @@ public class CombatCard : MonoBehaviour
 #endregion
 #region portrait            
             // The portrait is destroyed and rebuilt on every Redraw. portraitSprite is nulled
-            // first, so it stays null when no prefab is found for this card.
-            GameObject portraitSpriteGO = portraitSprite.gameObject;
+            // first, so it stays null when no prefab is found for this card, and the next Redraw
+            // has none to destroy.
+            GameObject portraitSpriteGO = (portraitSprite != null) ? portraitSprite.gameObject : null;
             portraitSprite = null;
             Destroy(portraitSpriteGO);
             string fileName = card.cardName;

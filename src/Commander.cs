@@ -50,6 +50,8 @@ public class Commander : MonoBehaviour {
 	/// </summary>
 	public void Reset() {
 		StopAllCoroutines();
+		isTakingDamage = isHealing = _isAnimating = false;
+		damageLeftToTake = 0;
 		_currentHp = 0;
 		UpdateHpText();
 		avatarHealSprite.gameObject.SetActive(false);

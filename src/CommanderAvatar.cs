@@ -50,9 +50,12 @@ public class CommanderAvatar : MonoBehaviour {
 	public IEnumerator Hurt() {
 		PlayAnim("hurt");
 		_currentAvatarType = AvatarType.Hurt;
-		// Ends early when another state change replaces Hurt during the anim.
+		// Ends early, and leaves the new state, when another state change replaces Hurt during the anim.
 		while(_currentAvatarType==AvatarType.Hurt && sprite.IsAnimating()) {
 			yield return null;
+		}
+		if(_currentAvatarType!=AvatarType.Hurt) {
+			yield break;
 		}
 		_currentAvatarType = AvatarType.Idle;
 

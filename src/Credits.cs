@@ -26,8 +26,9 @@ public class Credits : MonoBehaviour {
 	public void Update() {
 		if(isScrolling) {
 			timeSinceLastScroll += Time.deltaTime;
-			// The timer is never reset, so once past 0.1 s the text moves one unit every frame.
+			// One unit every 0.1 s.
 			if(timeSinceLastScroll>=scrollDelay) {
+				timeSinceLastScroll = 0;
 				hateBitSprite.transform.Translate(Vector3.up);
 				creditsLabel.transform.Translate(Vector3.up);
 			}

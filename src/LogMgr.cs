@@ -46,7 +46,7 @@ public class LogMgr : MonoBehaviour {
         OpenStreams();
     }
 
-    public void OnDisable() { CloseStreams(); }
+    public void OnDestroy() { CloseStreams(); }
 
     public void OpenStreams() {
         _writer = new StreamWriter(logPath, true);

@@ -220,7 +220,7 @@ public class Numeral : MonoBehaviour {
 		DeactivateAllButtons();
 		UIButton activeButton = calculatorLogic.isCalculord ? buttonCalculord : buttonNormal;
 		activeButton.gameObject.SetActive(true);
-		label.gameObject.SetActive(true);
+		label.gameObject.SetActive(!overloadSprite.gameObject.activeSelf);
 	}
 	
 	public void AnimateAppear() {
@@ -270,6 +270,6 @@ public class Numeral : MonoBehaviour {
 			buttonCalculord.UpdateCamera();
 			yield return null;
 		}
-		label.gameObject.SetActive(true);	
+		label.gameObject.SetActive(!overloadSprite.gameObject.activeSelf);	
 	}
 }

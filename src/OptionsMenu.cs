@@ -99,8 +99,11 @@ public class OptionsMenu : MonoBehaviour {
 		The.One.persistenceMgr.unlockAllEnemies = UnlockAllEnemiesToggleBtn.StateName == "Checked";
 		The.One.persistenceMgr.payAnyNumeral = PayAnyNumeralToggleBtn.StateName == "Checked";
 		The.One.persistenceMgr.pacifistCommanders = PacifistCommandersToggleBtn.StateName == "Checked";
-		// Throws on text that is not a whole number, before SavePrefs runs.
-		The.One.persistenceMgr.xp = Convert.ToInt32(XPTextField.text);
+		// Text that is not a whole number leaves the XP as it was.
+		int xp;
+		if (int.TryParse(XPTextField.text, out xp)) {
+			The.One.persistenceMgr.xp = xp;
+		}
 		The.One.persistenceMgr.SavePrefs();
 		Refresh();
 		The.One.xpMgr.RefreshLevelInfo();
@@ -187,9 +190,9 @@ public class OptionsMenu : MonoBehaviour {
 		if (ptr.evt == POINTER_INFO.INPUT_EVENT.DRAG) {
             // Dragging changes music volume at most once every 0.25 s; the final value is applied
             // on tap or release.
-            if (Time.time >= nextMusicVolumeSliderAdjustTime) {
+            if (Time.realtimeSinceStartup >= nextMusicVolumeSliderAdjustTime) {
                 The.One.soundMgr.SetMusicVolume(MusicVolumeSlider.Value);
-                nextMusicVolumeSliderAdjustTime = Time.time + musicVolumeSliderAdjustIncrement;
+                nextMusicVolumeSliderAdjustTime = Time.realtimeSinceStartup + musicVolumeSliderAdjustIncrement;
             }
 		}  
 		else if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP || 

@@ -2227,10 +2227,10 @@ public class TroopSprite : MonoBehaviour
 
     public void Retreat(bool push = false)
     {
-        _state = State.Moving;
-
         if (aftZone != null)
         {
+            _state = State.Moving;
+
             if (!aftZone.IsOccupied)
             {
                 StartCoroutine(AnimateRetreating());

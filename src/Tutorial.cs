@@ -821,8 +821,8 @@ public class Tutorial : MonoBehaviour
 		
 		/////// === BEGIN ADVANCED TUTORIAL STUFF === //////////			
 
-		// make the new card tappable / evented
-		_blueGungHoCardGO1.GetComponent<CombatCard>().tapEnabled = true;
+		// the new card stays locked until one number is left (NumeralTappedEventHandler)
+		_blueGungHoCardGO1.GetComponent<CombatCard>().tapEnabled = false;
 		
 		// enable the numbers
 		The.One.battleMgr.calcLogic.EnableAllNumerals();

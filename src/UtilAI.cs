@@ -323,7 +323,8 @@ public class UtilAI {
 	/// <summary>
 	/// Starts from Yellow's unsealed lanes and narrows them with each priority in turn. Returns as
 	/// soon as one lane is left, or when the last priority of a dictionary still leaves some. A
-	/// priority that leaves none stops that dictionary.
+	/// priority that leaves none stops that dictionary, and the next one starts again from the
+	/// unsealed lanes.
 	/// </summary>
 	public static List<LaneID> GetBestLanesForCard( Card card, List<LaneID> laneFilter = null ) {
 		List<LaneID> chosenLaneIDs = new List<LaneID>();
@@ -339,8 +340,10 @@ public class UtilAI {
 			chosenLaneIDs.Add( LaneID.C );
 		}
 		
+		List<LaneID> unsealedLaneIDs = chosenLaneIDs;
 		// start card with each priority and eliminate lanes that don't meet them until we have a viable lane
 		foreach( Dictionary<AI.LanePriority, string> dict in card.lanePriorities ) {
+			chosenLaneIDs = unsealedLaneIDs;
 			// Keys are copied to an array so they can be indexed. Their order is the dictionary's
 			// enumeration order.
 			AI.LanePriority[] laneKeys = dict.Keys.ToArray();

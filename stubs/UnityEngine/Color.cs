@@ -14,7 +14,7 @@ namespace UnityEngine {
 			this.a = a;
 		}
 
-		internal static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
+		public static Color white { get { return new Color(1f, 1f, 1f, 1f); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1f); } }
 	}
 }

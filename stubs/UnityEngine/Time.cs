@@ -16,6 +16,10 @@ namespace UnityEngine {
 			get { return delta; }
 		}
 
+		public static float realtimeSinceStartup {
+			get { return frames * step; }
+		}
+
 		public static float timeScale {
 			get { return scale; }
 			set { scale = value; }

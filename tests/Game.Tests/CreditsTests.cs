@@ -15,10 +15,11 @@ public class CreditsTests {
 		Assert.DoesNotContain("CONGRATULATION!", credits.creditsLabel.Text);
 		Assert.False(credits.hateBitSprite.gameObject.activeSelf);
 		float y = credits.creditsLabel.transform.position.y;
+		// One unit every 0.1 s, whatever the frame rate.
 		Engine.Run(1f);
-		Assert.True(credits.creditsLabel.transform.position.y > y);
+		Assert.InRange(credits.creditsLabel.transform.position.y - y, 9f, 10f);
 
-		Engine.RunUntil(() => the.mainMenu.state == MainMenu.State.Visible, 30f);
+		Engine.RunUntil(() => the.mainMenu.state == MainMenu.State.Visible, 90f);
 		Assert.True(credits.creditsLabel.transform.position.y > 600);
 		Assert.False(credits.gameObject.activeSelf);
 		Assert.Equal(0, PlayerPrefs.GetInt("credits", 0));
@@ -72,7 +73,7 @@ public class CreditsTests {
 				Assert.StartsWith("CONGRATULATION!", credits.creditsLabel.Text);
 				Assert.Contains("GALAXY IS RESCUED.", credits.creditsLabel.Text);
 				Assert.Equal(0, PlayerPrefs.GetInt("credits", 0));
-				Engine.RunUntil(() => Finger.Find("continueButton") != null, 30f);
+				Engine.RunUntil(() => Finger.Find("continueButton") != null, 90f);
 				Assert.Equal(1, PlayerPrefs.GetInt("credits", 0));
 			} else {
 				Assert.False(credits.gameObject.activeSelf);

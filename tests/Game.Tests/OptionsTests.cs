@@ -63,7 +63,7 @@ public class OptionsTests {
 	}
 
 	[Fact]
-	public void XPTextThatIsNotAWholeNumberStoresNothing() {
+	public void XPTextThatIsNotAWholeNumberLeavesTheXPAndSavesTheRest() {
 		The the = TestGame.StartAtMainMenu();
 		Debug.SetDebugBuild(true);
 		OpenOptions("optionsButton");
@@ -73,7 +73,8 @@ public class OptionsTests {
 		TestGame.Tap("optionsMenu/overlayButton");
 
 		Assert.Equal(0, PlayerPrefs.GetInt("player1_xp", 0));
-		Assert.Equal(0, PlayerPrefs.GetInt("player1_turbo_mode", 0));
+		Assert.Equal(1, PlayerPrefs.GetInt("player1_turbo_mode", 0));
+		Assert.Equal(1f, Time.timeScale);
 		the = TestGame.Restart();
 		TestGame.RunToMainMenu(the);
 		OpenOptions("optionsButton");

@@ -97,6 +97,16 @@ public class TurnCycleTests {
 	}
 
 	[Fact]
+	public void WithNoTroopOfThePlayersTheEnemyPlaysATacticByItsNextLanePriorities() {
+		The the = TestGame.StartAtMainMenu();
+		BattleMgr battle = EnterBattle(the, 99);
+		// ARMOR COLUMN! looks for a lane with the player's troops first, then for any unsealed lane.
+		battle.cardHandYellow.DealCard("ARMOR COLUMN!");
+		TestGame.FightUntil(the, () => false, 1);
+		Assert.Contains(battle.cardPileMgr.discardPiles[Team.YellowTeam], c => c.GetComponent<CombatCardYellow>().card.cardName == "ARMOR COLUMN!");
+	}
+
+	[Fact]
 	public void AWonBattleAwardsXPMedalsRewardsAndOpensTheNextCommanderOnly() {
 		The the = TestGame.Start(true);
 		// One point short of level 9: Cpl Krak's and Cytosinor's levels are reached, and Stardog
