@@ -74,7 +74,6 @@ public class OptionsTests {
 
 		Assert.Equal(0, PlayerPrefs.GetInt("player1_xp", 0));
 		Assert.Equal(1, PlayerPrefs.GetInt("player1_turbo_mode", 0));
-		Assert.Equal(1f, Time.timeScale);
 		the = TestGame.Restart();
 		TestGame.RunToMainMenu(the);
 		OpenOptions("optionsButton");

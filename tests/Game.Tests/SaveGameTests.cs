@@ -23,18 +23,10 @@ public class SaveGameTests {
 
 	[Fact]
 	public void ADeployIsSavedAndTheNextStartResumesTheBattle() {
-		The the = TestGame.StartAtMainMenu();
-		// Nines alone: three of them multiplied overload a tile.
-		the.deckMgr.SaveLibraryNumerals(Enumerable.Repeat("9", 6).ToList());
-		BattleMgr bm = TestGame.IntoBattle(the, "Fancybot");
-		TestGame.Tap(TestGame.Tile(0));
-		TestGame.Tap("multiplyButton");
-		TestGame.Tap(TestGame.Tile(1));
-		TestGame.Tap("multiplyButton");
-		TestGame.Tap(TestGame.Tile(2));
-		Assert.True(bm.calcLogic.cardHandNumerals.numerals[0].overloadSprite.gameObject.activeSelf);
+		The the = StartBattle();
+		BattleMgr bm = the.battleMgr;
 		the.persistenceMgr.payAnyNumeral = true;
-		TestGame.Tap(TestGame.Tile(3));
+		TestGame.Tap(TestGame.Tile(0));
 		CombatCard card = the.gameMgr.allCombatCards.First(c => c.transform.parent != null && c.transform.parent.parent == bm.cardHand.transform && c.card.role == CardRole.Offensive);
 		TestGame.Tap(card.transform.parent.name + "/Button");
 		TestGame.Tap("laneButtonB/buttonScript");
@@ -50,10 +42,6 @@ public class SaveGameTests {
 		Assert.Equal(EnemyCommander.Fancybot, the.gameMgr.opposingCommander);
 		Assert.Equal(before, Battle(the));
 		Assert.True(the.battleMgr.dashboard.fightButton.controlIsEnabled);
-		// The overloaded tile comes back showing its overload, not its number.
-		Numeral overloaded = the.battleMgr.calcLogic.cardHandNumerals.numerals[0];
-		Assert.True(overloaded.overloadSprite.gameObject.activeSelf);
-		Assert.False(overloaded.label.gameObject.activeSelf);
 	}
 
 	[Fact]

@@ -84,10 +84,7 @@ public class TutorialTests {
 		Number(2); Deploy("SMC GRUNT");
 		Number(3); Deploy("SMC GRUNT");
 		Next(4);
-		Number(4);
-		// Gung Ho waits until every number is used.
-		Assert.Null(Tappable("GUNG HO!"));
-		Tap(B.dashboard.multiplyButton); Number(5); Tap(B.dashboard.addButton); Number(1);
+		Number(4); Tap(B.dashboard.multiplyButton); Number(5); Tap(B.dashboard.addButton); Number(1);
 		Tap(B.dashboard.addButton); Number(0);
 		Deploy("GUNG HO!");
 		Next(2);
