@@ -341,7 +341,7 @@ public class CsvMgr : MonoBehaviour {
         foreach (CsvCard item in _cards) {
             // Matches on either name or code after trimming; the first matching row wins. Each
             // call builds a new Card.
-            if (((item.name.ToString().Trim() == cardName.ToString().Trim() || item.code.ToString().Trim() == cardName.ToString().Trim()))) {
+            if (((item.name.Trim() == cardName.Trim() || item.code.Trim() == cardName.Trim()))) {
                 
                 Card myCard = new Card();
                 
@@ -388,22 +388,22 @@ public class CsvMgr : MonoBehaviour {
                         foreach (string lanePriority in andLanePriorities_StringArray) {
                             string[] tokens = lanePriority.Split('=');
                             if (tokens.Length > 0) {
-                                AI.LanePriority temp = AI.LanePriority.None;
+                                AI.LanePriority priority = AI.LanePriority.None;
                                 try {
                     
                                     // Enum.Parse is case-sensitive, so a wrongly cased name stays
                                     // None and is dropped with a warning.
-                                    temp = (AI.LanePriority)Enum.Parse(typeof(AI.LanePriority), tokens[0]);
+                                    priority = (AI.LanePriority)Enum.Parse(typeof(AI.LanePriority), tokens[0]);
                                 } catch {
                                 }
-                                if (temp != AI.LanePriority.None) {
+                                if (priority != AI.LanePriority.None) {
                                     // An entry with more than one '=' is dropped. A repeated enum
                                     // name in one group keeps the last value. Values are not
                                     // trimmed.
                                     if (tokens.Length == 2) {
-                                        temp_lanePrioritiy[temp] = tokens[1];
+                                        temp_lanePrioritiy[priority] = tokens[1];
                                     } else if (tokens.Length == 1) {
-                                        temp_lanePrioritiy[temp] = string.Empty;
+                                        temp_lanePrioritiy[priority] = string.Empty;
                                     } else {
                                         Debug.LogWarning("could not parse lane priority enum: " + tokens[0]);
                                     }
@@ -620,7 +620,7 @@ public class CsvMgr : MonoBehaviour {
     
     public Ability GetAbility(string abilityName) {
         foreach (CsvAbility item in _abilities) {
-            if (item.name.ToString().Trim() == abilityName.ToString().Trim()) {
+            if (item.name.Trim() == abilityName.Trim()) {
                 Ability myAbility = new Ability();
                 myAbility.name = item.name;
                 myAbility.description = item.big_card;
@@ -825,43 +825,43 @@ public class CsvMgr : MonoBehaviour {
             }
         }
         
-            XPLevel level2 = new XPLevel();
+            XPLevel xpLevel = new XPLevel();
 
-            // level2.xp is left unset here, unlike in GetLevel.
-            level2.level = Convert.ToInt32(highestLevel.level);
-            level2.levelUpFlavorText = highestLevel.flavor_text;
+            // xpLevel.xp is left unset here, unlike in GetLevel.
+            xpLevel.level = Convert.ToInt32(highestLevel.level);
+            xpLevel.levelUpFlavorText = highestLevel.flavor_text;
 
-            level2.maxCardsInHand = Convert.ToInt32(highestLevel.hand_cards);
+            xpLevel.maxCardsInHand = Convert.ToInt32(highestLevel.hand_cards);
 
-            level2.maxCalcSize = Convert.ToInt32(highestLevel.calculator_numerals);
-            level2.maxCalcSizeCalculord= Convert.ToInt32(highestLevel.calculord_numerals);
+            xpLevel.maxCalcSize = Convert.ToInt32(highestLevel.calculator_numerals);
+            xpLevel.maxCalcSizeCalculord= Convert.ToInt32(highestLevel.calculord_numerals);
 
-            level2.startingHealth = Convert.ToInt32(highestLevel.base_health);
+            xpLevel.startingHealth = Convert.ToInt32(highestLevel.base_health);
 
             // A multiplier that fails to parse is stored as 0.
-            float f1 = 0, f2 = 0, f3 = 0, f4 = 0, f5 = 0, f6 = 0, f7 = 0, f8 = 0, f9 = 0;
+            float multFancybot = 0, multStardog = 0, multCplKrak = 0, multCytosinor = 0, multSgtBlok = 0, multCosblast = 0, multUracillon = 0, multHateBit = 0, multShadowNerd = 0;
 
-            float.TryParse(highestLevel.mult_FANCYBOT, out f1);
-            float.TryParse(highestLevel.mult_STARDOG, out f2);
-            float.TryParse(highestLevel.mult_CPL_KRAK, out f3);
-            float.TryParse(highestLevel.mult_CYTOSINOR, out f4);
-            float.TryParse(highestLevel.mult_SGT_BLOK, out f5);
-            float.TryParse(highestLevel.mult_COSBLAST, out f6);
-            float.TryParse(highestLevel.mult_URACILLON, out f7);
-            float.TryParse(highestLevel.mult_HATE_BIT, out f8);
-            float.TryParse(highestLevel.mult_SHADOW_NERD, out f9);
+            float.TryParse(highestLevel.mult_FANCYBOT, out multFancybot);
+            float.TryParse(highestLevel.mult_STARDOG, out multStardog);
+            float.TryParse(highestLevel.mult_CPL_KRAK, out multCplKrak);
+            float.TryParse(highestLevel.mult_CYTOSINOR, out multCytosinor);
+            float.TryParse(highestLevel.mult_SGT_BLOK, out multSgtBlok);
+            float.TryParse(highestLevel.mult_COSBLAST, out multCosblast);
+            float.TryParse(highestLevel.mult_URACILLON, out multUracillon);
+            float.TryParse(highestLevel.mult_HATE_BIT, out multHateBit);
+            float.TryParse(highestLevel.mult_SHADOW_NERD, out multShadowNerd);
 
-            level2.multiplier[EnemyCommander.Fancybot] = f1;
-            level2.multiplier[EnemyCommander.Stardog] = f2;
-            level2.multiplier[EnemyCommander.CplKrak] = f3;
-            level2.multiplier[EnemyCommander.Cytosinor] = f4;
-            level2.multiplier[EnemyCommander.SgtBlok] = f5;
-            level2.multiplier[EnemyCommander.Cosblast] = f6;
-            level2.multiplier[EnemyCommander.Uracillon] = f7;
-            level2.multiplier[EnemyCommander.HateBit] = f8;
-            level2.multiplier[EnemyCommander.ShadowNerd] = f9;
+            xpLevel.multiplier[EnemyCommander.Fancybot] = multFancybot;
+            xpLevel.multiplier[EnemyCommander.Stardog] = multStardog;
+            xpLevel.multiplier[EnemyCommander.CplKrak] = multCplKrak;
+            xpLevel.multiplier[EnemyCommander.Cytosinor] = multCytosinor;
+            xpLevel.multiplier[EnemyCommander.SgtBlok] = multSgtBlok;
+            xpLevel.multiplier[EnemyCommander.Cosblast] = multCosblast;
+            xpLevel.multiplier[EnemyCommander.Uracillon] = multUracillon;
+            xpLevel.multiplier[EnemyCommander.HateBit] = multHateBit;
+            xpLevel.multiplier[EnemyCommander.ShadowNerd] = multShadowNerd;
 
-            return level2;
+            return xpLevel;
     }
     
     public XPLevel GetLevel(int level) {
@@ -870,44 +870,44 @@ public class CsvMgr : MonoBehaviour {
             // The argument is 1-based and indexes by row position, not by the level column.
             // GetLevel(1) reads row 0. The guard only checks the upper end, so a level of 0 or
             // below indexes out of range.
-            CsvLevel highestLevel = (CsvLevel)_levels[level - 1];
+            CsvLevel levelRow = (CsvLevel)_levels[level - 1];
         
-            XPLevel level2 = new XPLevel();
+            XPLevel xpLevel = new XPLevel();
 
-            level2.level = Convert.ToInt32(highestLevel.level);
-            level2.xp = Convert.ToInt32(highestLevel.xp);
-            level2.levelUpFlavorText = highestLevel.flavor_text;
+            xpLevel.level = Convert.ToInt32(levelRow.level);
+            xpLevel.xp = Convert.ToInt32(levelRow.xp);
+            xpLevel.levelUpFlavorText = levelRow.flavor_text;
 
-            level2.maxCardsInHand = Convert.ToInt32(highestLevel.hand_cards);
+            xpLevel.maxCardsInHand = Convert.ToInt32(levelRow.hand_cards);
 
-            level2.maxCalcSize = Convert.ToInt32(highestLevel.calculator_numerals);
-            level2.maxCalcSizeCalculord= Convert.ToInt32(highestLevel.calculord_numerals);
+            xpLevel.maxCalcSize = Convert.ToInt32(levelRow.calculator_numerals);
+            xpLevel.maxCalcSizeCalculord= Convert.ToInt32(levelRow.calculord_numerals);
 
-            level2.startingHealth = Convert.ToInt32(highestLevel.base_health);
+            xpLevel.startingHealth = Convert.ToInt32(levelRow.base_health);
 
-            float f1 = 0, f2 = 0, f3 = 0, f4 = 0, f5 = 0, f6 = 0, f7 = 0, f8 = 0, f9 = 0;
+            float multFancybot = 0, multStardog = 0, multCplKrak = 0, multCytosinor = 0, multSgtBlok = 0, multCosblast = 0, multUracillon = 0, multHateBit = 0, multShadowNerd = 0;
 
-            float.TryParse(highestLevel.mult_FANCYBOT, out f1);
-            float.TryParse(highestLevel.mult_STARDOG, out f2);
-            float.TryParse(highestLevel.mult_CPL_KRAK, out f3);
-            float.TryParse(highestLevel.mult_CYTOSINOR, out f4);
-            float.TryParse(highestLevel.mult_SGT_BLOK, out f5);
-            float.TryParse(highestLevel.mult_COSBLAST, out f6);
-            float.TryParse(highestLevel.mult_URACILLON, out f7);
-            float.TryParse(highestLevel.mult_HATE_BIT, out f8);
-            float.TryParse(highestLevel.mult_SHADOW_NERD, out f9);
+            float.TryParse(levelRow.mult_FANCYBOT, out multFancybot);
+            float.TryParse(levelRow.mult_STARDOG, out multStardog);
+            float.TryParse(levelRow.mult_CPL_KRAK, out multCplKrak);
+            float.TryParse(levelRow.mult_CYTOSINOR, out multCytosinor);
+            float.TryParse(levelRow.mult_SGT_BLOK, out multSgtBlok);
+            float.TryParse(levelRow.mult_COSBLAST, out multCosblast);
+            float.TryParse(levelRow.mult_URACILLON, out multUracillon);
+            float.TryParse(levelRow.mult_HATE_BIT, out multHateBit);
+            float.TryParse(levelRow.mult_SHADOW_NERD, out multShadowNerd);
 
-            level2.multiplier[EnemyCommander.Fancybot] = f1;
-            level2.multiplier[EnemyCommander.Stardog] = f2;
-            level2.multiplier[EnemyCommander.CplKrak] = f3;
-            level2.multiplier[EnemyCommander.Cytosinor] = f4;
-            level2.multiplier[EnemyCommander.SgtBlok] = f5;
-            level2.multiplier[EnemyCommander.Cosblast] = f6;
-            level2.multiplier[EnemyCommander.Uracillon] = f7;
-            level2.multiplier[EnemyCommander.HateBit] = f8;
-            level2.multiplier[EnemyCommander.ShadowNerd] = f9;
+            xpLevel.multiplier[EnemyCommander.Fancybot] = multFancybot;
+            xpLevel.multiplier[EnemyCommander.Stardog] = multStardog;
+            xpLevel.multiplier[EnemyCommander.CplKrak] = multCplKrak;
+            xpLevel.multiplier[EnemyCommander.Cytosinor] = multCytosinor;
+            xpLevel.multiplier[EnemyCommander.SgtBlok] = multSgtBlok;
+            xpLevel.multiplier[EnemyCommander.Cosblast] = multCosblast;
+            xpLevel.multiplier[EnemyCommander.Uracillon] = multUracillon;
+            xpLevel.multiplier[EnemyCommander.HateBit] = multHateBit;
+            xpLevel.multiplier[EnemyCommander.ShadowNerd] = multShadowNerd;
 
-            return level2;
+            return xpLevel;
         }
         
         return null;

@@ -260,10 +260,10 @@ public class Tutorial : MonoBehaviour
 		// tutorial wants you to hit the 2
 		xAdjust = 0;
 		
-		// Places the arrow just below the MiddleLeft numeral, index 3, which is the 2 unlocked
+		// Places the arrow just below the MiddleLeft numeral, which is the 2 unlocked
 		// below. With a height of 40 this gives ceil(-20) − 14 = −34.
-		yAdjust =  Mathf.Ceil(-The.One.battleMgr.calcLogic.cardHandNumerals.numerals[3].height / 2f) - 14;
-		arrowPos = The.One.battleMgr.calcLogic.cardHandNumerals.numerals[3].transform.position + new Vector3(xAdjust, yAdjust, 0f);			
+		yAdjust =  Mathf.Ceil(-The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleLeft].height / 2f) - 14;
+		arrowPos = The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleLeft].transform.position + new Vector3(xAdjust, yAdjust, 0f);			
 		ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 180f));
 
 		// allow the player to only hit the 2...
@@ -281,7 +281,7 @@ public class Tutorial : MonoBehaviour
 		{
 			// Fast mode taps the 2 directly. It then enables and presses the grunt that the
 			// step-10 numeral handler would unlock, which sets nextCardToDeploy.
-			The.One.battleMgr.calcLogic.NumeralTapped(The.One.battleMgr.calcLogic.cardHandNumerals.numerals[3]);
+			The.One.battleMgr.calcLogic.NumeralTapped(The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleLeft]);
 			
 			_blueGruntCardGO3.GetComponent<CombatCard>().tapEnabled = true;
 			_blueGruntCardGO3.GetComponent<CombatCard>().InputDelegate(ref ptr);
@@ -384,8 +384,8 @@ public class Tutorial : MonoBehaviour
 			xAdjust = 0f;
 			// Same placement as the first arrow, this time under the MiddleCenter numeral, index
 			// 4, which holds the 3.
-			yAdjust = -Mathf.Ceil(The.One.battleMgr.calcLogic.cardHandNumerals.numerals[4].height/2f) - 14;	// 14f adjust for arrow width
-			arrowPos = The.One.battleMgr.calcLogic.cardHandNumerals.numerals[4].transform.position + new Vector3(xAdjust, yAdjust, 0f);	
+			yAdjust = -Mathf.Ceil(The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleCenter].height/2f) - 14;	// 14f adjust for arrow width
+			arrowPos = The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleCenter].transform.position + new Vector3(xAdjust, yAdjust, 0f);	
 			ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 180f));
 		}
 		
@@ -1421,8 +1421,8 @@ public class Tutorial : MonoBehaviour
 			The.One.battleMgr.calcLogic.EnableTapForNumeral(CalculatorLogic.CardSlot.MiddleRight);
 
 			float xAdjust = 0;
-			float yAdjust =  -Mathf.Ceil(The.One.battleMgr.calcLogic.cardHandNumerals.numerals[5].height / 2f) - 14;	// 14f adjust for arrow width
-			Vector3 arrowPos = The.One.battleMgr.calcLogic.cardHandNumerals.numerals[5].transform.position + new Vector3(xAdjust, yAdjust, 0f);	
+			float yAdjust =  -Mathf.Ceil(The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleRight].height / 2f) - 14;	// 14f adjust for arrow width
+			Vector3 arrowPos = The.One.battleMgr.calcLogic.cardHandNumerals.numerals[(int)CalculatorLogic.CardSlot.MiddleRight].transform.position + new Vector3(xAdjust, yAdjust, 0f);	
 			ShowArrowStraight(arrowPos, Quaternion.Euler(0f,0f, 180f));
 		}
 	}
