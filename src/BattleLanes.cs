@@ -30,7 +30,7 @@ public class BattleLanes : MonoBehaviour
 		zoneDict[LaneID.C] = new Dictionary<ZoneID, Zone>();
 		
 		// Each lane must supply exactly 21 zones (ZoneID 0..20) in its inspector list.
-		for (int i = 0; i <= 20; i++)
+		for (int i = (int)ZoneID.BlueBase; i <= (int)ZoneID.YellowBase; i++)
 		{
 			zoneDict[LaneID.A][(ZoneID)i] = zonesLaneA[i];
 			zoneDict[LaneID.B][(ZoneID)i] = zonesLaneB[i];
@@ -49,15 +49,15 @@ public class BattleLanes : MonoBehaviour
 		// Older margin values were tuned for a 106-unit lane height; each fixed value is scaled by
 		// totalAvailableHeight / 106, e.g. 8 on a 212 height gives 16.
 		float originalMarginVerticalUnits = 8f; // to make sure the old heights give consistent results
-		float fixedZoneSpacingUnits = 13;
-		float fixedZoneMinWidth = 19;
+		float fixedZoneHeightUnits = 13;
+		float fixedZoneMaxHeight = 19;
 		
 		float totalAvailableHeight = The.One.mainCamera.screenHeightMagnified
 			- The.One.battleMgr.dashBottom.packedSprite.height
 			- The.One.battleMgr.dashBottom.borderSprite.height;
 		originalMarginVerticalUnits = Mathf.Round(totalAvailableHeight * (originalMarginVerticalUnits / fixedLaneHeight));
-		// Zone height is capped at fixedZoneMinWidth (19).
-		fixedZoneSpacingUnits = Mathf.Min(fixedZoneMinWidth, Mathf.Round(totalAvailableHeight * (fixedZoneSpacingUnits / fixedLaneHeight)));
+		// Zone height is capped at fixedZoneMaxHeight (19).
+		fixedZoneHeightUnits = Mathf.Min(fixedZoneMaxHeight, Mathf.Round(totalAvailableHeight * (fixedZoneHeightUnits / fixedLaneHeight)));
 		marginVertical = Mathf.Round(totalAvailableHeight * (marginVertical / fixedLaneHeight));
 
 		// position the lane game objects
@@ -75,25 +75,25 @@ public class BattleLanes : MonoBehaviour
 				, dashboardBottomSprite.height + borderWidth - The.One.mainCamera.screenHalfHeightMagnified + originalMarginVerticalUnits, -10);
 				
 		// position the individual tiles
-		LayoutLane(LaneID.A, zonesLaneA, fixedZoneSpacingUnits, zoneButtonWidth, zoneSpacing);
-		LayoutLane(LaneID.B, zonesLaneB, fixedZoneSpacingUnits, zoneButtonWidth, zoneSpacing);
-		LayoutLane(LaneID.C, zonesLaneC, fixedZoneSpacingUnits, zoneButtonWidth, zoneSpacing);
+		LayoutLane(LaneID.A, zonesLaneA, fixedZoneHeightUnits, zoneButtonWidth, zoneSpacing);
+		LayoutLane(LaneID.B, zonesLaneB, fixedZoneHeightUnits, zoneButtonWidth, zoneSpacing);
+		LayoutLane(LaneID.C, zonesLaneC, fixedZoneHeightUnits, zoneButtonWidth, zoneSpacing);
 		
 		// position the lane-selection buttons
-		laneButtonA.transform.position = new Vector3(zonesLaneA[1].transform.position.x, zonesLaneA[1].transform.position.y, laneButtonA.transform.position.z);
-		laneButtonB.transform.position = new Vector3(zonesLaneB[1].transform.position.x, zonesLaneB[1].transform.position.y, laneButtonB.transform.position.z);
-		laneButtonC.transform.position = new Vector3(zonesLaneC[1].transform.position.x, zonesLaneC[1].transform.position.y, laneButtonC.transform.position.z);
+		laneButtonA.transform.position = new Vector3(zonesLaneA[(int)ZoneID.BlueTube].transform.position.x, zonesLaneA[(int)ZoneID.BlueTube].transform.position.y, laneButtonA.transform.position.z);
+		laneButtonB.transform.position = new Vector3(zonesLaneB[(int)ZoneID.BlueTube].transform.position.x, zonesLaneB[(int)ZoneID.BlueTube].transform.position.y, laneButtonB.transform.position.z);
+		laneButtonC.transform.position = new Vector3(zonesLaneC[(int)ZoneID.BlueTube].transform.position.x, zonesLaneC[(int)ZoneID.BlueTube].transform.position.y, laneButtonC.transform.position.z);
 		// The cancel button sits one lane spacing above lane A's button.
 		cancelButton.transform.position = new Vector3(laneButtonA.transform.position.x, laneButtonA.transform.position.y + marginVertical, cancelButton.transform.position.z);
 	}
 	
 	protected void LayoutLane(LaneID laneID, List<Zone> zones, float height, float width, float spacing)
 	{
-		for (int i = 0; i <= 20; i++)
+		for (int i = (int)ZoneID.BlueBase; i <= (int)ZoneID.YellowBase; i++)
 		{
 			Zone zone = zones[i];
 			// Zone 10 sits at local x = 0; zones 0 and 20 are ten steps either side.
-			zone.transform.localPosition = new Vector3((i - 10) * (width + spacing), 0, 0);
+			zone.transform.localPosition = new Vector3((i - (int)ZoneID.Midway) * (width + spacing), 0, 0);
 			zone.LaneID = laneID;
 			zone.ZoneID = (ZoneID)i;
 			

@@ -53,7 +53,7 @@ public class Battlefield : MonoBehaviour
     {
         isReady = false;
 
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
             _activeEffects[(LaneID)i] = new Dictionary<Team, List<string>>();
             _activeEffects[(LaneID)i][Team.BlueTeam] = new List<string>();
@@ -75,9 +75,9 @@ public class Battlefield : MonoBehaviour
 
     public void Start()
     {
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
-            for (int j = 1; j <= 19; j++)
+            for (int j = (int)ZoneID.BlueTube; j <= (int)ZoneID.YellowTube; j++)
             {
                 battleLanes.zoneDict[(LaneID)i][(ZoneID)j].DetectNeighbors();
             }
@@ -97,7 +97,7 @@ public class Battlefield : MonoBehaviour
 
         battleLanes.Reset();
 
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
             _activeEffects[(LaneID)i][Team.BlueTeam] = new List<string>();
             _activeEffects[(LaneID)i][Team.YellowTeam] = new List<string>();
@@ -131,9 +131,9 @@ public class Battlefield : MonoBehaviour
         // the duration is stored and is less than 2 turns)
         Dictionary<string, int> zoneLandMineTeams = new Dictionary<string, int>();
         Dictionary<string, int> zoneLandMineDamages = new Dictionary<string, int>();
-        for (int lane = 1; lane <= 3; lane++)
+        for (int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
         {
-            for (int zone = 19; zone >= 1; zone--)
+            for (int zone = (int)ZoneID.YellowTube; zone >= (int)ZoneID.BlueTube; zone--)
             {
                 string key = "L" + lane + "Z" + zone;
                 Zone z = battleLanes.zoneDict[(LaneID)lane][(ZoneID)zone];
@@ -147,11 +147,11 @@ public class Battlefield : MonoBehaviour
 
                 if (z.hasLandMine[Team.BlueTeam])
                 {
-                    zoneLandMineTeams[key] = 1;
+                    zoneLandMineTeams[key] = (int)Team.BlueTeam;
                 }
                 else if (z.hasLandMine[Team.YellowTeam])
                 {
-                    zoneLandMineTeams[key] = 2;
+                    zoneLandMineTeams[key] = (int)Team.YellowTeam;
                 }
             }
         }
@@ -208,9 +208,9 @@ public class Battlefield : MonoBehaviour
         _activeEffects[LaneID.B][Team.YellowTeam] = reader.ReadList<string>("bf-efyb");
         _activeEffects[LaneID.C][Team.YellowTeam] = reader.ReadList<string>("bf-efyc");
 
-        for (int team = 1; team <= 2; team++)
+        for (int team = (int)Team.BlueTeam; team <= (int)Team.YellowTeam; team++)
         {
-            for (int lane = 1; lane <= 3; lane++)
+            for (int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
             {
                 // A "TRANSPORT SEAL" held in one team's effect list seals the lane for the other
                 // team, so the cover shown is the opponent's.
@@ -247,17 +247,17 @@ public class Battlefield : MonoBehaviour
         }
 
         // place the land mines and troops on the battlefield
-        for (int lane = 1; lane <= 3; lane++)
+        for (int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
         {
             // blue land mines and troops, left to right
-            for (int zone = 19; zone >= 1; zone--)
+            for (int zone = (int)ZoneID.YellowTube; zone >= (int)ZoneID.BlueTube; zone--)
             {
                 string key = "L" + lane + "Z" + zone;
 
                 // land mines
                 if (zoneLandMineDamages.ContainsKey(key) && 
                     zoneLandMineTeams.ContainsKey(key) &&
-                    zoneLandMineTeams[key] == 1)
+                    zoneLandMineTeams[key] == (int)Team.BlueTeam)
                 {
                     Zone z = battleLanes.zoneDict[(LaneID)lane][(ZoneID)zone];
                     z.DropLandMine(Team.BlueTeam, zoneLandMineDamages[key]);
@@ -266,7 +266,7 @@ public class Battlefield : MonoBehaviour
                 // troops
                 if (troopZoneGONames.ContainsKey(key) &&
                     troopZoneTeams.ContainsKey(key) && 
-                    troopZoneTeams[key] == 1)
+                    troopZoneTeams[key] == (int)Team.BlueTeam)
                 {
                     TroopSprite troop = PlaceTroop(
                         (Team)troopZoneTeams[key], 
@@ -304,14 +304,14 @@ public class Battlefield : MonoBehaviour
             }
 
             // yellow land mines and troops, right to left
-            for (int zone = 1; zone <= 19; zone++)
+            for (int zone = (int)ZoneID.BlueTube; zone <= (int)ZoneID.YellowTube; zone++)
             {
                 string key = "L" + lane + "Z" + zone;
 
                 // land mines
                 if (zoneLandMineDamages.ContainsKey(key) &&
                     zoneLandMineTeams.ContainsKey(key) &&
-                    zoneLandMineTeams[key] == 2)
+                    zoneLandMineTeams[key] == (int)Team.YellowTeam)
                 {
                     Zone z = battleLanes.zoneDict[(LaneID)lane][(ZoneID)zone];
                     z.DropLandMine(Team.YellowTeam, zoneLandMineDamages[key]);
@@ -320,7 +320,7 @@ public class Battlefield : MonoBehaviour
                 // troops
                 if (troopZoneGONames.ContainsKey(key) &&
                     troopZoneTeams.ContainsKey(key) &&
-                    troopZoneTeams[key] == 2)
+                    troopZoneTeams[key] == (int)Team.YellowTeam)
                 {
                     // For yellow, the saved values go onto the card before placement instead.
                     Card card = The.One.csvMgr.GetCard(troopZoneCardNames[key]);
@@ -380,7 +380,7 @@ public class Battlefield : MonoBehaviour
     {
         List<TroopSprite> troopsInLane = new List<TroopSprite>();
 
-        for (int z = 1; z <= 19; z++)
+        for (int z = (int)ZoneID.BlueTube; z <= (int)ZoneID.YellowTube; z++)
         {
             Zone zone = battleLanes.zoneDict[laneID][(ZoneID)z];
 
@@ -412,7 +412,7 @@ public class Battlefield : MonoBehaviour
     {
         List<TroopSprite> troopsInLane = new List<TroopSprite>();
 
-        for (int z = 1; z <= 19; z++)
+        for (int z = (int)ZoneID.BlueTube; z <= (int)ZoneID.YellowTube; z++)
         {
             Zone zone = battleLanes.zoneDict[laneID][(ZoneID)z];
 
@@ -455,7 +455,7 @@ public class Battlefield : MonoBehaviour
     {
         List<TroopSprite> troopsInLane = new List<TroopSprite>();
 
-        for (int z = 1; z <= 19; z++)
+        for (int z = (int)ZoneID.BlueTube; z <= (int)ZoneID.YellowTube; z++)
         {
             Zone zone = battleLanes.zoneDict[laneID][(ZoneID)z];
 
@@ -489,7 +489,7 @@ public class Battlefield : MonoBehaviour
 
         // A lane counts as sealed for a team when the other team's effects for that lane hold
         // "TRANSPORT SEAL". IsLaneSealed uses the same rule.
-        for (int lane = 1; lane <= 3; lane++)
+        for (int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
         {
             if (!_activeEffects[(LaneID)lane]
                 [Util.GetOtherTeam(team)].Contains("TRANSPORT SEAL"))
@@ -511,7 +511,7 @@ public class Battlefield : MonoBehaviour
     {
         // One DeployTroop per lane that is not sealed for the current team, one lane after
         // another.
-        for (int lane = 1; lane <= 3; lane++)
+        for (int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
         {
             if (!IsLaneSealed(
                     The.One.battleMgr.turnMgr.currentTeam, 
@@ -714,7 +714,7 @@ public class Battlefield : MonoBehaviour
 
     public IEnumerator DoCombats()
     {
-        for(int lane = 1; lane <= 3; lane++)
+        for(int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
         {
             // Rebuilt for each lane on every combat, holding all engaged troops of both teams in
             // the current team's walk order.
@@ -722,7 +722,7 @@ public class Battlefield : MonoBehaviour
 
             // FIND THE TROOPS WHO ARE ENGAGED
             ZoneID startZoneID =
-                (ZoneID)(The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam ? 1 : 19);
+                The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam ? ZoneID.BlueTube : ZoneID.YellowTube;
             Zone zone = battleLanes.zoneDict[(LaneID)lane][startZoneID];
             while (zone != null)
             {
@@ -740,7 +740,7 @@ public class Battlefield : MonoBehaviour
             // FIND THE ATTACKERS
             List<TroopSprite> attackers = new List<TroopSprite>();
             startZoneID =
-                (ZoneID)(The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam ? 1 : 19);
+                The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam ? ZoneID.BlueTube : ZoneID.YellowTube;
             zone = battleLanes.zoneDict[(LaneID)lane][startZoneID];
             while (zone != null)
             {
@@ -763,7 +763,7 @@ public class Battlefield : MonoBehaviour
             // FIND COUNTER STRIKERS
             List<TroopSprite> counterStrikers = new List<TroopSprite>();
             startZoneID =
-                (ZoneID)(The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam ? 19 : 1);
+                The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam ? ZoneID.YellowTube : ZoneID.BlueTube;
             zone = battleLanes.zoneDict[(LaneID)lane][startZoneID];
             while (zone != null)
             {
@@ -954,7 +954,7 @@ public class Battlefield : MonoBehaviour
 
         // find the troops to affect
         List<TroopSprite> affectedTroops = new List<TroopSprite>();
-        for (int i = 1; i <= 19; i++)
+        for (int i = (int)ZoneID.BlueTube; i <= (int)ZoneID.YellowTube; i++)
         {
             Zone zone = battleLanes.zoneDict[laneID][(ZoneID)i];
             if (zone.Occupant != null)
@@ -1007,7 +1007,7 @@ public class Battlefield : MonoBehaviour
         vampires[Team.BlueTeam] = new List<TroopSprite>();
         vampires[Team.YellowTeam] = new List<TroopSprite>();
 
-        for (int i = 1; i <= 19; i++)
+        for (int i = (int)ZoneID.BlueTube; i <= (int)ZoneID.YellowTube; i++)
         {
             TroopSprite occupant = battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
             if (occupant != null)
@@ -1081,7 +1081,7 @@ public class Battlefield : MonoBehaviour
     public void TurnStartedEventHandler()
     {
         // clear the active effect containers
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
             _activeEffects[(LaneID)i][The.One.battleMgr.turnMgr.currentTeam] = new List<string>();
         }
@@ -1195,17 +1195,17 @@ public class Battlefield : MonoBehaviour
         ref Dictionary<LaneID, Dictionary<Team, List<TroopSprite>>> pushers,
         ref Dictionary<LaneID, Dictionary<Team, TroopSprite>> rearPushers)
     {
-        for (int lane = 1; lane <= 3; lane++)
+        for (int lane = (int)LaneID.A; lane <= (int)LaneID.C; lane++)
         {
             // find the troops that can push
-            int left = 1;
-            int right = 19;
+            int left = (int)ZoneID.BlueTube;
+            int right = (int)ZoneID.YellowTube;
             int inc = 1;
 
             if (The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam)
             {
-                left = 19;
-                right = 1;
+                left = (int)ZoneID.YellowTube;
+                right = (int)ZoneID.BlueTube;
                 inc = -1;
             }
 
@@ -1244,7 +1244,7 @@ public class Battlefield : MonoBehaviour
             }
 
             // find the color-side rear pushers, right to left
-            for (indexer = 19; indexer >= 1; indexer--)
+            for (indexer = (int)ZoneID.YellowTube; indexer >= (int)ZoneID.BlueTube; indexer--)
             {
                 Zone zone = battleLanes.zoneDict[(LaneID)lane][(ZoneID)indexer];
                 if (zone.Occupant != null &&
@@ -1256,7 +1256,7 @@ public class Battlefield : MonoBehaviour
             }
 
             // find the yellow-side rear pushers, left to right
-            for (indexer = 1; indexer <= 19; indexer++)
+            for (indexer = (int)ZoneID.BlueTube; indexer <= (int)ZoneID.YellowTube; indexer++)
             {
                 Zone zone = battleLanes.zoneDict[(LaneID)lane][(ZoneID)indexer];
                 if (zone.Occupant != null &&
@@ -1271,7 +1271,7 @@ public class Battlefield : MonoBehaviour
 
     private bool CurrentTeamCanPush(ref Dictionary<LaneID, Dictionary<Team, int>> pushCounts)
     {
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
             // True as soon as any lane has the current team out-pushing the other team.
             int pushDiff = pushCounts[(LaneID)i][The.One.battleMgr.turnMgr.currentTeam]
@@ -1328,7 +1328,7 @@ public class Battlefield : MonoBehaviour
         // up with a warning.
         while (CurrentTeamCanPush(ref pushCounts))
         {
-            for (int i = 1; i <= 3; i++)
+            for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
             {
                 int pushDiff =
                     pushCounts[(LaneID)i][The.One.battleMgr.turnMgr.currentTeam]
@@ -1482,9 +1482,9 @@ public class Battlefield : MonoBehaviour
 
     public void DebugZoneOccupants()
     {
-        for (int i = 1; i <= 3; i++)
+        for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++)
         {
-            for (int j = 1; j <= 19; j++)
+            for (int j = (int)ZoneID.BlueTube; j <= (int)ZoneID.YellowTube; j++)
             {
                 Zone zone = battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
                 if (zone.IsOccupied)

@@ -38,13 +38,13 @@ public class MainMenu : MonoBehaviour {
     public void InitLayout() {
         state = State.Hidden;
         Util.CenterOnScreen(this.gameObject);
-        float paddingY = 1f;
+        float padding = 1f;
 
         // Pins the button panel to the top-left corner, one unit in from each edge, in magnified
         // pixels.
         buttonsBackgroundButton.transform.localPosition = new Vector3(
-            The.One.mainCamera.screenHalfWidthMagnified * -1 + paddingY,
-            The.One.mainCamera.screenHalfHeightMagnified - paddingY,
+            The.One.mainCamera.screenHalfWidthMagnified * -1 + padding,
+            The.One.mainCamera.screenHalfHeightMagnified - padding,
             buttonsBackgroundButton.transform.localPosition.z
         );
 
@@ -204,7 +204,7 @@ public class MainMenu : MonoBehaviour {
 
         if (The.One.persistenceMgr.unlockAllEnemies) {
             // Indexes 2 to 9 are the enemy commanders shown on the map.
-            for (int i = 2; i <= 9; i++) {
+            for (int i = (int)EnemyCommander.Fancybot; i <= (int)EnemyCommander.HateBit; i++) {
                 if (discoveredCommanderGOs[i] != null) {
                     discoveredCommanderGOs[i].SetActive(true);
                 }
@@ -214,10 +214,10 @@ public class MainMenu : MonoBehaviour {
             // max_commander of at least i-1, which means the one before it has been beaten.
             int maxCommander = PlayerPrefs.GetInt("max_commander", 2);
 
-            int nextCommanderIndex = 2;
+            int nextCommanderIndex = (int)EnemyCommander.Fancybot;
 
             // first determine how much progress the player has made
-            for (int i = 2; i <= 9; i++) {
+            for (int i = (int)EnemyCommander.Fancybot; i <= (int)EnemyCommander.HateBit; i++) {
 
                 CommanderInfo commanderInfo = The.One.csvMgr.GetCommanderInfo((EnemyCommander)i);
                 if (commanderInfo != null) {

@@ -112,16 +112,16 @@ public class MedalMgr : MonoBehaviour {
     public void LoadMedalsWon() {
         // Covers commander values 0 to 10. Each key uses the enum name, so renaming an enum member
         // orphans its saved medals.
-        for (int i = 0; i <= 10; i++) {
+        for (int i = 0; i <= (int)EnemyCommander.ShadowNerd; i++) {
             EnemyCommander commander = (EnemyCommander)i;
             medalsWon[commander] = new List<string>();
             string playerMedalsString = PlayerPrefs.GetString("player1_medals_" + commander, string.Empty);
             if (playerMedalsString != string.Empty) {
                 // A medal name that contains a comma would split into two entries.
-                string[] playerMedalsTimesEarnedArray = playerMedalsString.Split(new char[]{','});
-                foreach (string playerMedalTimesEarnedString in playerMedalsTimesEarnedArray) {
-                    if (playerMedalTimesEarnedString != null && playerMedalTimesEarnedString != string.Empty) {
-                        medalsWon[commander].Add(playerMedalTimesEarnedString);
+                string[] medalNames = playerMedalsString.Split(new char[]{','});
+                foreach (string medalName in medalNames) {
+                    if (medalName != null && medalName != string.Empty) {
+                        medalsWon[commander].Add(medalName);
                     } else {
                         Debug.LogWarning("empty medal name");
                     }
@@ -131,7 +131,7 @@ public class MedalMgr : MonoBehaviour {
     }
 
     public void SaveMedalsWon() {
-        for (int i = 0; i <= 10; i++) {
+        for (int i = 0; i <= (int)EnemyCommander.ShadowNerd; i++) {
             EnemyCommander commander = (EnemyCommander)i;
             PlayerPrefs.SetString("player1_medals_" + commander, string.Join(",", medalsWon[commander].ToArray()));
         }
@@ -177,9 +177,9 @@ public class MedalMgr : MonoBehaviour {
             medalsAwardedThisBattle.Add("INVADER");
         }
 
-        // Index 1 of currentTurnCounts is compared here: exactly 1 for JUGGERNAUT, and 30 or more
+        // The blue team's turn count is compared here: exactly 1 for JUGGERNAUT, and 30 or more
         // for UNDER SIEGE.
-        if (The.One.battleMgr.turnMgr.currentTurnCounts[1] == 1) {
+        if (The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] == 1) {
             medalsAwardedThisBattle.Add("JUGGERNAUT");
         }
 
@@ -215,7 +215,7 @@ public class MedalMgr : MonoBehaviour {
             medalsAwardedThisBattle.Add("TRUE CALCULORD");
         }
 
-        if (The.One.battleMgr.turnMgr.currentTurnCounts[1] >= 30) {
+        if (The.One.battleMgr.turnMgr.currentTurnCounts[(int)Team.BlueTeam] >= 30) {
             medalsAwardedThisBattle.Add("UNDER SIEGE");
         }
 
@@ -266,9 +266,9 @@ public class MedalMgr : MonoBehaviour {
         // Invader is set when any lane has all zones 1 to 19 held by non-Yellow troops. Once set,
         // it is not checked again.
         if (!isInvader && The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) {
-            for (int i = 1; i <= 3; i++) {
+            for (int i = (int)LaneID.A; i <= (int)LaneID.C; i++) {
                 isInvader = true;
-                for (int j = 1; j <= 19; j++) {
+                for (int j = (int)ZoneID.BlueTube; j <= (int)ZoneID.YellowTube; j++) {
                     Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)i][(ZoneID)j];
                     if (!zone.IsOccupied || zone.Occupant.team == Team.YellowTeam) {
                         isInvader = false;

@@ -174,9 +174,9 @@ public class Tactics : MonoBehaviour
         }
         else
         {
-            // Lanes are cast from 1 to 3, which assumes the lane values A to C sit at those
-            // numbers. The same 1 to 3 indexing is used for the phaser arrays.
-            for (int i = 1; i <= 3; ++i)
+            // Lanes are cast from A to C, which assumes those lane values are consecutive. The
+            // same 1 to 3 indexing is used for the phaser arrays.
+            for (int i = (int)LaneID.A; i <= (int)LaneID.C; ++i)
             {
                 foreach (KeyValuePair<ZoneID, Zone> zoneKVP in The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)i])
                 {
@@ -733,7 +733,7 @@ public class Tactics : MonoBehaviour
                 List<TroopSprite> guerrillaStrikeTargets = new List<TroopSprite>();
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for (int i = 1; i <= 19; ++i)
+                    for (int i = (int)ZoneID.BlueTube; i <= (int)ZoneID.YellowTube; ++i)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
                         // The target list stops a two-zone troop from being hit twice. Flying
@@ -750,7 +750,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 19; i >= 1; --i)
+                    for (int i = (int)ZoneID.YellowTube; i >= (int)ZoneID.BlueTube; --i)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
                         if (zone.Occupant != null && zone.Occupant.team == enemyTeam && !zone.Occupant.card.HasAbility("FLYING") && !guerrillaStrikeTargets.Contains(zone.Occupant))
@@ -893,7 +893,7 @@ public class Tactics : MonoBehaviour
                 List<TroopSprite> medicDispatchTargets = new List<TroopSprite>();
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for (int i = 1; i <= 19; ++i)
+                    for (int i = (int)ZoneID.BlueTube; i <= (int)ZoneID.YellowTube; ++i)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
                         // Heals only troops of the current team. The runner and the zone order
@@ -909,7 +909,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 19; i >= 1; --i)
+                    for (int i = (int)ZoneID.YellowTube; i >= (int)ZoneID.BlueTube; --i)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
                         if (zone.Occupant != null && zone.Occupant.team == The.One.battleMgr.turnMgr.currentTeam && !medicDispatchTargets.Contains(zone.Occupant))
@@ -951,7 +951,7 @@ public class Tactics : MonoBehaviour
                     // Takes the first enemy found walking from the caster's own end of the lane:
                     // zone 1 upward for Blue, zone 19 downward for Yellow. The done flag ends the
                     // search after one troop.
-                    for(int i = 1; i <= 19 && !done; ++i)
+                    for(int i = (int)ZoneID.BlueTube; i <= (int)ZoneID.YellowTube && !done; ++i)
                     {
                         TroopSprite troopSprite = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
                         if (troopSprite != null && troopSprite.team == enemyTeam)
@@ -976,7 +976,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 19; i >= 1 && !done; --i)
+                    for (int i = (int)ZoneID.YellowTube; i >= (int)ZoneID.BlueTube && !done; --i)
                     {
                         TroopSprite troopSprite = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i].Occupant;
                         if (troopSprite != null && troopSprite.team == enemyTeam)
@@ -1374,14 +1374,14 @@ public class Tactics : MonoBehaviour
                         }
                     }
                 }
-                for (int i = 1; i <= 3; ++i)
+                for (int i = (int)LaneID.A; i <= (int)LaneID.C; ++i)
                 {
                     // Sweeps each lane starting from the end of the lane that faces the current
                     // team. Blue starts at zone 19 and walks left, and Yellow starts at zone 1 and
                     // walks right. Each empty zone found is filled by the nearest enemy farther
                     // along the sweep, which packs enemies back toward the current team's end of
                     // the lane.
-                    ZoneID startZoneID = (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) ? (ZoneID)19 : (ZoneID)1;
+                    ZoneID startZoneID = (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam) ? ZoneID.YellowTube : ZoneID.BlueTube;
                     Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID) i][startZoneID];
                     while (zone != null)
                     {
@@ -1483,7 +1483,7 @@ public class Tactics : MonoBehaviour
                 int minesLaid = 0;
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for(int i = 1; i < 20; ++i)
+                    for(int i = (int)ZoneID.BlueTube; i < (int)ZoneID.YellowBase; ++i)
                     {
                         if (minesLaid >= 3)
                         {
@@ -1499,7 +1499,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 19; i > 0; --i)
+                    for (int i = (int)ZoneID.YellowTube; i > (int)ZoneID.BlueBase; --i)
                     {
                         if (minesLaid >= 3)
                         {
@@ -1592,7 +1592,7 @@ public class Tactics : MonoBehaviour
                 List<TroopSprite> strafingRunTargets = new List<TroopSprite>();
                 if (The.One.battleMgr.turnMgr.currentTeam == Team.BlueTeam)
                 {
-                    for (int i = 1; i <= 19; ++i)
+                    for (int i = (int)ZoneID.BlueTube; i <= (int)ZoneID.YellowTube; ++i)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
                         if (zone.Occupant != null && zone.Occupant.team == enemyTeam && !zone.Occupant.card.HasAbility("FLYING") && !strafingRunTargets.Contains(zone.Occupant))
@@ -1605,7 +1605,7 @@ public class Tactics : MonoBehaviour
                 }
                 else
                 {
-                    for (int i = 19; i >= 1; --i)
+                    for (int i = (int)ZoneID.YellowTube; i >= (int)ZoneID.BlueTube; --i)
                     {
                         Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[laneID][(ZoneID)i];
                         if (zone.Occupant != null && zone.Occupant.team == enemyTeam && !zone.Occupant.card.HasAbility("FLYING") && !strafingRunTargets.Contains(zone.Occupant))

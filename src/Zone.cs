@@ -97,7 +97,7 @@ public class Zone : MonoBehaviour {
 		GameObject bombEffectGO = The.One.bombEffectPool.Pop();
 		bombEffectGO.transform.position = transform.position;
 		bombEffectGO.GetComponent<FixedSpriteLayer>().UpdateZ();
-		PackedSprite bombEffect = (PackedSprite)bombEffectGO.GetComponent<PackedSprite>();
+		PackedSprite bombEffect = bombEffectGO.GetComponent<PackedSprite>();
 		bombEffect.PlayAnim( Util.GetOtherTeam( troopSprite.team ) + " big" ); // opp because the mine is dropped by the opposing team
 		while( bombEffect.IsAnimating() ) {
 			yield return null;
