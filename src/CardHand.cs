@@ -208,8 +208,7 @@ public class CardHand : MonoBehaviour
             }
             else
             {
-                int r = Random.Range(0, 5);
-                emptyCardSlot = (CardSlot)r;
+                emptyCardSlot = (CardSlot)Random.Range(0, 5);
             }
 
             GameObject discardGO = _cardSlotGOs[emptyCardSlot].GetComponentInChildren<CombatCard>().gameObject;
@@ -417,7 +416,7 @@ public class CardHand : MonoBehaviour
     }
     public int HowManyOfThisCardInHand(string cardName)
     {
-        int num = 0;
+        int quantity = 0;
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs)
         {
             GameObject cardSlotGO = kvp.Value;
@@ -428,13 +427,13 @@ public class CardHand : MonoBehaviour
                 {
                     if (cCard.card.cardName == cardName)
                     {
-                        num++;
+                        quantity++;
                     }
                 }
             }
         }
 
-        return num;
+        return quantity;
     }
 
     public void DisableAllCards()
@@ -496,7 +495,7 @@ public class CardHand : MonoBehaviour
     /// </summary>
     public IEnumerator AirlockMishap()
     {
-        int i = 0;
+        int numCardsRemoved = 0;
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs)
         {
             GameObject cardSlotGO = kvp.Value;
@@ -510,8 +509,8 @@ public class CardHand : MonoBehaviour
                         Discard(combatCard.gameObject);
                         The.One.medalMgr.cardsUsedThisTurn++;
 
-                        i++;
-                        if (i == 3)
+                        numCardsRemoved++;
+                        if (numCardsRemoved == 3)
                         {
                             break;
                         }
@@ -526,7 +525,7 @@ public class CardHand : MonoBehaviour
     }
     public IEnumerator BloksShout()
     {
-        int i = 0;
+        int numCardsRemoved = 0;
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs)
         {
             GameObject cardSlotGO = kvp.Value;
@@ -541,8 +540,8 @@ public class CardHand : MonoBehaviour
                         Discard(combatCard.gameObject);
                         The.One.medalMgr.cardsUsedThisTurn++;
 
-                        i++;
-                        if (i == 3)
+                        numCardsRemoved++;
+                        if (numCardsRemoved == 3)
                         {
                             break;
                         }
@@ -557,7 +556,7 @@ public class CardHand : MonoBehaviour
     }
     public IEnumerator BrainBlast()
     {
-        int i = 0;
+        int numCardsRemoved = 0;
         foreach (KeyValuePair<CardSlot, GameObject> kvp in _cardSlotGOs)
         {
             GameObject cardSlotGO = kvp.Value;
@@ -574,8 +573,8 @@ public class CardHand : MonoBehaviour
                         Discard(combatCard.gameObject);
                         The.One.medalMgr.cardsUsedThisTurn++;
 
-                        i++;
-                        if (i == 3)
+                        numCardsRemoved++;
+                        if (numCardsRemoved == 3)
                         {
                             break;
                         }

@@ -84,7 +84,7 @@ public class CardHandYellow : MonoBehaviour {
         _cardHandBuckets = new Dictionary<AI.HandPriority,List<CombatCardYellow>>();
         // DealCard indexes _cardHandBuckets by the card's handPriority without checking the key,
         // so Reset must run before any card is dealt. It fills buckets for priorities 0 to 8 only.
-        for (int i = 0; i < 9; i++) {
+        for (int i = 0; i < (int)AI.HandPriority.LENGTH; i++) {
             _cardHandBuckets[(AI.HandPriority)i] = new List<CombatCardYellow>();
         }
     }
@@ -260,10 +260,10 @@ public class CardHandYellow : MonoBehaviour {
                 // The commander card is dealt only when none is already in hand. Its display name
                 // and extra ability are set on the card after it is dealt.
                 if (HowManyOfThisCardInHand("SECTION EIGHTER") < 1) {
-                    CombatCardYellow smooch = The.One.battleMgr.cardHandYellow.DealCard("SECTION EIGHTER", true);
-                    if (smooch != null) {
-                        smooch.card.cardDisplayName = "KRAK'S KRAZIES";
-                        smooch.card.AddAbility("SQUAD", 2);
+                    CombatCardYellow sectionEighterCard = The.One.battleMgr.cardHandYellow.DealCard("SECTION EIGHTER", true);
+                    if (sectionEighterCard != null) {
+                        sectionEighterCard.card.cardDisplayName = "KRAK'S KRAZIES";
+                        sectionEighterCard.card.AddAbility("SQUAD", 2);
                     }
                 }
                 break;
@@ -273,10 +273,9 @@ public class CardHandYellow : MonoBehaviour {
                 }
                 break;
             case EnemyCommander.Cosblast:
-                // The integer overload excludes the upper bound, so num is 1, 2 or 3 and each of
-                // the three cards is equally likely.
-                int num = UnityEngine.Random.Range(1, 4);
-                switch (num) {
+                // The integer overload excludes the upper bound, so the roll is 1, 2 or 3 and each
+                // of the three cards is equally likely.
+                switch (UnityEngine.Random.Range(1, 4)) {
                     case 3:
                         The.One.battleMgr.cardHandYellow.DealCard("AIRLOCK MISHAP", true);
                         break;
@@ -297,10 +296,10 @@ public class CardHandYellow : MonoBehaviour {
                 }
                 // Unlike TRANSPORT SEAL, a ZERO CLONE is dealt on every call whenever a slot is
                 // free.
-                CombatCardYellow tempCard = The.One.battleMgr.cardHandYellow.DealCard("ZERO CLONE", true);
-                if (tempCard != null) {
-                    tempCard.card.AddAbility("SQUAD", 2);
-                    tempCard.card.cardDisplayName = "ZERO CLONES";
+                CombatCardYellow zeroCloneCard = The.One.battleMgr.cardHandYellow.DealCard("ZERO CLONE", true);
+                if (zeroCloneCard != null) {
+                    zeroCloneCard.card.AddAbility("SQUAD", 2);
+                    zeroCloneCard.card.cardDisplayName = "ZERO CLONES";
                 }
                 break;
             case EnemyCommander.HateBit:

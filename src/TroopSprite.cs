@@ -678,15 +678,15 @@ public class TroopSprite : MonoBehaviour
             // INSPIRE
             if (inCard.HasAbility("INSPIRE"))
             {
-                List<TroopSprite> frenziedTroopSprites = The.One.battleMgr.battlefield.GetFriendlyTroopsInLane(deploymentZone.LaneID, The.One.battleMgr.turnMgr.currentTeam, Troop.Type.Soldier);
+                List<TroopSprite> inspiredTroopSprites = The.One.battleMgr.battlefield.GetFriendlyTroopsInLane(deploymentZone.LaneID, The.One.battleMgr.turnMgr.currentTeam, Troop.Type.Soldier);
 
-                foreach (TroopSprite troopSprite in frenziedTroopSprites)
+                foreach (TroopSprite troopSprite in inspiredTroopSprites)
                 {
                     StartCoroutine(troopSprite.BuffDebuff(BuffDebuffType.AP, inCard.abilityValues["INSPIRE"]));
                     troopSprite.ShowBuffIcon();
                 }
 
-                buffedTroopSprites.AddRange(frenziedTroopSprites);
+                buffedTroopSprites.AddRange(inspiredTroopSprites);
             }
 
             if (buffedTroopSprites.Count > 0)
@@ -2181,9 +2181,9 @@ public class TroopSprite : MonoBehaviour
 
     public void Advance(bool push = false)
     {
-        // Advancing stops at the lane ends; zone ID 0 and YellowBase are not valid places to move
+        // Advancing stops at the lane ends; BlueBase and YellowBase are not valid places to move
         // into.
-        if (ForwardZone != null && (int)ForwardZone.ZoneID != 0 && ForwardZone.ZoneID != ZoneID.YellowBase)
+        if (ForwardZone != null && ForwardZone.ZoneID != ZoneID.BlueBase && ForwardZone.ZoneID != ZoneID.YellowBase)
         {
             _state = State.Moving;
 

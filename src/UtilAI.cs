@@ -14,27 +14,27 @@ public class UtilAI {
 	/// any zone held by the other team in that walk.
 	/// </summary>
 	public static bool EnemyHasAdvanced() {
-		int start = 0;
-		int end = 20;
+		int start = (int)ZoneID.BlueBase;
+		int end = (int)ZoneID.YellowBase;
 		int increment = 1;
 		
 		if( The.One.battleMgr.turnMgr.currentTeam == Team.YellowTeam ) {
-			start = 20;
-			end = 0;
+			start = (int)ZoneID.YellowBase;
+			end = (int)ZoneID.BlueBase;
 			increment = -1;
 		}
 		
 		// Relies on A, B and C being consecutive enum values.
 		for( int laneId = (int)LaneID.A; laneId <= (int)LaneID.C; laneId++ ) {
-			bool foundOwn = false;
+			bool foundEnemy = false;
 			for( int zoneId = start; zoneId != end; zoneId+=increment ) {
 				Zone zone = The.One.battleMgr.battlefield.battleLanes.zoneDict[(LaneID)laneId][(ZoneID)zoneId];
-				if( foundOwn == true && !zone.IsOccupied ) {
+				if( foundEnemy == true && !zone.IsOccupied ) {
 					return true;
 				}
 				
 				if( zone.IsOccupied && zone.Occupant.team == Util.GetOtherTeam( The.One.battleMgr.turnMgr.currentTeam ) ) {
-					foundOwn = true;
+					foundEnemy = true;
 				}
 			}
 		}
@@ -79,32 +79,32 @@ public class UtilAI {
 				// The prefix builds both plural and singular keys: "friendl" gives "friendlies"
 				// and "friendly role: Offensive", and "enem" gives "enemies" and "enemy role:
 				// Offensive".
-				string eI = (troopSprite.team == team) ? "friendl" : "enem";
-				stats[eI+"ies"] += 1;
+				string sidePrefix = (troopSprite.team == team) ? "friendl" : "enem";
+				stats[sidePrefix+"ies"] += 1;
 				
-				string roleKey = eI+"y role: " + troopSprite.card.role;
+				string roleKey = sidePrefix+"y role: " + troopSprite.card.role;
 				stats[roleKey] = (stats.ContainsKey(roleKey)) ? stats[roleKey]+1 : 1;
 				
-				string typeKey = eI+"y type: " + troopSprite.card.troopType;
+				string typeKey = sidePrefix+"y type: " + troopSprite.card.troopType;
 				stats[typeKey] = (stats.ContainsKey(typeKey)) ? stats[typeKey]+1 : 1;
 				
 				foreach( string abilityKey in troopSprite.card.abilityValues.Keys ) {
-					string key = eI+"y ability: " + abilityKey;
+					string key = sidePrefix+"y ability: " + abilityKey;
 					stats[key] = (stats.ContainsKey(key)) ? stats[key]+1 : 1;
 				}
 				
-				if( troopSprite.troop.attackPoints > stats["highest "+eI+"y attack"] ) {
-					stats["highest "+eI+"y attack"] = troopSprite.troop.attackPoints;
+				if( troopSprite.troop.attackPoints > stats["highest "+sidePrefix+"y attack"] ) {
+					stats["highest "+sidePrefix+"y attack"] = troopSprite.troop.attackPoints;
 				}
-				if( troopSprite.troop.healthPoints > stats["highest "+eI+"y health"] ) {
-					stats["highest "+eI+"y health"] = troopSprite.troop.healthPoints;
+				if( troopSprite.troop.healthPoints > stats["highest "+sidePrefix+"y health"] ) {
+					stats["highest "+sidePrefix+"y health"] = troopSprite.troop.healthPoints;
 				}
 
-				if( troopSprite.troop.attackPoints < stats["lowest "+eI+"y attack"] ) {
-					stats["lowest "+eI+"y attack"] = troopSprite.troop.attackPoints;
+				if( troopSprite.troop.attackPoints < stats["lowest "+sidePrefix+"y attack"] ) {
+					stats["lowest "+sidePrefix+"y attack"] = troopSprite.troop.attackPoints;
 				}
-				if( troopSprite.troop.healthPoints < stats["lowest "+eI+"y health"] ) {
-					stats["lowest "+eI+"y health"] = troopSprite.troop.healthPoints;
+				if( troopSprite.troop.healthPoints < stats["lowest "+sidePrefix+"y health"] ) {
+					stats["lowest "+sidePrefix+"y health"] = troopSprite.troop.healthPoints;
 				}
 			}
 		}
