@@ -101,7 +101,7 @@ public class OptionsMenu : MonoBehaviour {
 		The.One.persistenceMgr.pacifistCommanders = PacifistCommandersToggleBtn.StateName == "Checked";
 		// Text that is not a whole number leaves the XP as it was.
 		int xp;
-		if (int.TryParse(XPTextField.text, out xp)) {
+		if (int.TryParse(XPTextField.Text, out xp)) {
 			The.One.persistenceMgr.xp = xp;
 		}
 		The.One.persistenceMgr.SavePrefs();
@@ -197,7 +197,7 @@ public class OptionsMenu : MonoBehaviour {
 		}  
 		else if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP || 
 			ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || 
-			ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OUTSIDE) {
+			ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF) {
             The.One.soundMgr.SetMusicVolume(MusicVolumeSlider.Value);
 		}	
 	}
@@ -205,7 +205,7 @@ public class OptionsMenu : MonoBehaviour {
     private void SoundFXVolumeSliderInputDelegate(ref POINTER_INFO ptr) {
         if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP || 
             ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE || 
-            ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OUTSIDE) {
+            ptr.evt == POINTER_INFO.INPUT_EVENT.RELEASE_OFF) {
             The.One.soundMgr.SetSoundFXVolume(SoundFXVolumeSlider.Value);
 			// Plays a button sound so the new effects volume can be heard.
 			The.One.soundMgr.PlayOneShot(SoundMgr.SoundName.Button);
@@ -289,12 +289,12 @@ public class OptionsMenu : MonoBehaviour {
         HideAllPopups();
         // Resets all three decks and the library to the starter deck, and the numeral library to
         // the starter numerals.
-        List<string> deck = The.One.csvMgr.GetDeck("STARTER DECK");
-        The.One.deckMgr.SaveDeck(deck, "player1_deck1", 3);
-        The.One.deckMgr.SaveDeck(deck, "player1_deck2", 3);
-        The.One.deckMgr.SaveDeck(deck, "player1_deck3", 3);
+        List<string> deck = The.One.csvMgr.GetDeck(DeckMgr.starterDeckName);
+        The.One.deckMgr.SaveDeck(deck, "player1_deck1", DeckMgr.maxCopiesInDeck);
+        The.One.deckMgr.SaveDeck(deck, "player1_deck2", DeckMgr.maxCopiesInDeck);
+        The.One.deckMgr.SaveDeck(deck, "player1_deck3", DeckMgr.maxCopiesInDeck);
         The.One.deckMgr.SaveLibrary(deck);
-        List<string> deckNumerals = The.One.csvMgr.GetDeck("STARTER NUMERALS");
+        List<string> deckNumerals = The.One.csvMgr.GetDeck(DeckMgr.starterNumeralsName);
         The.One.deckMgr.SaveLibraryNumerals(deckNumerals);
     }
 	
@@ -336,8 +336,8 @@ public class OptionsMenu : MonoBehaviour {
 	
 	public IEnumerator RestartLoop() {
         // Deletes the saved game file so a restart or quit does not resume it.
-        if (ES2.Exists("asg.txt")) {
-            ES2.Delete("asg.txt");
+        if (ES2.Exists(PersistenceMgr.saveGameFile)) {
+            ES2.Delete(PersistenceMgr.saveGameFile);
         }
         Time.timeScale = 1;
 		yield return StartCoroutine(The.One.gameMgr.EndCombatLoop());
@@ -367,8 +367,8 @@ public class OptionsMenu : MonoBehaviour {
     }
 
 	public IEnumerator QuitLoop() {
-        if (ES2.Exists("asg.txt")) {
-            ES2.Delete("asg.txt");
+        if (ES2.Exists(PersistenceMgr.saveGameFile)) {
+            ES2.Delete(PersistenceMgr.saveGameFile);
         }
         Time.timeScale = 1;
 		The.One.soundMgr.FadeOutTheme(SoundMgr.SoundName.ThemeBattle);

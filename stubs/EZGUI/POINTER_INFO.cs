@@ -8,7 +8,7 @@ public struct POINTER_INFO {
 		RELEASE,
 		TAP,
 		DRAG,
-		RELEASE_OUTSIDE
+		RELEASE_OFF
 	}
 
 	public INPUT_EVENT evt;

@@ -1,6 +1,9 @@
 // Stand-in for EZ GUI's UITextField: a control holding the text typed into it.
+using UnityEngine;
+
 public class UITextField : AutoSpriteControlBase {
-	public string text = string.Empty;
+	[SerializeField]
+	internal string text = string.Empty;
 
 	public override string Text {
 		get { return text; }
