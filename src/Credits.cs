@@ -112,19 +112,19 @@ public class Credits : MonoBehaviour {
 			hateBitSprite.gameObject.SetActive(true);
 
 			yield return new WaitForSeconds(2);
-			string ss = "CONGRATULATION!" + System.Environment.NewLine + System.Environment.NewLine;
-			ss += "YOU ARE KILL HATE BIT!" + System.Environment.NewLine + System.Environment.NewLine;
-			ss += "GALAXY IS RESCUED.";
+			string endingText = "CONGRATULATION!" + System.Environment.NewLine + System.Environment.NewLine;
+			endingText += "YOU ARE KILL HATE BIT!" + System.Environment.NewLine + System.Environment.NewLine;
+			endingText += "GALAXY IS RESCUED.";
 			creditsLabel.Text = string.Empty;
 
 			// show text
-			while(ss.Length>0) {
+			while(endingText.Length>0) {
 				// Adds one character per 0.15 s.
-				creditsLabel.Text += ss.Substring(0,1);
-				if(ss.Length==1) {
-					ss = string.Empty;
+				creditsLabel.Text += endingText.Substring(0,1);
+				if(endingText.Length==1) {
+					endingText = string.Empty;
 				} else {
-					ss = ss.Substring(1);
+					endingText = endingText.Substring(1);
 				}
 				yield return new WaitForSeconds(slowTextDelay);
 			}

@@ -13,14 +13,14 @@ public class MainCamera : MonoBehaviour {
 	/// <summary>
 	/// For example, a 640-pixel screen with size 160 gives a magnification of 640/160/2 = 2.
 	/// </summary>
-	public int magnification { get { int i = Mathf.FloorToInt(Screen.height / theCamera.orthographicSize / 2f); return i; } }
+	public int magnification { get { return Mathf.FloorToInt(Screen.height / theCamera.orthographicSize / 2f); } }
 	/// <summary>
 	/// Screen values are ints, so this division already truncates and the rounding changes nothing.
 	/// </summary>
-	public int screenHeightMagnified { get { int i = Mathf.RoundToInt(Screen.height / this.magnification); return i;} }
-	public int screenWidthMagnified { get { int i = Mathf.RoundToInt(Screen.width / this.magnification); return i;} }
-	public int screenHalfHeightMagnified { get { int i = Mathf.RoundToInt(this.screenHeightMagnified / 2); return i;} }
-	public int screenHalfWidthMagnified { get { int i = Mathf.RoundToInt(this.screenWidthMagnified / 2); return i;} }
+	public int screenHeightMagnified { get { return Mathf.RoundToInt(Screen.height / this.magnification); } }
+	public int screenWidthMagnified { get { return Mathf.RoundToInt(Screen.width / this.magnification); } }
+	public int screenHalfHeightMagnified { get { return Mathf.RoundToInt(this.screenHeightMagnified / 2); } }
+	public int screenHalfWidthMagnified { get { return Mathf.RoundToInt(this.screenWidthMagnified / 2); } }
 
 	public const float cardWidthMax = 80f;
 	public const float cardHeightMax = 79f;
@@ -44,9 +44,9 @@ public class MainCamera : MonoBehaviour {
 		// Takes the largest size from 200 down to 120 where height/size is an even integer. For
 		// example, 1080 gives 180, since 1080/180 = 6. If none matches, the size set in the scene
 		// is kept.
-		for (int holyBarrel = 200; holyBarrel >= 120; holyBarrel--)
-			if (Screen.height % holyBarrel == 0 && Screen.height / holyBarrel % 2 == 0) {
-				theCamera.orthographicSize = holyBarrel;
+		for (int size = 200; size >= 120; size--)
+			if (Screen.height % size == 0 && Screen.height / size % 2 == 0) {
+				theCamera.orthographicSize = size;
 				break;
 			}
 

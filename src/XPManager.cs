@@ -62,11 +62,11 @@ public class XPManager : MonoBehaviour
 
     public int NeededForLevelAfterNext()
     {
-        XPLevel nextLevelInfo = The.One.csvMgr.GetLevel( levelInfo.level + 2 );
-        if( nextLevelInfo != null )
+        XPLevel levelAfterNextInfo = The.One.csvMgr.GetLevel( levelInfo.level + 2 );
+        if( levelAfterNextInfo != null )
         {
-            int nextLevelStartXP = nextLevelInfo.xp;
-            return nextLevelStartXP - GetStoredXP();
+            int levelAfterNextStartXP = levelAfterNextInfo.xp;
+            return levelAfterNextStartXP - GetStoredXP();
         }
         else
         {
